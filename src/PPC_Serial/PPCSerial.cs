@@ -251,6 +251,10 @@ namespace PPC_Serial
       // Sender and receiver are stopped even when the port is not open.
       m_SerialSender.Close();
       m_SerialReceiver.Close();
+      // Waits for the reader thread to end, so a following Open cannot leave two of them on one
+      // handle.
+      if (m_ReceiveThread != null && m_ReceiveThread != Thread.CurrentThread)
+        m_ReceiveThread.Join();
       m_ReceiveThread = null;
 
       // Already closed: returns false and raises no CommunicationClosed.
