@@ -893,7 +893,7 @@ namespace Hydras3LTPocket
           }
         }
 
-        NextDepth = d;
+        NextDepth = (float)Math.Round(d, DepthAccuracy);
       }
       else
       {

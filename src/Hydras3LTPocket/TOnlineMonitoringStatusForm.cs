@@ -74,7 +74,7 @@ namespace Hydras3LTPocket
 			// The capture button exists only in mode 2. It is disabled while a capture request is
 			// pending and is re-enabled through onlineMgr.CaptureButton.
 			captureButton.Visible = (onlineMgr.mode == 2);
-			captureButton.Enabled = captureButton.Visible;
+			captureButton.Enabled = (onlineMgr.mode == 2);
 			captureButton.BackColor = Color.Red;
 
 			// Logging starts here, so opening this form begins a session. Dispose stops it again,

@@ -239,13 +239,13 @@ namespace Hydras3LTPocket
                 ushort Handle = (ushort)LVI.ImageIndex;
                 tsl.Add(Handle.ToString());
 			}
-			tsl.SaveToFile(ToolClass.GetAppPath() + "\\HLMonitoringTable.txt");
+			tsl.SaveToFile(onlineMgr.sonde.globalOptions.appPath + "\\HLMonitoringTable.txt");
 		}
 
 		private void LoadParameterList()
 		{
 			// check whether the file exists
-			if (!File.Exists(ToolClass.GetAppPath() + "\\HLMonitoringTable.txt"))
+			if (!File.Exists(onlineMgr.sonde.globalOptions.appPath + "\\HLMonitoringTable.txt"))
 			{
 				// With no saved file the table starts empty.
 				return;
@@ -254,7 +254,7 @@ namespace Hydras3LTPocket
 			// load the list from the file
 			ushort Handle;
 			TStringList tsl = new TStringList();
-			tsl.LoadFromFile(ToolClass.GetAppPath() + "\\HLMonitoringTable.txt");
+			tsl.LoadFromFile(onlineMgr.sonde.globalOptions.appPath + "\\HLMonitoringTable.txt");
 			
 			{
 				for (int i = 0; i < tsl.Count; i++)

@@ -1714,7 +1714,7 @@ public static extern void SystemIdleTimerReset();
   
 
             strList = new TStringList();
-            strList.LoadFromFile(ToolClass.GetAppPath() + 
+            strList.LoadFromFile(globalOptions.appPath + 
                                  "\\HLStability.txt");
             for (int k = 0; k < strList.Count; k++)
             {
@@ -1803,7 +1803,7 @@ public static extern void SystemIdleTimerReset();
                     strList.Add("PERCENT=0");
                 }
             }
-            strList.SaveToFile(ToolClass.GetAppPath() + "\\HLStability.txt");
+            strList.SaveToFile(globalOptions.appPath + "\\HLStability.txt");
         }
 
         /// <summary>

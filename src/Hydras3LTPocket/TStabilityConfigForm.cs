@@ -210,6 +210,8 @@ namespace Hydras3LTPocket
 			this.samplesUpDown.Enabled = ((bool)(resources.GetObject("samplesUpDown.Enabled")));
 			this.samplesUpDown.Location = ((System.Drawing.Point)(resources.GetObject("samplesUpDown.Location")));
 			this.samplesUpDown.Size = ((System.Drawing.Size)(resources.GetObject("samplesUpDown.Size")));
+			// TParameterSetup.SampleArray holds 10 samples (indices 1..10).
+			this.samplesUpDown.Maximum = 10;
 			this.samplesUpDown.Visible = ((bool)(resources.GetObject("samplesUpDown.Visible")));
 			this.samplesUpDown.TextChanged += new System.EventHandler(this.samplesUpDown_TextChanged);
 			// 
