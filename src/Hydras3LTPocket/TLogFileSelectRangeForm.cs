@@ -372,8 +372,8 @@ namespace Hydras3LTPocket
 				}
 				// A start clipped past the file's end would otherwise point beyond the last
 				// record.
-				if (StartIndex > FSize) {
-					StartIndex = FSize;
+				if (StartIndex > FSize - 1) {
+					StartIndex = FSize - 1;
 				}
 
 				ts = SelEndDT - SelStartDT;
@@ -381,8 +381,8 @@ namespace Hydras3LTPocket
 				// a 30-minute span at 60 s per record adds 30.
 				EndIndex = (int)System.Math.Round((double)StartIndex + ts.TotalSeconds / interval);
 
-				if (EndIndex > FSize) {
-					EndIndex = FSize;
+				if (EndIndex > FSize - 1) {
+					EndIndex = FSize - 1;
 				}
 				// A reversed range, with the stop before the start, collapses to an empty
 				// selection at StartIndex.

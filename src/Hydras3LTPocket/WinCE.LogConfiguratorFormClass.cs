@@ -1015,7 +1015,7 @@ namespace Hydras3LTPocket
 
             int hour = 0, min = 0, sec =0;
             // The template file sits in the directory of the running program.
-            String PathAndFileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\LogTemplates.txt";   
+            String PathAndFileName = sonde.globalOptions.appPath + "\\LogTemplates.txt";   
             fs = new FileStream(PathAndFileName, FileMode.Open, FileAccess.Read, FileShare.None);
             sr = new StreamReader(fs);
             TheStr = sr.ReadToEnd();
@@ -1097,7 +1097,7 @@ namespace Hydras3LTPocket
                 return;
             }
 
-            String PathAndFileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\LogTemplates.txt";   
+            String PathAndFileName = sonde.globalOptions.appPath + "\\LogTemplates.txt";   
             
             string newtemplatestr = GetSettingsAsXMLString(name);
 
@@ -1143,7 +1143,7 @@ namespace Hydras3LTPocket
             string TemplateStr;
             string nametag;
 
-            string PathAndFileName = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "\\LogTemplates.txt";   
+            string PathAndFileName = sonde.globalOptions.appPath + "\\LogTemplates.txt";   
             if (File.Exists(PathAndFileName))
             {
                 FileStream fs = new FileStream(PathAndFileName, FileMode.Open, FileAccess.Read, FileShare.None);
