@@ -441,11 +441,11 @@ namespace Hydras3LTPocket
     /// <returns>[bool] true if values are collected to data base</returns>
     private bool HandleTimeSeries()
     {
-      // interval must be nonzero. Saves happen on seconds that are multiples of it: interval 15
-      // saves at :00, :15, :30 and :45.
+      // interval must be nonzero. Saves happen on seconds of the day that are multiples of it:
+      // interval 15 saves at :00, :15, :30 and :45, interval 300 every five minutes.
       bool result = false;
 
-      if ((CurrentTimeStamp.Second % interval) != 0) // if the timer is right now
+      if (((int)CurrentTimeStamp.TimeOfDay.TotalSeconds % interval) != 0) // if the timer is right now
       {
         return result;
       }
