@@ -124,6 +124,7 @@ namespace Hydras3LTPocket
             this.batteryTypeComboBox.Items.Clear();
             this.batteryTypeComboBox.Items.Add(sonde.globalOptions.GetResString("Internal", "", ""));
             this.batteryTypeComboBox.Items.Add(sonde.globalOptions.GetResString("External", "", ""));
+            this.batteryTypeComboBox.SelectedIndex = 0;
             // The change flags are reset after DisplaySettings, because filling the controls fires
             // the change handlers that set them.
             this.DisplaySettings();
@@ -510,7 +511,6 @@ namespace Hydras3LTPocket
           this.useDTDelimiterCheckBox.Size = (Size) resources.GetObject("useDTDelimiterCheckBox.Size");
           this.useDTDelimiterCheckBox.Text = resources.GetString("useDTDelimiterCheckBox.Text");
           this.useDTDelimiterCheckBox.Visible = (bool) resources.GetObject("useDTDelimiterCheckBox.Visible");
-          this.useDTDelimiterCheckBox.CheckStateChanged += new EventHandler(this.useDTDelimiterCheckBox_CheckStateChanged);
           this.dateFormatComboBox.Enabled = (bool) resources.GetObject("dateFormatComboBox.Enabled");
           this.dateFormatComboBox.Font = (Font) resources.GetObject("dateFormatComboBox.Font");
           this.dateFormatComboBox.Items.Add(resources.GetString("resource2"));
@@ -1212,28 +1212,28 @@ namespace Hydras3LTPocket
             if (this.batterySettingsChanged)
             {
                 this.batterySettingsChanged = false;
-                this.TabControl.SelectedIndex = 5;
+                this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.BatteryTabPage);
                 int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("BatterySettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else if (this.communicationSettingsChanged)
             {
                 this.communicationSettingsChanged = false;
-                this.TabControl.SelectedIndex = 1;
+                this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.communicationTabPage);
                 int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("CommunicationSettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else if (this.logfileCountSettingsChanged)
             {
                 this.logfileCountSettingsChanged = false;
-                this.TabControl.SelectedIndex = 3;
+                this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.logFilesTabPage);
                 int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("LogSettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else if (this.autoLogSettingsChanged)
             {
                 this.autoLogSettingsChanged = false;
-                this.TabControl.SelectedIndex = 3;
+                this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.logFilesTabPage);
                 int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("AutoLogSettingNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }

@@ -12,7 +12,6 @@ public class TSondeValue
 {
     public byte[] ByteArray = new byte[16];
     private char Character_;
-    private char[] CharArray = new char[16];
     private byte ShortUnsignedInt_;
     private uint LongUnsignedInt_;
     private sbyte ShortInt_;
@@ -29,7 +28,7 @@ public class TSondeValue
     // --------------------------------------------------------------------------------------
     public void Clear()
     {
-        // Zeroes the buffer and the flag. CharArray is left as it was.
+        // Zeroes the buffer and the flag.
         for (int b = 0; b <= 15; b++)
         { ByteArray[b] = 0; }
         flag = 0;
@@ -322,12 +321,12 @@ public class TSondeValue
         }
         else if (typestr.IndexOf("S") >= 0)
         {
-            // Text goes into CharArray, up to 16 chars, with a zero terminator when shorter.
+            // Text goes into the buffer, up to 16 chars, with a zero terminator when shorter.
             // SondeValToStr's S branch reads it back.
             for (i = 0; i < valuestr.Length && i < 16; i++)
-            { CharArray[i] = (char)valuestr[i]; }
+            { ByteArray[i] = (byte)valuestr[i]; }
             if (valuestr.Length < 16)
-            { CharArray[valuestr.Length] = (char)0; }
+            { ByteArray[valuestr.Length] = 0; }
             return;
         }
     }
@@ -424,9 +423,9 @@ public class TSondeValue
             valuestr = "";
             for (i = 0; i <= 15; i++)
             {
-                if (CharArray[i] == 0)
+                if (ByteArray[i] == 0)
                 { break; }
-                valuestr = valuestr + CharArray[i];
+                valuestr = valuestr + (char)ByteArray[i];
             }
             return valuestr;
         }

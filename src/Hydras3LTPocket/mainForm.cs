@@ -450,9 +450,8 @@ namespace Hydras3LTPocket
 				AgreementForm.Dispose();
 				if(!this.sonde.globalOptions.licenseAccepted)
 				{
-					// Application.Exit does not return from this method, so the key form below may
-					// still be created before the message loop ends.
 					Application.Exit();
+					return;
 				}
 
 				// a license key is needed:
@@ -670,10 +669,13 @@ namespace Hydras3LTPocket
 				EnableSondeGUI(false);
 
 				//+ reset the sonde:
+				TGlobalOptions globalOptions = sonde.globalOptions;
 				sonde = null;
-				// The new sonde gets the status callback again. ToolClass.sonde is not reassigned
-				// here, so it still refers to the previous object.
+				// The new sonde gets the status callback, the options (with the licence state)
+				// and ToolClass.sonde again.
 				sonde = new TSelvenorSonde();
+				sonde.globalOptions = globalOptions;
+				ToolClass.sonde = sonde;
 				sonde.DispStatus = new DisplayStatusCallback(DisplayStatus);
 				//- reset the sonde
 				Cursor.Current = Cursors.Default;
