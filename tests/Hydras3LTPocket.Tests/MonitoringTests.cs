@@ -168,9 +168,9 @@ public class MonitoringTests
             TOnlineMonitoringStatusForm form = Start(sonde, 0, 0, false);
             Action<Form> add = f =>
             {
-                Get<ComboBox>(f, "comboBox").SelectedIndex = 3;
+                Get<ComboBox>(f, "comboBox").SelectedIndex = Get<ArrayList>(f, "HandlesArray").IndexOf((ushort)35);
                 Call(f, "addButton_Click", null, null);
-                Get<ComboBox>(f, "comboBox").SelectedIndex = 5;
+                Get<ComboBox>(f, "comboBox").SelectedIndex = Get<ArrayList>(f, "HandlesArray").IndexOf((ushort)1);
                 Call(f, "addButton_Click", null, null);
             };
             WithDialog(() => Call(form, "button1_Click", null, null), add);
