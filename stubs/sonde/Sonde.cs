@@ -121,7 +121,9 @@ static class Sonde
             Vars = { new Var("Salinity", "Salinity", "ppt", "4.1F", 0, 70, "0.0 to 70.0", 0) },
             Cals = { new Var("Slope", "Slope", "%", "5.1F", 50, 150, "50.0 to 150.0", 100) } },
         new Param { H = 2, Full = "Temperature", Abbr = "Temp", Units = "\u00f8F", Range = "23.00 to 122.00", Fmt = "5.2F" },
-        new Param { H = 3, Full = "Temperature", Abbr = "Temp", Units = "\u00f8K", Range = "268.15 to 323.15", Fmt = "6.2F" } };
+        new Param { H = 3, Full = "Temperature", Abbr = "Temp", Units = "\u00f8K", Range = "268.15 to 323.15", Fmt = "6.2F" },
+        new Param { H = 22, Full = "Ext. battery", Abbr = "EBatt", Units = "V", Range = "0.0 to 20.0", Fmt = "4.1F", Base = 11.8, Amp = 0.1 },
+        new Param { H = 52, Full = "Ext. battery", Abbr = "EBatt", Units = "%", Range = "0 to 100", Fmt = "3.0F" } };
 
     static List<byte> Display = new List<byte> { 1, 2, 5, 7, 8 };
     static string[] Drivers = { "Temp/Depth 1.10", "pH/ORP 2.03", "Conductivity 1.21", "Optical DO 1.05" };
@@ -155,7 +157,7 @@ static class Sonde
         double v = p.H == 2 ? Live(ByHandle(1), t) * 1.8 + 32
             : p.H == 3 ? Live(ByHandle(1), t) + 273.15
             : p.H == 36 ? (7 - Live(ByHandle(35), t)) * 59
-            : p.H == 51 ? Math.Max(0, Math.Min(100, (Live(ByHandle(21), t) - BatteryEndV) / (BatteryStartV - BatteryEndV) * 100))
+            : p.H == 51 || p.H == 52 ? Math.Max(0, Math.Min(100, (Live(ByHandle(p.H - 30), t) - BatteryEndV) / (BatteryStartV - BatteryEndV) * 100))
             : p.Base + p.Amp * Math.Sin(t / 300.0 + p.H);
         foreach (Var c in p.Cals)
             v = c.Abbr == "Slope" ? v * c.Get() / 100 : v + c.Get();

@@ -29,7 +29,7 @@ public class ModBusKomTests
             Assert.True(sonde.ModBusKom.firmware_version > 3.36);
             Assert.Equal("", sonde.Passwords[1]);
             Assert.True(sonde.GetSlaveVariablesIndexFromArray("Date-Time", "") > 0);
-            Assert.Equal(10, sonde.Parameters.Count);
+            Assert.Equal(12, sonde.Parameters.Count);
             TParameterSetup temp = sonde.GetParameterSetupByHandle(1);
             Assert.Equal("Temperature", temp.Setup.FullName);
             Assert.Equal(1, temp.VariableCount);

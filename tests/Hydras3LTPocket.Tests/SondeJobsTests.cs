@@ -78,7 +78,7 @@ public class SondeJobsTests
             TSelvenorSonde first = main.sonde;
             Assert.True(first.IsConnected);
             Assert.Equal(2, first.LoginLevel);
-            Assert.Equal(10, first.Parameters.Count);
+            Assert.Equal(12, first.Parameters.Count);
             Assert.Equal(new List<byte> { 1, 2, 5, 7, 8 }, first.ParameterDisplay.Cast<byte>());
             Assert.Equal(new List<string> { Res(main, "ReallyDisconnect") }, Answer(() => Click(main, "disconnectButton_Click")));
             Assert.False(first.IsConnected);
