@@ -22,16 +22,10 @@ public class LogFileTests
         using (SondeStandIn standIn = new SondeStandIn())
         {
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-            TSelvenorSonde sonde = new TSelvenorSonde();
-            ToolClass.sonde = sonde;
+            TSelvenorSonde sonde = standIn.Connect();
             sonde.globalOptions.demoMode = true;
-            sonde.ModBusKom.ComNr = standIn.ComNr;
             try
             {
-                Assert.True(sonde.ModBusKom.OpenPort(false));
-                Assert.True(sonde.Login('3', "<SONDE_LOGIN_PASSWORD>"));
-                sonde.GetAllSlaveVariableSetups();
-                sonde.GetAllParameterSetups();
                 sonde.LoginLevel = 2;
                 job(sonde);
             }

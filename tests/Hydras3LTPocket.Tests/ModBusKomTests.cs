@@ -7,15 +7,10 @@ using Xunit;
 
 public class ModBusKomTests
 {
-    // Connects as mainForm.ConnectToSonde does.
+    // Connects as mainForm.ConnectToSonde does, drivers included.
     static TSelvenorSonde Connect(SondeStandIn standIn)
     {
-        TSelvenorSonde sonde = new TSelvenorSonde();
-        sonde.ModBusKom.ComNr = standIn.ComNr;
-        Assert.True(sonde.ModBusKom.OpenPort(false));
-        Assert.True(sonde.Login('3', "<SONDE_LOGIN_PASSWORD>"));
-        sonde.GetAllSlaveVariableSetups();
-        sonde.GetAllParameterSetups();
+        TSelvenorSonde sonde = standIn.Connect();
         sonde.GetDriverInformation();
         return sonde;
     }

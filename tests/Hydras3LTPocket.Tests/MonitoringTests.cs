@@ -23,15 +23,9 @@ public class MonitoringTests
     static TSelvenorSonde Connect(SondeStandIn standIn)
     {
         Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-        TSelvenorSonde sonde = new TSelvenorSonde();
-        ToolClass.sonde = sonde;
+        TSelvenorSonde sonde = standIn.Connect();
         sonde.globalOptions.demoMode = true;
         sonde.globalOptions.appPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mon" + standIn.ComNr)).FullName;
-        sonde.ModBusKom.ComNr = standIn.ComNr;
-        Assert.True(sonde.ModBusKom.OpenPort(false));
-        Assert.True(sonde.Login('3', "<SONDE_LOGIN_PASSWORD>"));
-        sonde.GetAllSlaveVariableSetups();
-        sonde.GetAllParameterSetups();
         sonde.LoginLevel = 2;
         return sonde;
     }

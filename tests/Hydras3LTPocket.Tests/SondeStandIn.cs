@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using Hydras3LTPocket;
+using Xunit;
 
 /// <summary>
 /// Starts the sonde stand-in (Sonde.exe, next to the test assembly) on a port of its own in the
@@ -26,6 +28,31 @@ public sealed class SondeStandIn : IDisposable
         });
         // The stand-in prints its port once the link is in place.
         process.StandardOutput.ReadLine();
+    }
+
+    /// <summary>
+    /// A new sonde connected to the stand-in as mainForm.ConnectToSonde does: port, login, slave
+    /// variables and parameter setups. A failed step closes the port again, so that no reader
+    /// thread outlives the test.
+    /// </summary>
+    public TSelvenorSonde Connect()
+    {
+        TSelvenorSonde sonde = new TSelvenorSonde();
+        ToolClass.sonde = sonde;
+        sonde.ModBusKom.ComNr = ComNr;
+        Assert.True(sonde.ModBusKom.OpenPort(false));
+        try
+        {
+            Assert.True(sonde.Login('3', "<SONDE_LOGIN_PASSWORD>"));
+            sonde.GetAllSlaveVariableSetups();
+            sonde.GetAllParameterSetups();
+        }
+        catch
+        {
+            sonde.ModBusKom.ClosePort();
+            throw;
+        }
+        return sonde;
     }
 
     public void Dispose()
