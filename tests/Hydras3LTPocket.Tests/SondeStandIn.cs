@@ -31,16 +31,16 @@ public sealed class SondeStandIn : IDisposable
     }
 
     /// <summary>
-    /// A new sonde connected to the stand-in as mainForm.ConnectToSonde does: port, login, slave
-    /// variables and parameter setups. A failed step closes the port again, so that no reader
-    /// thread outlives the test.
+    /// A new sonde connected to the stand-in as mainForm.ConnectToSonde does: port with the long
+    /// reply timeout that it falls back on, login, slave variables and parameter setups. A failed
+    /// step closes the port again, so that no reader thread outlives the test.
     /// </summary>
     public TSelvenorSonde Connect()
     {
         TSelvenorSonde sonde = new TSelvenorSonde();
         ToolClass.sonde = sonde;
         sonde.ModBusKom.ComNr = ComNr;
-        Assert.True(sonde.ModBusKom.OpenPort(false));
+        Assert.True(sonde.ModBusKom.OpenPort(true));
         try
         {
             Assert.True(sonde.Login('3', "<SONDE_LOGIN_PASSWORD>"));
