@@ -223,6 +223,7 @@ namespace Hydras3LTPocket
 			// 
 			// stopSecondComboBox
 			// 
+			this.stopSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.stopSecondComboBox.Enabled = ((bool)(resources.GetObject("stopSecondComboBox.Enabled")));
 			this.stopSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("stopSecondComboBox.Font")));
 			this.stopSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("stopSecondComboBox.Location")));
@@ -232,6 +233,7 @@ namespace Hydras3LTPocket
 			// 
 			// stopMinuteComboBox
 			// 
+			this.stopMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.stopMinuteComboBox.Enabled = ((bool)(resources.GetObject("stopMinuteComboBox.Enabled")));
 			this.stopMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("stopMinuteComboBox.Font")));
 			this.stopMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("stopMinuteComboBox.Location")));
@@ -241,6 +243,7 @@ namespace Hydras3LTPocket
 			// 
 			// stopHourComboBox
 			// 
+			this.stopHourComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.stopHourComboBox.Enabled = ((bool)(resources.GetObject("stopHourComboBox.Enabled")));
 			this.stopHourComboBox.Font = ((System.Drawing.Font)(resources.GetObject("stopHourComboBox.Font")));
 			this.stopHourComboBox.Location = ((System.Drawing.Point)(resources.GetObject("stopHourComboBox.Location")));
@@ -250,6 +253,7 @@ namespace Hydras3LTPocket
 			// 
 			// startSecondComboBox
 			// 
+			this.startSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.startSecondComboBox.Enabled = ((bool)(resources.GetObject("startSecondComboBox.Enabled")));
 			this.startSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("startSecondComboBox.Font")));
 			this.startSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("startSecondComboBox.Location")));
@@ -259,6 +263,7 @@ namespace Hydras3LTPocket
 			// 
 			// startMinuteComboBox
 			// 
+			this.startMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.startMinuteComboBox.Enabled = ((bool)(resources.GetObject("startMinuteComboBox.Enabled")));
 			this.startMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("startMinuteComboBox.Font")));
 			this.startMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("startMinuteComboBox.Location")));
@@ -268,6 +273,7 @@ namespace Hydras3LTPocket
 			// 
 			// startHourComboBox
 			// 
+			this.startHourComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.startHourComboBox.Enabled = ((bool)(resources.GetObject("startHourComboBox.Enabled")));
 			this.startHourComboBox.Font = ((System.Drawing.Font)(resources.GetObject("startHourComboBox.Font")));
 			this.startHourComboBox.Location = ((System.Drawing.Point)(resources.GetObject("startHourComboBox.Location")));

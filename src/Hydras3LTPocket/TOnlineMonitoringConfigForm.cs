@@ -183,6 +183,7 @@ namespace Hydras3LTPocket
             // 
             // intervalSecondComboBox
             // 
+            this.intervalSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.intervalSecondComboBox.Enabled = ((bool)(resources.GetObject("intervalSecondComboBox.Enabled")));
             this.intervalSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("intervalSecondComboBox.Font")));
             this.intervalSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("intervalSecondComboBox.Location")));
@@ -192,6 +193,7 @@ namespace Hydras3LTPocket
             // 
             // intervalMinuteComboBox
             // 
+            this.intervalMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.intervalMinuteComboBox.Enabled = ((bool)(resources.GetObject("intervalMinuteComboBox.Enabled")));
             this.intervalMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("intervalMinuteComboBox.Font")));
             this.intervalMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("intervalMinuteComboBox.Location")));
@@ -201,6 +203,7 @@ namespace Hydras3LTPocket
             // 
             // intervalHourComboBox
             // 
+            this.intervalHourComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.intervalHourComboBox.Enabled = ((bool)(resources.GetObject("intervalHourComboBox.Enabled")));
             this.intervalHourComboBox.Font = ((System.Drawing.Font)(resources.GetObject("intervalHourComboBox.Font")));
             this.intervalHourComboBox.Location = ((System.Drawing.Point)(resources.GetObject("intervalHourComboBox.Location")));
@@ -240,6 +243,7 @@ namespace Hydras3LTPocket
             // 
             // step01ComboBox
             // 
+            this.step01ComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.step01ComboBox.Enabled = ((bool)(resources.GetObject("step01ComboBox.Enabled")));
             this.step01ComboBox.Font = ((System.Drawing.Font)(resources.GetObject("step01ComboBox.Font")));
             this.step01ComboBox.Items.Add(((object)(resources.GetObject("resource"))));
@@ -269,6 +273,7 @@ namespace Hydras3LTPocket
             // 
             // step1ComboBox
             // 
+            this.step1ComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.step1ComboBox.Enabled = ((bool)(resources.GetObject("step1ComboBox.Enabled")));
             this.step1ComboBox.Font = ((System.Drawing.Font)(resources.GetObject("step1ComboBox.Font")));
             this.step1ComboBox.Items.Add(((object)(resources.GetObject("resource10"))));
@@ -288,6 +293,7 @@ namespace Hydras3LTPocket
             // 
             // step10ComboBox
             // 
+            this.step10ComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.step10ComboBox.Enabled = ((bool)(resources.GetObject("step10ComboBox.Enabled")));
             this.step10ComboBox.Font = ((System.Drawing.Font)(resources.GetObject("step10ComboBox.Font")));
             this.step10ComboBox.Items.Add(((object)(resources.GetObject("resource20"))));
@@ -355,6 +361,7 @@ namespace Hydras3LTPocket
             // 
             // depthComboBox
             // 
+            this.depthComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.depthComboBox.Enabled = ((bool)(resources.GetObject("depthComboBox.Enabled")));
             this.depthComboBox.Font = ((System.Drawing.Font)(resources.GetObject("depthComboBox.Font")));
             this.depthComboBox.Location = ((System.Drawing.Point)(resources.GetObject("depthComboBox.Location")));

@@ -131,6 +131,7 @@ namespace Hydras3LTPocket
 			// 
 			// comboBox
 			// 
+			this.comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
 			this.comboBox.Enabled = ((bool)(resources.GetObject("comboBox.Enabled")));
 			this.comboBox.Font = ((Font)(resources.GetObject("comboBox.Font")));
 			this.comboBox.Location = ((Point)(resources.GetObject("comboBox.Location")));

@@ -231,6 +231,7 @@ namespace Hydras3LTPocket
                 cmb.Top = lastpos + 20;
                 cmb.Height = 21;
                 cmb.Width = 230;
+                cmb.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
                 foreach (string s in Items)
                 {
                     cmb.Items.Add(s);

@@ -419,6 +419,7 @@ namespace Hydras3LTPocket
           this.batterySaveSettingsButton.Text = resources.GetString("batterySaveSettingsButton.Text");
           this.batterySaveSettingsButton.Visible = (bool) resources.GetObject("batterySaveSettingsButton.Visible");
           this.batterySaveSettingsButton.Click += new EventHandler(this.batterySaveSettingsbutton_Click);
+          this.batteryTypeComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.batteryTypeComboBox.Enabled = (bool) resources.GetObject("batteryTypeComboBox.Enabled");
           this.batteryTypeComboBox.Font = (Font) resources.GetObject("batteryTypeComboBox.Font");
           this.batteryTypeComboBox.Items.Add(resources.GetString("resource"));
@@ -511,6 +512,7 @@ namespace Hydras3LTPocket
           this.useDTDelimiterCheckBox.Size = (Size) resources.GetObject("useDTDelimiterCheckBox.Size");
           this.useDTDelimiterCheckBox.Text = resources.GetString("useDTDelimiterCheckBox.Text");
           this.useDTDelimiterCheckBox.Visible = (bool) resources.GetObject("useDTDelimiterCheckBox.Visible");
+          this.dateFormatComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.dateFormatComboBox.Enabled = (bool) resources.GetObject("dateFormatComboBox.Enabled");
           this.dateFormatComboBox.Font = (Font) resources.GetObject("dateFormatComboBox.Font");
           this.dateFormatComboBox.Items.Add(resources.GetString("resource2"));
@@ -552,18 +554,21 @@ namespace Hydras3LTPocket
           this.manualpickerPlaceHolder.Text = resources.GetString("manualpickerPlaceHolder.Text");
           this.manualpickerPlaceHolder.TextAlign = (ContentAlignment) resources.GetObject("manualpickerPlaceHolder.TextAlign");
           this.manualpickerPlaceHolder.Visible = (bool) resources.GetObject("manualpickerPlaceHolder.Visible");
+          this.secondComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.secondComboBox.Enabled = (bool) resources.GetObject("secondComboBox.Enabled");
           this.secondComboBox.Font = (Font) resources.GetObject("secondComboBox.Font");
           this.secondComboBox.Location = (Point) resources.GetObject("secondComboBox.Location");
           this.secondComboBox.Size = (Size) resources.GetObject("secondComboBox.Size");
           this.secondComboBox.Text = resources.GetString("secondComboBox.Text");
           this.secondComboBox.Visible = (bool) resources.GetObject("secondComboBox.Visible");
+          this.minuteComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.minuteComboBox.Enabled = (bool) resources.GetObject("minuteComboBox.Enabled");
           this.minuteComboBox.Font = (Font) resources.GetObject("minuteComboBox.Font");
           this.minuteComboBox.Location = (Point) resources.GetObject("minuteComboBox.Location");
           this.minuteComboBox.Size = (Size) resources.GetObject("minuteComboBox.Size");
           this.minuteComboBox.Text = resources.GetString("minuteComboBox.Text");
           this.minuteComboBox.Visible = (bool) resources.GetObject("minuteComboBox.Visible");
+          this.hourComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.hourComboBox.Enabled = (bool) resources.GetObject("hourComboBox.Enabled");
           this.hourComboBox.Font = (Font) resources.GetObject("hourComboBox.Font");
           this.hourComboBox.Location = (Point) resources.GetObject("hourComboBox.Location");
@@ -795,6 +800,7 @@ namespace Hydras3LTPocket
           this.label1.Text = resources.GetString("label1.Text");
           this.label1.TextAlign = (ContentAlignment) resources.GetObject("label1.TextAlign");
           this.label1.Visible = (bool) resources.GetObject("label1.Visible");
+          this.baudrateComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.baudrateComboBox.Enabled = (bool) resources.GetObject("baudrateComboBox.Enabled");
           this.baudrateComboBox.Font = (Font) resources.GetObject("baudrateComboBox.Font");
           this.baudrateComboBox.Location = (Point) resources.GetObject("baudrateComboBox.Location");
@@ -839,6 +845,7 @@ namespace Hydras3LTPocket
           this.autoLogCheckBox.Text = resources.GetString("autoLogCheckBox.Text");
           this.autoLogCheckBox.Visible = (bool) resources.GetObject("autoLogCheckBox.Visible");
           this.autoLogCheckBox.CheckStateChanged += new EventHandler(this.autoLogCheckBox_CheckStateChanged);
+          this.logFilesComboBox.DropDownStyle = ComboBoxStyle.DropDownList;
           this.logFilesComboBox.Enabled = (bool) resources.GetObject("logFilesComboBox.Enabled");
           this.logFilesComboBox.Font = (Font) resources.GetObject("logFilesComboBox.Font");
           this.logFilesComboBox.Location = (Point) resources.GetObject("logFilesComboBox.Location");

@@ -199,6 +199,7 @@ namespace Hydras3LTPocket
             // 
             // circulatorSecondComboBox
             // 
+            this.circulatorSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.circulatorSecondComboBox.Enabled = ((bool)(resources.GetObject("circulatorSecondComboBox.Enabled")));
             this.circulatorSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("circulatorSecondComboBox.Font")));
             this.circulatorSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("circulatorSecondComboBox.Location")));
@@ -209,6 +210,7 @@ namespace Hydras3LTPocket
             // 
             // circulatorMinuteComboBox
             // 
+            this.circulatorMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.circulatorMinuteComboBox.Enabled = ((bool)(resources.GetObject("circulatorMinuteComboBox.Enabled")));
             this.circulatorMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("circulatorMinuteComboBox.Font")));
             this.circulatorMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("circulatorMinuteComboBox.Location")));
@@ -219,6 +221,7 @@ namespace Hydras3LTPocket
             // 
             // warmupSecondComboBox
             // 
+            this.warmupSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.warmupSecondComboBox.Enabled = ((bool)(resources.GetObject("warmupSecondComboBox.Enabled")));
             this.warmupSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("warmupSecondComboBox.Font")));
             this.warmupSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("warmupSecondComboBox.Location")));
@@ -229,6 +232,7 @@ namespace Hydras3LTPocket
             // 
             // warmupMinuteComboBox
             // 
+            this.warmupMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.warmupMinuteComboBox.Enabled = ((bool)(resources.GetObject("warmupMinuteComboBox.Enabled")));
             this.warmupMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("warmupMinuteComboBox.Font")));
             this.warmupMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("warmupMinuteComboBox.Location")));
@@ -239,6 +243,7 @@ namespace Hydras3LTPocket
             // 
             // intervalSecondComboBox
             // 
+            this.intervalSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.intervalSecondComboBox.Enabled = ((bool)(resources.GetObject("intervalSecondComboBox.Enabled")));
             this.intervalSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("intervalSecondComboBox.Font")));
             this.intervalSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("intervalSecondComboBox.Location")));
@@ -249,6 +254,7 @@ namespace Hydras3LTPocket
             // 
             // intervalMinuteComboBox
             // 
+            this.intervalMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.intervalMinuteComboBox.Enabled = ((bool)(resources.GetObject("intervalMinuteComboBox.Enabled")));
             this.intervalMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("intervalMinuteComboBox.Font")));
             this.intervalMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("intervalMinuteComboBox.Location")));
@@ -259,6 +265,7 @@ namespace Hydras3LTPocket
             // 
             // intervalHourComboBox
             // 
+            this.intervalHourComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.intervalHourComboBox.Enabled = ((bool)(resources.GetObject("intervalHourComboBox.Enabled")));
             this.intervalHourComboBox.Font = ((System.Drawing.Font)(resources.GetObject("intervalHourComboBox.Font")));
             this.intervalHourComboBox.Location = ((System.Drawing.Point)(resources.GetObject("intervalHourComboBox.Location")));
@@ -269,6 +276,7 @@ namespace Hydras3LTPocket
             // 
             // stopSecondComboBox
             // 
+            this.stopSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.stopSecondComboBox.Enabled = ((bool)(resources.GetObject("stopSecondComboBox.Enabled")));
             this.stopSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("stopSecondComboBox.Font")));
             this.stopSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("stopSecondComboBox.Location")));
@@ -279,6 +287,7 @@ namespace Hydras3LTPocket
             // 
             // stopMinuteComboBox
             // 
+            this.stopMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.stopMinuteComboBox.Enabled = ((bool)(resources.GetObject("stopMinuteComboBox.Enabled")));
             this.stopMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("stopMinuteComboBox.Font")));
             this.stopMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("stopMinuteComboBox.Location")));
@@ -289,6 +298,7 @@ namespace Hydras3LTPocket
             // 
             // stopHourComboBox
             // 
+            this.stopHourComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.stopHourComboBox.Enabled = ((bool)(resources.GetObject("stopHourComboBox.Enabled")));
             this.stopHourComboBox.Font = ((System.Drawing.Font)(resources.GetObject("stopHourComboBox.Font")));
             this.stopHourComboBox.Location = ((System.Drawing.Point)(resources.GetObject("stopHourComboBox.Location")));
@@ -309,6 +319,7 @@ namespace Hydras3LTPocket
             // 
             // startSecondComboBox
             // 
+            this.startSecondComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.startSecondComboBox.Enabled = ((bool)(resources.GetObject("startSecondComboBox.Enabled")));
             this.startSecondComboBox.Font = ((System.Drawing.Font)(resources.GetObject("startSecondComboBox.Font")));
             this.startSecondComboBox.Location = ((System.Drawing.Point)(resources.GetObject("startSecondComboBox.Location")));
@@ -319,6 +330,7 @@ namespace Hydras3LTPocket
             // 
             // startMinuteComboBox
             // 
+            this.startMinuteComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.startMinuteComboBox.Enabled = ((bool)(resources.GetObject("startMinuteComboBox.Enabled")));
             this.startMinuteComboBox.Font = ((System.Drawing.Font)(resources.GetObject("startMinuteComboBox.Font")));
             this.startMinuteComboBox.Location = ((System.Drawing.Point)(resources.GetObject("startMinuteComboBox.Location")));
@@ -329,6 +341,7 @@ namespace Hydras3LTPocket
             // 
             // startHourComboBox
             // 
+            this.startHourComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.startHourComboBox.Enabled = ((bool)(resources.GetObject("startHourComboBox.Enabled")));
             this.startHourComboBox.Font = ((System.Drawing.Font)(resources.GetObject("startHourComboBox.Font")));
             this.startHourComboBox.Location = ((System.Drawing.Point)(resources.GetObject("startHourComboBox.Location")));
