@@ -304,9 +304,9 @@ namespace Hydras3LTPocket
         }
 
         /// <summary>
-        /// Copies the control's value into the record. A text box is parsed into a copy first; if
-        /// parsing throws, the box gets focus and the copy, possibly changed only in part, is still
-        /// written back.
+        /// Copies the control's value into the record. A text box is parsed into a copy first, which
+        /// goes into the record only when parsing succeeds; if it throws, the box gets focus and
+        /// the record keeps its value.
         /// </summary>
         private void GetValueFromUI(TParameterVariableSetupRec VS)
         {
@@ -321,12 +321,12 @@ namespace Hydras3LTPocket
                 try
                 {
                     tempValue.StrToSondeVal(txtbox.Text, VS.DataFormat);
+                    tempValue.CopyTo(VS.CurrentValue);
                 }
                 catch
                 {
                     txtbox.Focus();
                 }
-                tempValue.CopyTo(VS.CurrentValue);
                 return;
             }
             if (VS.control1 is System.Windows.Forms.ComboBox)

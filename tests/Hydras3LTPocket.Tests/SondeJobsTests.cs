@@ -241,9 +241,12 @@ public class SondeJobsTests
                 Click(f, "saveSettingsButton_Click");
                 box.Text = "2.5";
                 Click(f, "saveSettingsButton_Click");
+                // A text that does not parse leaves the value as it was.
+                box.Text = "abc";
+                Click(f, "saveSettingsButton_Click");
                 f.Close();
         });
-        Assert.Equal(new List<string> { Res(main, "IllegalValue"), Res(main, "SetupSuccessful") }, texts);
+        Assert.Equal(new List<string> { Res(main, "IllegalValue"), Res(main, "SetupSuccessful"), Res(main, "SetupSuccessful") }, texts);
         TParameterSetup setup = main.sonde.GetParameterSetupByHandle(8);
         setup.GetAllVariableSetups();
         Assert.Equal(2.5f, ((TParameterVariableSetupRec)setup.Variables[0]).CurrentValue.AsSingle);
@@ -259,12 +262,16 @@ public class SondeJobsTests
             List<string> texts = Answer(() => Click(main, "calibrationButton_Click"), Select(35), f =>
             {
                 live = Field<Label>(f, "CurrentValueLabel").Text + "|" + Field<Label>(f, "CurrentVoltageLabel").Text;
-                f.Controls.OfType<Panel>().First().Controls.OfType<TextBox>().Single().Text = "0.5";
+                TextBox offset = f.Controls.OfType<Panel>().First().Controls.OfType<TextBox>().Single();
+                offset.Text = "0.5";
+                Click(f, "saveSettingsButton_Click");
+                // A text that does not parse leaves the value as it was.
+                offset.Text = "";
                 Click(f, "saveSettingsButton_Click");
                 f.Close();
         });
         Assert.Matches(@": \d+\.\d\d \[pH\]\|.*: -?\d+\.\d \[mV\]$", live);
-        Assert.Equal(new List<string> { Res(main, "CalibrationSuccessful") }, texts);
+        Assert.Equal(new List<string> { Res(main, "CalibrationSuccessful"), Res(main, "CalibrationSuccessful") }, texts);
         TParameterSetup setup = main.sonde.GetParameterSetupByHandle(35);
         setup.GetAllCalibValSetups();
         Assert.Equal(0.5f, ((TParameterCalibrationValueRec)setup.CalibVals[0]).CurrentValue.AsSingle);
