@@ -249,7 +249,9 @@ public class MonitoringTests
             Assert.False(capture.Enabled);
             PumpUntil(() => capture.Enabled);
             Assert.Equal(1, mgr.memDB.valcount);
-            Assert.Equal(stability, (DateTime.Now - clicked).TotalSeconds >= 2);
+            // Readings come at most one a wall-clock second: three span three seconds, one at most two.
+            long seconds = mgr.memDB.GetLastDateTime().Ticks / TimeSpan.TicksPerSecond - clicked.Ticks / TimeSpan.TicksPerSecond;
+            Assert.Equal(stability, seconds >= 2);
             Call(form, "stopButton_Click", null, null);
             form.Close();
         });
