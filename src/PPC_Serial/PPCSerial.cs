@@ -327,7 +327,12 @@ namespace PPC_Serial
         WrkDcb.fOutxCtsFlow = dcb.fOutxCtsFlow;
         WrkDcb.fOutxDsrFlow = dcb.fOutxDsrFlow;
 
-        CommAPI.SetCommState(m_hPort, WrkDcb);
+        // A driver that refuses the settings fails the open, and the handle is released.
+        if (!CommAPI.SetCommState(m_hPort, WrkDcb))
+        {
+            Close();
+            return false;
+        }
 
         //Set timeout behaviour
         CommTimeouts timeouts = new CommTimeouts();
@@ -341,7 +346,11 @@ namespace PPC_Serial
         timeouts.WriteTotalTimeoutConstant = 100;
         timeouts.WriteTotalTimeoutMultiplier = 0;
 
-        CommAPI.SetCommTimeouts(m_hPort, timeouts);
+        if (!CommAPI.SetCommTimeouts(m_hPort, timeouts))
+        {
+            Close();
+            return false;
+        }
 
         //Initialize Receiver&Sender
         m_SerialReceiver.Init(m_hPort, m_rxBufferSize);
@@ -355,6 +364,8 @@ namespace PPC_Serial
         //Listen to incoming data, use a separate thread due busy waiting
         ThreadStart DelegatetoListen = new ThreadStart(m_SerialReceiver.Listen);
         m_ReceiveThread = new Thread(DelegatetoListen);
+        // A background thread does not keep the program running after its last window closes.
+        m_ReceiveThread.IsBackground = true;
 
         // The listener starts only after the receiver is open, and CommunicationOpened follows it.
         m_ReceiveThread.Start();

@@ -91,6 +91,11 @@ namespace PPC_Serial
                     Thread.Sleep(10);
                 }
             }
+            catch (ThreadAbortException)
+            {
+                // The runtime ends this background thread when the program exits; that is no
+                // receive error.
+            }
             catch (Exception ex)
             {
                 // A failed read ends the loop. The error goes only to ReceiveError and is not
