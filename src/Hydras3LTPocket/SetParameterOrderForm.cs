@@ -189,6 +189,10 @@ namespace Hydras3LTPocket
             int listIndex;
             foreach (byte handle in this.sonde.ParameterDisplay)
             {
+                if ((handle < 1) || (handle > this.sonde.Parameters.Count))
+                {
+                    continue;
+                }
                 object parameter = this.sonde.Parameters[handle - 1];
                 for (listIndex = 0; listIndex < this.paramListView.Items.Count; listIndex++)
                 {

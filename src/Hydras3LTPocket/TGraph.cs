@@ -357,16 +357,15 @@ namespace Hydras3LTPocket {
             }
 
             if (i < memDB.valcount  & end_.Hour != 0) {
-                // This reads index i + 1, not i, which is one beyond the first sample past the
-                // end.
-                if (memDB.MValues[paramIndex, i + 1] > VisMax[graphIndex]) {
+                // Index i is the first sample past the end.
+                if (memDB.MValues[paramIndex, i] > VisMax[graphIndex]) {
                     VisMax[graphIndex] = (Single)memDB.MValues[paramIndex, 
-                        i + 1];
+                        i];
                 }
 
-                if (memDB.MValues[paramIndex, i + 1] < VisMin[graphIndex]) {
+                if (memDB.MValues[paramIndex, i] < VisMin[graphIndex]) {
                     VisMin[graphIndex] = (Single)memDB.MValues[paramIndex, 
-                        i + 1];
+                        i];
                 }
             }
         }
@@ -856,8 +855,8 @@ namespace Hydras3LTPocket {
                                     pen.Color = Color.Black;
                                 }
                                 // The tick marks the start of a month, and the label is centred
-                                // over the month before it, so 30 days back names that month.
-                                x_value = dtmp.Subtract(new TimeSpan(30, 0, 0, 0, 0));
+                                // over the month before it, so one day back names that month.
+                                x_value = dtmp.Subtract(new TimeSpan(1, 0, 0, 0, 0));
                                 if (absolut) {
                                     abslabel = x_value.ToString("MMM");
                                 } else {
@@ -925,16 +924,15 @@ namespace Hydras3LTPocket {
                 if (absolut) {
                     dtmp = BOY(startDT);
                 } else {
-                    // Passing month 0 and day 0 here is outside the range DateTime accepts, so
-                    // only the absolute path gives a usable tick origin.
-                    dtmp = new DateTime(0, 0, 0, 0, 0, 0, 0);
+                    // Relative ticks count years from the start day.
+                    dtmp = startDT.Date;
                 }
                 ts = DateTimeToDouble(dtmp);
 
                 // A year start before the first visible day moves the first tick to the next 1
                 // January; adding 366 days to 1 January always lands in the next year.
                 if (ts < domain) {
-                    dtmp = BOY(dtmp).AddDays(366);
+                    dtmp = BOY(dtmp.AddDays(366));
                     ts = DateTimeToDouble(dtmp);
                 }
 
@@ -1005,7 +1003,7 @@ namespace Hydras3LTPocket {
                     if (absolut) {
                         // 366 days from 1 January followed by BOY always gives the next 1 January,
                         // in leap years and in other years.
-                        dtmp = BOY(dtmp).AddDays(366);
+                        dtmp = BOY(dtmp.AddDays(366));
                     } else {
                         dtmp = dtmp.AddDays(365);
                     }
@@ -1365,7 +1363,7 @@ namespace Hydras3LTPocket {
 
                         switch (position) {
                             case 0: //Left
-                                if (d > abs_zero) {
+                                if (d < abs_zero) {
                                     g.DrawLine(pen, xpos1, d, q, d);
                                 }
                                 break;
@@ -1478,7 +1476,7 @@ namespace Hydras3LTPocket {
                             break;
                     }
 
-                    if (Raster & position == 0 && d > abs_zero) {
+                    if (Raster & position == 0 && d < abs_zero) {
                         pen.Color = Color.LightGray;
                         switch (position) {
                             case 0: //Left

@@ -272,6 +272,7 @@ namespace Hydras3LTPocket
             if (logFileListBox.SelectedItem == null) 
             {
                 LogStatusFile = null;
+                LogFileDisabled = false;
             }
             else
             {
@@ -377,9 +378,9 @@ namespace Hydras3LTPocket
                 UpdateLogFileList();
                 newIndex = 0;
 
-                // Finds the slot of the new file by exact name in slots 1 to 8. If no slot
+                // Finds the slot of the new file by exact name in slots 1 to 9. If no slot
                 // matches, newIndex stays 0 and the setup form is skipped.
-                for (int i = 1; i < 9; i++)
+                for (int i = 1; i < 10; i++)
                 {
                     if (sonde.LogStatusFiles[i] != null)
                     {

@@ -555,8 +555,7 @@ namespace Hydras3LTPocket
 			depthHandle = (UInt16)this.depthHandles[this.depthComboBox.SelectedIndex];
 			ini.SetValue("DepthSensorHandle", depthHandle.ToString());
 
-			// The visible arrow mirrors ProfileDirectionUp, so saving it records the direction.
-			ini.SetValue("ProfileDirectionUp", this.upPictureBox.Visible.ToString());
+			ini.SetValue("ProfileDirectionUp", this.ProfileDirectionUp.ToString());
 
 			ini.SetValue("DepthStep10", this.step10ComboBox.SelectedIndex.ToString());
 			ini.SetValue("DepthStep1", this.step1ComboBox.SelectedIndex.ToString());
@@ -595,6 +594,14 @@ namespace Hydras3LTPocket
 			{
 				MessageBox.Show("Interval must not be 0 seconds!");
 				this.intervalSecondComboBox.Focus();
+				return;
+			}
+
+			// The depth profile needs a depth sensor; with no parameter in a preferred depth unit
+			// the list is empty.
+			if ((selectedMode == 1) && (this.depthComboBox.SelectedIndex < 0))
+			{
+				MessageBox.Show("No depth sensor in the preferred depth unit!");
 				return;
 			}
 

@@ -15,9 +15,10 @@ namespace Hydras3LTPocket
   public class TOnlineMonitoringManager
   {
     /// <summary>
-    /// Upper bound on stored rows; at one reading per second this is one day of readings.
+    /// Upper bound on stored rows, the rows TMemoryDataBaseClass holds; at one reading per second
+    /// this is half a day of readings.
     /// </summary>
-    private const int   maxvalcount = 86400; // 24 hour in seconds
+    private const int   maxvalcount = 43200; // 12 hours in seconds
     public  int         mode; // 0 for timed interval monitoring, 
                               // 1 for depth profile monitoring,
                               // 2 for manual capture
@@ -305,9 +306,9 @@ namespace Hydras3LTPocket
         }
         else
         {
-          // Without a stability check, a capture needs the rounded depth to equal the target
-          // exactly.
-          CaptureRequest = (CurrentDepth == NextDepth);
+          // Without a stability check, a capture needs the rounded depth to reach the target, or
+          // to have passed it in the profile's direction.
+          CaptureRequest = ProfileDirectionUp ? (CurrentDepth <= NextDepth) : (CurrentDepth >= NextDepth);
         }
       }
 
@@ -464,13 +465,12 @@ namespace Hydras3LTPocket
     /// </summary>
     private void SaveCurrentValuesToDB()
     {
-      // The counter rises on every call, but a row is written only while it is below maxvalcount,
-      // so the last written row index is maxvalcount - 2.
-      memDB.valcount++; // increment values counter
-
+      // A row is written and counted only while one slot stays free after it, so the last written
+      // row index is maxvalcount - 2 and valcount never counts rows that were not stored.
       int index = -1;
-      if (memDB.valcount < maxvalcount)
+      if (memDB.valcount + 1 < maxvalcount)
       {
+        memDB.valcount++; // increment values counter
         memDB.SetTime(memDB.valcount - 1, CurrentTimeStamp);
         LastTimeStamp = CurrentTimeStamp;
 
@@ -525,55 +525,60 @@ namespace Hydras3LTPocket
       }
 
       StreamWriter sw = File.CreateText(fname);
-
-      ArrayList ParamFormats = new ArrayList();
-      TParameterSetup lParam = null;
-      foreach (TParameterSetup tempTParameter99 in sonde.Parameters)
+      // The writer is closed even when building the header or a row throws.
+      try
       {
-        lParam = tempTParameter99;
-        ParamFormats.Add(ToolClass.GetFormatString(lParam.Setup.DisplayMax));
-      }
-
-      ArrayList strings = new ArrayList();
-
-      int i1;
-      // The extension and the directory are removed, so the header shows only the bare file name:
-      // a path ending in "\\log1.txt" gives "log1".
-      i1 = fname.LastIndexOf(".");
-      if (i1 > -1)
-      {
-        fname = fname.Substring(0, i1);
-      }
-
-      i1 = fname.LastIndexOf("\\");
-      if (i1 > -1)
-      {
-        fname = fname.Remove(0, i1 + 1);
-      }
-
-      this.GetLogFileHeader(sonde.globalOptions.log_file_format, valuePositions, strings, true, fname);
-
-      foreach (string line2 in strings)
-      {
-        sw.WriteLine(line2);
-      }
-
-      int index = 0;
-      for (int i = 0; i < memDB.valcount; i++)
-      {
-        valuestr = memDB.MTimes[i].ToString(sonde.GetSelvenorDateFormat()) + "," + memDB.MTimes[i].ToString("HH:mm:ss");
-
-        foreach (int pos in valuePositions)
+        ArrayList ParamFormats = new ArrayList();
+        TParameterSetup lParam = null;
+        foreach (TParameterSetup tempTParameter99 in sonde.Parameters)
         {
-          // Decimal commas from the culture are replaced by dots, so values do not break the
-          // comma-separated fields.
-          valuestr += "," + this.memDB.MValues[pos, i].ToString(ParamFormats[pos].ToString()).Replace(',', '.') + "," + sonde.GetSelvenorErrorSymbol(this.memDB.MFlags[pos, i]);
+          lParam = tempTParameter99;
+          ParamFormats.Add(ToolClass.GetFormatString(lParam.Setup.DisplayMax));
         }
 
-        sw.WriteLine(valuestr);
-      }
+        ArrayList strings = new ArrayList();
 
-      sw.Close();
+        int i1;
+        // The extension and the directory are removed, so the header shows only the bare file name:
+        // a path ending in "\\log1.txt" gives "log1".
+        i1 = fname.LastIndexOf(".");
+        if (i1 > -1)
+        {
+          fname = fname.Substring(0, i1);
+        }
+
+        i1 = fname.LastIndexOf("\\");
+        if (i1 > -1)
+        {
+          fname = fname.Remove(0, i1 + 1);
+        }
+
+        this.GetLogFileHeader(sonde.globalOptions.log_file_format, valuePositions, strings, true, fname);
+
+        foreach (string line2 in strings)
+        {
+          sw.WriteLine(line2);
+        }
+
+        int index = 0;
+        for (int i = 0; i < memDB.valcount; i++)
+        {
+          valuestr = memDB.MTimes[i].ToString(sonde.GetSelvenorDateFormat()) + "," + memDB.MTimes[i].ToString("HH:mm:ss");
+
+          foreach (int pos in valuePositions)
+          {
+            // Decimal commas from the culture are replaced by dots, so values do not break the
+            // comma-separated fields.
+            valuestr += "," + this.memDB.MValues[pos, i].ToString(ParamFormats[pos].ToString()).Replace(',', '.') + "," + sonde.GetSelvenorErrorSymbol(this.memDB.MFlags[pos, i]);
+          }
+
+          sw.WriteLine(valuestr);
+        }
+      }
+      finally
+      {
+        sw.Close();
+      }
 
       DataSaved = true;
 

@@ -237,15 +237,14 @@ namespace Hydras3LTPocket
                     cmb.Items.Add(s);
                 }
                 control1 = cmb;
-                // The item whose leading characters match the formatted value gets selected, so
+                // The item whose number before the ':' equals the formatted value gets selected, so
                 // with a value of "2" the item "2:High" is picked. If nothing matches, nothing is
                 // selected.
                 resultStr = Value.SondeValToStr(DataFormat);
-                cmbnr = resultStr.Length;
                 cmb.SelectedIndex = -1;
                 for(x = 0; x <= cmb.Items.Count-1;x++)
                 {
-                   if (cmb.Items[x].ToString().Substring(0, cmbnr) == resultStr) cmb.SelectedIndex = x;
+                   if (cmb.Items[x].ToString().StartsWith(resultStr + ":")) cmb.SelectedIndex = x;
                 }
                 
                 lastpos = lastpos + 20 + cmb.Height + 2;
@@ -305,10 +304,10 @@ namespace Hydras3LTPocket
 
         /// <summary>
         /// Copies the control's value into the record. A text box is parsed into a copy first, which
-        /// goes into the record only when parsing succeeds; if it throws, the box gets focus and
-        /// the record keeps its value.
+        /// goes into the record only when parsing succeeds; if it throws, the box gets focus, the
+        /// record keeps its value and false is returned.
         /// </summary>
-        private void GetValueFromUI(TParameterVariableSetupRec VS)
+        private bool GetValueFromUI(TParameterVariableSetupRec VS)
         {
             System.Windows.Forms.TextBox txtbox;
             System.Windows.Forms.ComboBox cmb;
@@ -326,17 +325,21 @@ namespace Hydras3LTPocket
                 catch
                 {
                     txtbox.Focus();
+                    return false;
                 }
-                return;
+                return true;
             }
             if (VS.control1 is System.Windows.Forms.ComboBox)
             {
                 cmb = VS.control1 as System.Windows.Forms.ComboBox;
-                // Only the first character of the combo text, the item number, is stored. An empty
-                // selection throws here.
-                tempValue.StrToSondeVal(cmb.Text[0].ToString(), VS.DataFormat);
-                tempValue.CopyTo(VS.CurrentValue);
-                return;
+                // The item number before the ':' is stored; with nothing selected the record keeps
+                // its value.
+                if (cmb.SelectedIndex >= 0)
+                {
+                    tempValue.StrToSondeVal(cmb.Text.Substring(0, cmb.Text.IndexOf(':')), VS.DataFormat);
+                    tempValue.CopyTo(VS.CurrentValue);
+                }
+                return true;
             }
             if (VS.control1 is System.Windows.Forms.CheckBox)
             {
@@ -349,11 +352,12 @@ namespace Hydras3LTPocket
                     VS.CurrentValue.AsByte = (byte)0;
                 }
             }
+            return true;
         }
 
         /// <summary>
-        /// Stores the variables one at a time and stops at the first write that fails. Earlier
-        /// variables stay written.
+        /// Stores the variables one at a time and stops at the first text that does not parse or
+        /// the first write that fails. Earlier variables stay written.
         /// </summary>
         private void DoParameterSetup()
         {
@@ -361,11 +365,15 @@ namespace Hydras3LTPocket
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
             foreach (TParameterVariableSetupRec vs in setup.Variables)
             {
-                GetValueFromUI(vs);
+                if (!GetValueFromUI(vs))
+                {
+                    _error = true;
+                    break;
+                }
                 if (!vs.StoreVariableSetup())
                 {
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
-                    vs.control1.Focus();
+                    if (vs.control1 != null) vs.control1.Focus();
                     // The IllegalValue warning appears only when the second exception byte is 3;
                     // other failures just return focus to the control.
                     if (sonde.ModBusKom.ExceptionCode[1] == 0x03) System.Windows.Forms.MessageBox.Show(sonde.globalOptions.GetResString("IllegalValue", "", ""), "Setup", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
@@ -379,17 +387,18 @@ namespace Hydras3LTPocket
 
         /// <summary>
         /// The timer is stopped while sending so that a tick cannot start a bus read during the
-        /// write.
+        /// write. A text that does not parse fails the calibration before anything is sent.
         /// </summary>
         private void DoCalibration()
         {
+            bool _error = false;
             timer.Enabled = false;
             System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
             foreach (TParameterCalibrationValueRec vs in setup.CalibVals)
             {
-                GetValueFromUI(vs);
+                if (!GetValueFromUI(vs)) _error = true;
             }
-            if (!setup.StoreCalibrationValues())
+            if (_error || !setup.StoreCalibrationValues())
             {
                 System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
                 System.Windows.Forms.MessageBox.Show(sonde.globalOptions.GetResString("CalibrationFailed", "", ""), sonde.globalOptions.GetResString("Calibrate", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);

@@ -269,8 +269,7 @@ public static extern void SystemIdleTimerReset();
             return Result;
         }
         /// <summary>
-        /// When no parameter has the handle, this returns the last parameter examined rather than
-        /// null. It returns null only when the list is empty.
+        /// Returns null when no parameter has the handle.
         /// </summary>
         public TParameterSetup GetParameterSetupByHandle(
             ushort Hndl)
@@ -286,7 +285,7 @@ public static extern void SystemIdleTimerReset();
                     return Result;
                 }
             }
-            return Result;
+            return null;
         }
 
         /// <summary>
@@ -384,9 +383,8 @@ public static extern void SystemIdleTimerReset();
         }
 
         /// <summary>
-        /// Only variables that were read successfully are stored, and they go in at their own
-        /// number. VariableCount counts the successes, so a failed read leaves a gap in the array
-        /// while still lowering the count used for lookups.
+        /// Only variables that were read successfully are stored, one after another from index 1,
+        /// so VariableCount, the count used for lookups, covers all of them.
         /// </summary>
         public void GetAllSlaveVariableSetups()
         {
@@ -404,8 +402,8 @@ public static extern void SystemIdleTimerReset();
                     slaveVar = GetSlaveVariablesSetup(VarNr);
                     if (slaveVar.SlaveAddress != 0)
                     {
-                        this.SlaveVariables[(int)VarNr] = slaveVar;
                         this.VariableCount++;
+                        this.SlaveVariables[(int)this.VariableCount] = slaveVar;
                         this.DisplayStatus(slaveVar.FullName,
                                            (byte)Math.Round((double)(VarNr * 
                                                  100 / numSlaveVars)));
@@ -671,7 +669,7 @@ public static extern void SystemIdleTimerReset();
                 // are marked stale.
                 LogStatusLoaded = false;
                 LogStatusFileSetupCount = 0;
-                for (int i = 0; i < 9; i++)
+                for (int i = 0; i < 10; i++)
                 {
                     if (LogFileSetups[i] != null)
                     {
@@ -707,7 +705,7 @@ public static extern void SystemIdleTimerReset();
                 Result = true;
                 LogStatusLoaded = false;
                 LogStatusFileSetupCount = 0;               
-                for (int i = 1; i < 9; i++)
+                for (int i = 1; i < 10; i++)
                 {
                     if (LogFileSetups[i] != null)
                     {

@@ -65,7 +65,13 @@ namespace Hydras3LTPocket
                 return true;
             }
 
-   
+            // A run that already reached the maximum was reported stable, so the window starts
+            // again, as the callers do after a stable result.
+            if (mgr.sonde.StabilityCurrSamplesCount >= mgr.sonde.StabilityMaxSampleCount)
+            {
+                mgr.sonde.StabilityCurrSamplesCount = 0;
+            }
+
             // shift samples
             mgr.sonde.StabilityCurrSamplesCount++;
 

@@ -74,12 +74,13 @@ namespace Hydras3LTPocket
 			if (File.Exists(filename))
 			{
                 string s;
-				StreamReader sr=new StreamReader(filename);
-				while ((s=sr.ReadLine())!=null)
+				using (StreamReader sr=new StreamReader(filename))
 				{
-					this.Add(s);
+					while ((s=sr.ReadLine())!=null)
+					{
+						this.Add(s);
+					}
 				}
-				sr.Close();
 			}			
 		}
 
@@ -90,12 +91,13 @@ namespace Hydras3LTPocket
 		public void SaveToFile(string filename)
 		{
 			// Overwrites any existing file.
-			StreamWriter sw=new StreamWriter(filename,false);
-			for (int i=0; i<this.Count; i++)
+			using (StreamWriter sw=new StreamWriter(filename,false))
 			{
-				sw.WriteLine(Strings(i));
+				for (int i=0; i<this.Count; i++)
+				{
+					sw.WriteLine(Strings(i));
+				}
 			}
-			sw.Close();
 		}
 
 		public string Strings(int index)

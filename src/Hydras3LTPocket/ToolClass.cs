@@ -111,7 +111,7 @@ namespace Hydras3LTPocket
 			st="</"+tag_name+">";
 			endpos=s.IndexOf(st);
 
-			if(endpos==0)
+			if(endpos<0)
 			{
 				return result;
 			}
@@ -149,7 +149,7 @@ namespace Hydras3LTPocket
 			st = "</" + tag_name + ">";
 			endpos = s.IndexOf(st);
 
-			if (endpos == 0)
+			if (endpos < 0)
 			{
 				return result;
 			}

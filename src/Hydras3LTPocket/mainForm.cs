@@ -792,6 +792,8 @@ namespace Hydras3LTPocket
             }
             catch (Exception e)
             {
+                // The port may be open and logged in already, so it is closed again.
+                sonde.ModBusKom.ClosePort();
                 MessageBox.Show(e.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                 return false;
             }

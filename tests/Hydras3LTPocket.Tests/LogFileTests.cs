@@ -209,9 +209,12 @@ public class LogFileTests
             string notSaved = sonde.globalOptions.GetResString("SetupNotSaved", "", "") + "\r\n" + sonde.globalOptions.GetResString("SaveSetupNow", "", "");
             WithDialogs(form.Close, Message(notSaved, DialogResult.No));
 
+            // A record that lacks its closing tags ends the list instead of throwing.
+            File.AppendAllText(Path.Combine(Path.GetDirectoryName(typeof(TLogFileSetupForm).Assembly.Location), "LogTemplates.txt"), "<TEMPLATE><NAME>Cut</TEMPLATE><TEMPLATE>");
             form = OpenSetup(sonde, 1);
             SetCombos(form, "intervalMinuteComboBox", 1);
             Get<ListView>(form, "paramListView").Items[0].Checked = false;
+            Assert.Equal(2, Get<MenuItem>(form, "loadMenuItem").MenuItems.Count);
             MenuItem pick = Get<MenuItem>(form, "loadMenuItem").MenuItems[0];
             Assert.Equal("Ten minutes", pick.Text);
             pick.PerformClick();

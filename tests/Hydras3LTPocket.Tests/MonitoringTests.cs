@@ -307,29 +307,32 @@ public class MonitoringTests
         ph.StabilityCheck = true;
         ph.StabilityDelta = 0.5f;
         ph.StabilitySamples = 3;
-        bool[] stable = new bool[6];
-        float[] values = { 7.0f, 9.0f, 9.2f, 8.9f, 9.1f, 9.1f };
+        bool[] stable = new bool[11];
+        float[] values = { 7.0f, 9.0f, 9.2f, 8.9f, 9.1f, 9.1f, 9.1f, 9.1f, 9.1f, 9.1f, 9.1f };
         for (int i = 0; i < values.Length; i++)
         {
             ph.CurrValue.AsSingle = values[i];
             ph.CurrValue.flag = (byte)((i == 4) ? 0x10 : 0);
             stable[i] = mgr.stabilityChecker.CheckStabilityCriteria();
         }
-        // 7.0 -> 9.0 drops the 7.0; 9.0 9.2 8.9 is stable; the invalid flag restarts the window.
-        Assert.Equal(new bool[] { false, false, false, true, false, false }, stable);
-        Assert.Equal("Check: 1/3", mgr.statusBar.Text);
+        // 7.0 -> 9.0 drops the 7.0; 9.0 9.2 8.9 is stable; the invalid flag restarts the window,
+        // and so does a window that was reported stable.
+        Assert.Equal(new bool[] { false, false, false, true, false, false, false, true, false, false, true }, stable);
+        Assert.Equal("Check: 3/3", mgr.statusBar.Text);
     }
 
-    // Without the check a row is stored when the rounded depth meets the target, the first
-    // target included (pH stands for the depth here).
-    [Fact]
-    public void DepthProfileWithoutCheckStoresWhenTheDepthMeetsTheTarget()
+    // Without the check a row is stored when the rounded depth meets or passes the target, the
+    // first target included (pH stands for the depth here).
+    [Theory]
+    [InlineData(5.1f)]
+    [InlineData(5.27f)]
+    public void DepthProfileWithoutCheckStoresWhenTheDepthMeetsTheTarget(float reached)
     {
         TSelvenorSonde sonde = OfflineSonde();
         TOnlineMonitoringManager mgr = new TOnlineMonitoringManager(sonde, 1, 0, 10, 0.1, false, false);
         mgr.statusBar = new StatusBar();
         mgr.StartLogging();
-        foreach (float depth in new float[] { 5.03f, 5.1f })
+        foreach (float depth in new float[] { 5.03f, reached })
         {
             sonde.GetParameterSetupByHandle(10).CurrValue.AsSingle = depth;
             bool updated = false;
@@ -340,7 +343,84 @@ public class MonitoringTests
             }
         }
         Assert.Equal(1, mgr.memDB.valcount);
-        Assert.Equal(5.1f, mgr.memDB.MValues[1, 0]);
+        Assert.Equal(reached, mgr.memDB.MValues[1, 0]);
+    }
+
+    // Timed monitoring saves on the seconds of the day that are multiples of the interval.
+    [Fact]
+    public void TimedIntervalOverAMinuteSavesOnItsOwnGrid()
+    {
+        TOnlineMonitoringManager mgr = new TOnlineMonitoringManager(OfflineSonde(), 0, 300, 0, 0, false, false);
+        FieldInfo now = typeof(TOnlineMonitoringManager).GetField("CurrentTimeStamp", Any);
+        bool[] saved = new bool[3];
+        for (int i = 0; i < 3; i++)
+        {
+            now.SetValue(mgr, new DateTime(2024, 3, 5, 14, 4 + i, 0));
+            saved[i] = (bool)typeof(TOnlineMonitoringManager).GetMethod("HandleTimeSeries", Any).Invoke(mgr, null);
+        }
+        Assert.Equal(new bool[] { false, true, false }, saved);
+    }
+
+    // Rows stop at what the database holds, one slot left free, and the file has them all.
+    [Fact]
+    public void RowsStopAtTheDatabaseCapacityAndAreSaved()
+    {
+        TOnlineMonitoringManager mgr = new TOnlineMonitoringManager(OfflineSonde(), 0, 1, 0, 0, false, false);
+        MethodInfo store = typeof(TOnlineMonitoringManager).GetMethod("SaveCurrentValuesToDB", Any);
+        for (int i = 0; i < 43201; i++)
+        {
+            store.Invoke(mgr, null);
+        }
+        Assert.Equal(43199, mgr.memDB.valcount);
+        string file = Path.Combine(Path.GetTempPath(), "full.txt");
+        mgr.SaveToFile(new ArrayList { (ushort)1 }, file);
+        Assert.Equal(13 + 43199, File.ReadAllLines(file).Length);
+    }
+
+    // A section of the stability file for a handle the sonde lacks changes no parameter.
+    [Fact]
+    public void StabilityFileSkipsHandlesNotOnTheSonde()
+    {
+        TSelvenorSonde sonde = OfflineSonde();
+        sonde.globalOptions.appPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "stab")).FullName;
+        File.WriteAllLines(sonde.globalOptions.appPath + "/HLStability.txt", new[] { "[10]", "SAMPLES=3", "[99]", "SAMPLES=7" });
+        sonde.ReadStabilityConfiguration();
+        Assert.Equal(3, sonde.GetParameterSetupByHandle(10).StabilitySamples);
+    }
+
+    // The depth profile needs a parameter in the preferred depth unit; without one start refuses.
+    [Fact]
+    public void DepthProfileWithoutDepthSensorIsRefused()
+    {
+        TSelvenorSonde sonde = OfflineSonde();
+        sonde.globalOptions.appPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "nodepth")).FullName;
+        TOnlineMonitoringConfigForm form = new TOnlineMonitoringConfigForm(sonde);
+        Get<TabControl>(form, "modeTabControl").SelectedIndex = 1;
+        WithDialog(() => Call(form, "startButton_Click", null, null),
+            f => Assert.Equal("No depth sensor in the preferred depth unit!", Get<string>(f, "msgbox_text")));
+        form.Dispose();
+    }
+
+    // The scale takes in the first reading past the visible end, not the one after it.
+    [Fact]
+    public void GraphScaleTakesTheFirstReadingPastTheVisibleEnd()
+    {
+        TMemoryDataBaseClass db = new TMemoryDataBaseClass(new ArrayList { (ushort)1 });
+        for (int i = 0; i < 10; i++)
+        {
+            db.SetTime(i, new DateTime(2024, 3, 5, 12, i, 0));
+            db.SetValue(0, i, (i == 7) ? 20 : (i == 8) ? 100 : 10, 0);
+        }
+        db.valcount = 10;
+        TGraph graph = new TGraph(ref db, OfflineSonde(), 0, 0, DateTime.Now, DateTime.Now, 200, 10, 30, 230, false, 0);
+        graph.graphcount = 1;
+        using (Bitmap bmp = new Bitmap(240, 268))
+        using (Graphics g = Graphics.FromImage(bmp))
+        {
+            // 9 minutes, a third of them shown, halfway back: 12:03 to 12:06.
+            graph.Draw(new PaintEventArgs(g, new Rectangle(0, 0, 240, 268)), 50, 3, 540, true, false);
+        }
+        Assert.Equal(20f, Get<float[]>(graph, "VisMax")[0]);
     }
 
     [Theory]

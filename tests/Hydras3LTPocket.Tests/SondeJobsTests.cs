@@ -241,15 +241,27 @@ public class SondeJobsTests
                 Click(f, "saveSettingsButton_Click");
                 box.Text = "2.5";
                 Click(f, "saveSettingsButton_Click");
-                // A text that does not parse leaves the value as it was.
+                // A text that does not parse leaves the value as it was and is not reported stored.
                 box.Text = "abc";
                 Click(f, "saveSettingsButton_Click");
                 f.Close();
         });
-        Assert.Equal(new List<string> { Res(main, "IllegalValue"), Res(main, "SetupSuccessful"), Res(main, "SetupSuccessful") }, texts);
+        Assert.Equal(new List<string> { Res(main, "IllegalValue"), Res(main, "SetupSuccessful") }, texts);
         TParameterSetup setup = main.sonde.GetParameterSetupByHandle(8);
         setup.GetAllVariableSetups();
         Assert.Equal(2.5f, ((TParameterVariableSetupRec)setup.Variables[0]).CurrentValue.AsSingle);
+
+        // A choice box with nothing chosen keeps the value (Filter 1:Low).
+        texts = Answer(() => Click(main, "setupButton_Click"), Select(1), f =>
+            {
+                f.Controls.OfType<ComboBox>().Single().SelectedIndex = -1;
+                Click(f, "saveSettingsButton_Click");
+                f.Close();
+        });
+        Assert.Equal(new List<string> { Res(main, "SetupSuccessful") }, texts);
+        setup = main.sonde.GetParameterSetupByHandle(1);
+        setup.GetAllVariableSetups();
+        Assert.Equal(1, ((TParameterVariableSetupRec)setup.Variables[0]).CurrentValue.AsShortUnsignedInt);
         });
     }
 
@@ -265,13 +277,13 @@ public class SondeJobsTests
                 TextBox offset = f.Controls.OfType<Panel>().First().Controls.OfType<TextBox>().Single();
                 offset.Text = "0.5";
                 Click(f, "saveSettingsButton_Click");
-                // A text that does not parse leaves the value as it was.
+                // A text that does not parse leaves the value as it was and fails the calibration.
                 offset.Text = "";
                 Click(f, "saveSettingsButton_Click");
                 f.Close();
         });
         Assert.Matches(@": \d+\.\d\d \[pH\]\|.*: -?\d+\.\d \[mV\]$", live);
-        Assert.Equal(new List<string> { Res(main, "CalibrationSuccessful"), Res(main, "CalibrationSuccessful") }, texts);
+        Assert.Equal(new List<string> { Res(main, "CalibrationSuccessful"), Res(main, "CalibrationFailed") }, texts);
         TParameterSetup setup = main.sonde.GetParameterSetupByHandle(35);
         setup.GetAllCalibValSetups();
         Assert.Equal(0.5f, ((TParameterCalibrationValueRec)setup.CalibVals[0]).CurrentValue.AsSingle);
