@@ -352,11 +352,12 @@ public class MonitoringTests
     {
         TOnlineMonitoringManager mgr = new TOnlineMonitoringManager(OfflineSonde(), 0, 300, 0, 0, false, false);
         FieldInfo now = typeof(TOnlineMonitoringManager).GetField("CurrentTimeStamp", Any);
+        MethodInfo handle = typeof(TOnlineMonitoringManager).GetMethod("HandleTimeSeries", Any);
         bool[] saved = new bool[3];
         for (int i = 0; i < 3; i++)
         {
             now.SetValue(mgr, new DateTime(2024, 3, 5, 14, 4 + i, 0));
-            saved[i] = (bool)typeof(TOnlineMonitoringManager).GetMethod("HandleTimeSeries", Any).Invoke(mgr, null);
+            saved[i] = (bool)handle.Invoke(mgr, null);
         }
         Assert.Equal(new bool[] { false, true, false }, saved);
     }
