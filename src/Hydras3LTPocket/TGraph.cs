@@ -374,11 +374,11 @@ namespace Hydras3LTPocket {
             int axis_pos, DateTime startDT, DateTime endDT, bool Raster, 
             bool markExtent, Color color, bool absolut, int abs_zero, 
             int abs_top, int xpos1, int xpos2, int f_height, int tick) {
-            int r;
-            int domain, domainstart;
+            int secsToMidnight;
+            int startDay, labelX;
             double s;
             int i, j;
-            double p, ts;
+            double endDay, ts;
             int xold, xnew;
             string slabel, elabel, abslabel;
             int n, o;
@@ -394,30 +394,30 @@ namespace Hydras3LTPocket {
             g.DrawLine(pen, xpos1, abs_zero, xpos2, abs_zero);
 
             ts = dstart - (int)Math.Floor(dstart);
-            domain = (int)dstart;
-            p = (int)dend;
+            startDay = (int)dstart;
+            endDay = (int)dend;
 
             //Difference between startDT and start of next day in seconds
-            r = (int)(86400 - (Math.Round(86400 * ts)));
+            secsToMidnight = (int)(86400 - (Math.Round(86400 * ts)));
 
             // A start exactly on midnight would give a full day here, so it is folded to 0 and the
             // first label falls on the start itself.
-            if (r == 86400) {
-                r = 0;
+            if (secsToMidnight == 86400) {
+                secsToMidnight = 0;
             }
 
-            bool newontology;
+            bool overTenYears;
             // A span over 3650 whole days skips the exact second count and forces timescope to
             // 315360000, which selects the yearly branch below. Ten years in seconds would be near
             // the int limit once added to a tick offset.
-            if (p - domain > 3650) {
-                newontology = true;
+            if (endDay - startDay > 3650) {
+                overTenYears = true;
             } else {
-                newontology = false;
+                overTenYears = false;
             }
 
             int timescope;
-            if (!newontology) {
+            if (!overTenYears) {
                 // The span is counted in whole seconds from here on. For example, 2.5 days gives
                 // 216000.
                 timescope = (int)(Math.Round((86400 * (dend - dstart))));
@@ -557,12 +557,13 @@ namespace Hydras3LTPocket {
                     s = (double)(xpos2 - xpos1) / (double)timescope;
                     // The first tick is the first whole multiple of the tick step counted from the
                     // next midnight, so absolute ticks land on round clock times. A start at 18:07
-                    // with 30 minute ticks gives r = 21180 and j = 1380, that is, 18:30.
-                    j = r % main_labels_interval;
-                    // With r not zero the first day label belongs to the partial day before
-                    // midnight, so the day counter starts at 1 and the label code subtracts it
-                    // again.
-                    if (r == 0) i = 0; else i = 1;
+                    // with 30 minute ticks gives secsToMidnight = 21180 and j = 1380, that is,
+                    // 18:30.
+                    j = secsToMidnight % main_labels_interval;
+                    // With secsToMidnight not zero the first day label belongs to the partial day
+                    // before midnight, so the day counter starts at 1 and the label code subtracts
+                    // it again.
+                    if (secsToMidnight == 0) i = 0; else i = 1;
                     xnew = xpos1;
                     // Multi-day spans move the previous tick position left of the axis so that the
                     // half-gap centring of the first day label has a width to use.
@@ -707,7 +708,7 @@ namespace Hydras3LTPocket {
                             // labelhr is reused here as a day index. With a partial first day the
                             // index is shifted down by one so the check below counts whole days
                             // from the first midnight.
-                            if (r == 0) {
+                            if (secsToMidnight == 0) {
                                 labelhr = (int)Math.Floor((double)i);
                             } else {
                                 labelhr = (int)Math.Floor((double)(i - 1));
@@ -741,20 +742,20 @@ namespace Hydras3LTPocket {
                                     }
                                 }
                                 if (moveexcludefirst == true) {
-                                    domainstart = xnew;
+                                    labelX = xnew;
                                 } else {
-                                    domainstart = xnew + (xnew - xold) / 2;
+                                    labelX = xnew + (xnew - xold) / 2;
                                 }
                                 // Labels that would start at or past the right end are dropped so
                                 // they do not run into the end-of-range text.
-                                if (domainstart < xpos2) {
+                                if (labelX < xpos2) {
                                     if (yaxis) {
-                                        DC_TextOut_Absolute(g, domainstart, 
+                                        DC_TextOut_Absolute(g, labelX, 
                                             abs_zero - (int)Math.Round(
                                             1.0 * tick), font, brush, 
                                             abslabel, 1);
                                     } else {
-                                        DC_TextOut_Absolute(g, domainstart, 
+                                        DC_TextOut_Absolute(g, labelX, 
                                             abs_zero + (int)Math.Round(
                                             1.0 * tick) + f_height, font, 
                                             brush, abslabel, 1);
@@ -828,13 +829,13 @@ namespace Hydras3LTPocket {
 
                     // If the month start lies before the first visible day, the first tick moves
                     // to the first of the next month.
-                    if (ts < domain) {
+                    if (ts < startDay) {
                         dtmp = EOM(dtmp).AddDays(1);
                         ts = DateTimeToDouble(dtmp);
                     }
 
                     while (true) {
-                        xnew = xpos1 + (int)Math.Round((ts - domain) * s);
+                        xnew = xpos1 + (int)Math.Round((ts - startDay) * s);
                         o = dtmp.Month;
                         // Up to 400 days every month is labelled; up to 800 days every odd month;
                         // beyond that only months 1, 5 and 9.
@@ -860,7 +861,7 @@ namespace Hydras3LTPocket {
                                 if (absolut) {
                                     abslabel = x_value.ToString("MMM");
                                 } else {
-                                    abslabel = ((int)Math.Floor(ts - domain)).ToString();
+                                    abslabel = ((int)Math.Floor(ts - startDay)).ToString();
                                 }
                                 if (absolut) {
                                     if (yaxis) {
@@ -893,9 +894,9 @@ namespace Hydras3LTPocket {
                         dtmp = EOM(dtmp).AddDays(1);
                         ts = DateTimeToDouble(dtmp);
 
-                        // p is the last whole day of the range, so ticks stop at the last month
-                        // start on or before the end day.
-                        if (ts > p) {
+                        // endDay is the last whole day of the range, so ticks stop at the last
+                        // month start on or before the end day.
+                        if (ts > endDay) {
                             break;
                         }
 
@@ -931,13 +932,13 @@ namespace Hydras3LTPocket {
 
                 // A year start before the first visible day moves the first tick to the next 1
                 // January; adding 366 days to 1 January always lands in the next year.
-                if (ts < domain) {
+                if (ts < startDay) {
                     dtmp = BOY(dtmp.AddDays(366));
                     ts = DateTimeToDouble(dtmp);
                 }
 
                 while (true) {
-                    xnew = xpos1 + (int)Math.Round((ts - domain) * s);
+                    xnew = xpos1 + (int)Math.Round((ts - startDay) * s);
                     o = dtmp.Year;
 
                     // Below about 20 years every year is labelled; up to about 30 years only even
@@ -1012,7 +1013,7 @@ namespace Hydras3LTPocket {
 
                     ts = DateTimeToDouble(dtmp);
 
-                    if (ts > (p + 1)) {
+                    if (ts > (endDay + 1)) {
                         break;
                     }
 
