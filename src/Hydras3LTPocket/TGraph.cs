@@ -373,7 +373,7 @@ namespace Hydras3LTPocket {
         private void ExtDrawXAxis(Graphics g, Pen pen, Brush brush, Font font, 
             int axis_pos, DateTime startDT, DateTime endDT, bool Raster, 
             bool markExtent, Color color, bool absolut, int abs_zero, 
-            int abs_top, int xpos1, int xpos2, int f_height, int tick) {
+            int abs_top, int abs_left, int abs_right, int f_height, int tick) {
             int secsToMidnight;
             int startDay, labelX;
             double s;
@@ -391,7 +391,7 @@ namespace Hydras3LTPocket {
             dend = DateTimeToDouble(endDT);
 
             pen.Color = color;
-            g.DrawLine(pen, xpos1, abs_zero, xpos2, abs_zero);
+            g.DrawLine(pen, abs_left, abs_zero, abs_right, abs_zero);
 
             ts = dstart - (int)Math.Floor(dstart);
             startDay = (int)dstart;
@@ -554,7 +554,7 @@ namespace Hydras3LTPocket {
                     }
 
                     // Pixels per second of the visible span.
-                    s = (double)(xpos2 - xpos1) / (double)timescope;
+                    s = (double)(abs_right - abs_left) / (double)timescope;
                     // The first tick is the first whole multiple of the tick step counted from the
                     // next midnight, so absolute ticks land on round clock times. A start at 18:07
                     // with 30 minute ticks gives secsToMidnight = 21180 and j = 1380, that is,
@@ -564,14 +564,14 @@ namespace Hydras3LTPocket {
                     // before midnight, so the day counter starts at 1 and the label code subtracts
                     // it again.
                     if (secsToMidnight == 0) i = 0; else i = 1;
-                    xnew = xpos1;
+                    xnew = abs_left;
                     // Multi-day spans move the previous tick position left of the axis so that the
                     // half-gap centring of the first day label has a width to use.
                     if (timescope > 86400) {
                         if (ts == 0) {
-                            xnew = xpos1 - (int)Math.Round(main_labels_interval * s);
+                            xnew = abs_left - (int)Math.Round(main_labels_interval * s);
                         } else {
-                            xnew = xpos1 - (int)Math.Round(
+                            xnew = abs_left - (int)Math.Round(
                                 ts * main_labels_interval * s);
                         }
                     }
@@ -580,7 +580,7 @@ namespace Hydras3LTPocket {
 
                     while (true) {
                         xold = xnew;
-                        xnew = xpos1 + (int)Math.Round(j * s);
+                        xnew = abs_left + (int)Math.Round(j * s);
                         // Up to two days absolute, or four days relative, ticks are labelled with
                         // times. Longer spans fall through to day labels.
                         if (timescope <= 172800 || (!absolut & timescope <= 345600)) {
@@ -748,7 +748,7 @@ namespace Hydras3LTPocket {
                                 }
                                 // Labels that would start at or past the right end are dropped so
                                 // they do not run into the end-of-range text.
-                                if (labelX < xpos2) {
+                                if (labelX < abs_right) {
                                     if (yaxis) {
                                         DC_TextOut_Absolute(g, labelX, 
                                             abs_zero - (int)Math.Round(
@@ -807,11 +807,11 @@ namespace Hydras3LTPocket {
                     }
 
                 } else { //More than 6 months, absolute
-                    xold = xpos1;
+                    xold = abs_left;
                     // i is the span in whole days, and s is pixels per day in this branch.
                     i = timescope / 86400;
 
-                    s = (double)(xpos2 - xpos1) / i;
+                    s = (double)(abs_right - abs_left) / i;
 
                     if (absolut) {
                         slabel = startDT.ToShortDateString();
@@ -835,7 +835,7 @@ namespace Hydras3LTPocket {
                     }
 
                     while (true) {
-                        xnew = xpos1 + (int)Math.Round((ts - startDay) * s);
+                        xnew = abs_left + (int)Math.Round((ts - startDay) * s);
                         o = dtmp.Month;
                         // Up to 400 days every month is labelled; up to 800 days every odd month;
                         // beyond that only months 1, 5 and 9.
@@ -849,7 +849,7 @@ namespace Hydras3LTPocket {
                             }
                             // A tick on the left edge gets no grid line or label, because the axis
                             // line and start label are already there.
-                            if (xnew != xpos1) {
+                            if (xnew != abs_left) {
                                 if (Raster) {
                                     pen.Color = Color.LightGray;
                                     g.DrawLine(pen, xnew, abs_zero, xnew, abs_top);
@@ -905,11 +905,11 @@ namespace Hydras3LTPocket {
                     elabel = "1m";
                 }
             } else { //More than 4 years
-                xold = xpos1;
+                xold = abs_left;
                 n = 0;
                 // i is the span in whole days and s is pixels per day for the yearly ticks.
                 i = (int)(dend - dstart);
-                s = (double)(xpos2 - xpos1) / i;
+                s = (double)(abs_right - abs_left) / i;
 
                 if (absolut) {
                     slabel = startDT.ToShortDateString();
@@ -938,7 +938,7 @@ namespace Hydras3LTPocket {
                 }
 
                 while (true) {
-                    xnew = xpos1 + (int)Math.Round((ts - startDay) * s);
+                    xnew = abs_left + (int)Math.Round((ts - startDay) * s);
                     o = dtmp.Year;
 
                     // Below about 20 years every year is labelled; up to about 30 years only even
@@ -951,7 +951,7 @@ namespace Hydras3LTPocket {
                             g.DrawLine(pen, xnew, abs_zero + (int)Math.Round(
                                 1.5 * tick), xnew, abs_zero);
                         }
-                        if (xnew != xpos1) {
+                        if (xnew != abs_left) {
                             if (Raster) {
                                 pen.Color = Color.LightGray;
                                 g.DrawLine(pen, xnew, abs_zero, xnew, abs_top);
@@ -1024,21 +1024,21 @@ namespace Hydras3LTPocket {
 
             // Draws a closing grid line at the right edge unless the last tick already lies within
             // 1 % of it.
-            if (Raster) if (xnew < xpos2 - (xpos2 - xpos1) / 100) {
+            if (Raster) if (xnew < abs_right - (abs_right - abs_left) / 100) {
                     pen.Color = Color.LightGray;
-                    g.DrawLine(pen, xpos2, abs_zero, xpos2, abs_top);
+                    g.DrawLine(pen, abs_right, abs_zero, abs_right, abs_top);
                     pen.Color = Color.Black;
                 }
             // markExtent writes the start label left-aligned, the end label right-aligned, and the
             // bracketed tick step centred, one row below the axis labels.
             if (markExtent) {
-                DC_TextOut_Absolute(g, xpos1 - 8, abs_zero + 
+                DC_TextOut_Absolute(g, abs_left - 8, abs_zero + 
                     (int)Math.Round(4.0 * tick) + 4, font, brush, slabel, 0);
-                DC_TextOut_Absolute(g, xpos2 + 10, abs_zero + 
+                DC_TextOut_Absolute(g, abs_right + 10, abs_zero + 
                     (int)Math.Round(4.0 * tick) + 4, font, brush, elabel, 2);
                 elabel = "[" + elabel + "]";
                 DC_TextOut_Absolute(g, 
-                    xpos1 + (xpos2 - xpos1) / 2, abs_zero + 
+                    abs_left + (abs_right - abs_left) / 2, abs_zero + 
                     (int)Math.Round(4.0 * tick) + 4, font, brush, elabel, 1);
             }
             pen.Color = Color.Black;
@@ -1068,7 +1068,7 @@ namespace Hydras3LTPocket {
         private double ExtDrawYAxis(Graphics g, Pen pen, Brush brush, 
             Font font, double min, double max, bool Raster, bool showdeco, 
             Color color, int position, double y2x_ratio, string format_string, 
-            int abs_zero, int abs_top, int xpos1, int xpos2, int f_height, 
+            int abs_zero, int abs_top, int abs_left, int abs_right, int f_height, 
             int tick, bool labelInside) {
             double YScale;
             Single p;
@@ -1087,28 +1087,28 @@ namespace Hydras3LTPocket {
             }
 
             // q is the far end of the axis line; y2x_ratio scales it as a share of the width.
-            q = (int)(xpos1 + Math.Round(y2x_ratio * (xpos2 - xpos1)));
+            q = (int)(abs_left + Math.Round(y2x_ratio * (abs_right - abs_left)));
 
             if (format_string == "") {
                 format_string = "0";
             }
 
             pen.Color = Color.LightGray;
-            g.DrawLine(pen, xpos1, abs_zero, xpos1, abs_top);
+            g.DrawLine(pen, abs_left, abs_zero, abs_left, abs_top);
             pen.Color = Color.Black;
 
             switch (position) {
                 case 0: //Left
-                    g.DrawLine(pen, xpos1, abs_zero, xpos1, abs_top);
+                    g.DrawLine(pen, abs_left, abs_zero, abs_left, abs_top);
                     break;
                 case 1: //Right
                     g.DrawLine(pen, q, abs_zero, q, abs_top);
                     break;
                 case 2: //Bottom
-                    g.DrawLine(pen, xpos1, abs_zero, q, abs_zero);
+                    g.DrawLine(pen, abs_left, abs_zero, q, abs_zero);
                     break;
                 case 3: //Top
-                    g.DrawLine(pen, xpos1, abs_top, q, abs_top);
+                    g.DrawLine(pen, abs_left, abs_top, q, abs_top);
                     break;
             }
 
@@ -1121,17 +1121,17 @@ namespace Hydras3LTPocket {
             d = abs_zero;
             switch (position) {
                 case 0: //Left
-                    g.DrawLine(pen, xpos1 - tick / 2, d, xpos1, d);
+                    g.DrawLine(pen, abs_left - tick / 2, d, abs_left, d);
                     break;
                 case 1: //Right
                     g.DrawLine(pen, q + tick / 2, d, q, d);
                     break;
                 case 2: //Bottom
-                    g.DrawLine(pen, xpos1, abs_zero - tick / 2, xpos1, 
+                    g.DrawLine(pen, abs_left, abs_zero - tick / 2, abs_left, 
                         abs_zero);
                     break;
                 case 3: //Top
-                    g.DrawLine(pen, xpos1, abs_top + tick / 2, xpos1, abs_top);
+                    g.DrawLine(pen, abs_left, abs_top + tick / 2, abs_left, abs_top);
                     break;
             }
 
@@ -1218,7 +1218,7 @@ namespace Hydras3LTPocket {
                         q_inside = (int)DC_TextOut_Absolute(g, ypos, d - (int)(f_height / 2), font, brush, r, 2);//2 is right aligned label
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
-                            xpos1 - tick, d - (int)(f_height / 2), font, 
+                            abs_left - tick, d - (int)(f_height / 2), font, 
                             brush, r, 2);
                     }
                     break;
@@ -1232,11 +1232,11 @@ namespace Hydras3LTPocket {
                     }
                     break;
                 case 2: //Bottom
-                    DC_TextOut_Absolute(g, xpos1, abs_zero + 
+                    DC_TextOut_Absolute(g, abs_left, abs_zero + 
                         tick, font, brush, r, 1);
                     break;
                 case 3: //Top
-                    DC_TextOut_Absolute(g, xpos1, abs_top - 
+                    DC_TextOut_Absolute(g, abs_left, abs_top - 
                         tick + f_height, font, brush, r, 1);
                     break;
             }
@@ -1247,7 +1247,7 @@ namespace Hydras3LTPocket {
             d = abs_top;
             switch (position) {
                 case 0: //Left
-                    g.DrawLine(pen, xpos1 - tick / 2, d, xpos1, d);
+                    g.DrawLine(pen, abs_left - tick / 2, d, abs_left, d);
                     break;
                 case 1: //Right
                     g.DrawLine(pen, q + tick / 2, d, q, d);
@@ -1265,10 +1265,10 @@ namespace Hydras3LTPocket {
 
                 switch (position) {
                     case 0: //Left
-                        g.DrawLine(pen, xpos1, d, q, d);
+                        g.DrawLine(pen, abs_left, d, q, d);
                         break;
                     case 1: //Right
-                        g.DrawLine(pen, q, d, xpos1, d);
+                        g.DrawLine(pen, q, d, abs_left, d);
                         break;
                     case 2: //Bottom
                         g.DrawLine(pen, q, abs_zero, q, abs_top);
@@ -1291,7 +1291,7 @@ namespace Hydras3LTPocket {
                             d - (int)(f_height / 2), font, brush, r, 3);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
-                            xpos1 - tick, d - (int)(f_height / 2), font, 
+                            abs_left - tick, d - (int)(f_height / 2), font, 
                             brush, r, 3);
                     }
                     break;
@@ -1346,7 +1346,7 @@ namespace Hydras3LTPocket {
 
                     switch (position) {
                         case 0: //Left
-                            g.DrawLine(pen, xpos1 - tick / 2, d, xpos1, d);
+                            g.DrawLine(pen, abs_left - tick / 2, d, abs_left, d);
                             break;
                         case 1: //Right
                             g.DrawLine(pen, q + tick / 2, d, q, d);
@@ -1365,11 +1365,11 @@ namespace Hydras3LTPocket {
                         switch (position) {
                             case 0: //Left
                                 if (d < abs_zero) {
-                                    g.DrawLine(pen, xpos1, d, q, d);
+                                    g.DrawLine(pen, abs_left, d, q, d);
                                 }
                                 break;
                             case 1: //Right
-                                g.DrawLine(pen, q, d, xpos1, d);
+                                g.DrawLine(pen, q, d, abs_left, d);
                                 break;
                             case 2: //Bottom
                                 g.DrawLine(pen, d, abs_zero, d, abs_top);
@@ -1397,7 +1397,7 @@ namespace Hydras3LTPocket {
                                         brush, r, 2);
                                 } else {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
-                                        xpos1 - tick, d - 
+                                        abs_left - tick, d - 
                                         (int)(f_height / 2), font, brush, r, 2);
                                 }
                                 break;
@@ -1464,7 +1464,7 @@ namespace Hydras3LTPocket {
 
                     switch (position) {
                         case 0: //Left
-                            g.DrawLine(pen, xpos1 - (int)(tick / 2), d, xpos1, d);
+                            g.DrawLine(pen, abs_left - (int)(tick / 2), d, abs_left, d);
                             break;
                         case 1: //Right
                             g.DrawLine(pen, q + (int)(tick / 2), d, q, d);
@@ -1481,7 +1481,7 @@ namespace Hydras3LTPocket {
                         pen.Color = Color.LightGray;
                         switch (position) {
                             case 0: //Left
-                                g.DrawLine(pen, xpos1, d, q, d);
+                                g.DrawLine(pen, abs_left, d, q, d);
                                 break;
                             case 1: //Right
                                 g.DrawLine(pen, q, d, 0, d);
@@ -1514,7 +1514,7 @@ namespace Hydras3LTPocket {
                                                 font, brush, r, 2);
                                         } else {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
-                                                xpos1 - tick, d - 
+                                                abs_left - tick, d - 
                                                 (int)(f_height / 2), font, 
                                                 brush, r, 2);
                                         }
@@ -1574,7 +1574,7 @@ namespace Hydras3LTPocket {
                             d - (int)(f_height / 2), font, brush, r, 2);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
-                            xpos1 - tick, d - (int)(f_height / 2), 
+                            abs_left - tick, d - (int)(f_height / 2), 
                             font, brush, r, 2);
                     }
                     break;
