@@ -1072,7 +1072,7 @@ namespace Hydras3LTPocket {
             int tick, bool labelInside) {
             double YScale;
             Single p;
-            int ypos;
+            int labelRight;
             string l, r, h, k;
             bool middle;
             int d, q, q_inside, q_max;
@@ -1205,9 +1205,9 @@ namespace Hydras3LTPocket {
                 r = min.ToString(format_string);
             }
 
-            // ypos is the x position after the widest bound label, measured with align 3, which is
-            // the right edge used for inside labels.
-            ypos = q + tick + (int)DC_TextOut_Absolute(g, 0, 0, font, brush, 
+            // labelRight is the x position after the widest bound label, measured with align 3,
+            // which is the right edge used for inside labels.
+            labelRight = q + tick + (int)DC_TextOut_Absolute(g, 0, 0, font, brush, 
                 r, 3) - 1;
 
             r = min.ToString(format_string);
@@ -1215,7 +1215,7 @@ namespace Hydras3LTPocket {
             switch (position) {
                 case 0: //Left                   
                     if (labelInside) {
-                        q_inside = (int)DC_TextOut_Absolute(g, ypos, d - (int)(f_height / 2), font, brush, r, 2);//2 is right aligned label
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, d - (int)(f_height / 2), font, brush, r, 2);//2 is right aligned label
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
                             abs_left - tick, d - (int)(f_height / 2), font, 
@@ -1227,7 +1227,7 @@ namespace Hydras3LTPocket {
                         q_inside = (int)DC_TextOut_Absolute(g, q, 
                             d - (int)(f_height / 2), font, brush, r, 2);
                     } else {
-                        q_inside = (int)DC_TextOut_Absolute(g, ypos, 
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
                             d - (int)(f_height / 2), font, brush, r, 2);
                     }
                     break;
@@ -1287,7 +1287,7 @@ namespace Hydras3LTPocket {
             switch (position) {
                 case 0: //Left
                     if (labelInside) {
-                        q_inside = (int)DC_TextOut_Absolute(g, ypos, 
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
                             d - (int)(f_height / 2), font, brush, r, 3);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
@@ -1300,7 +1300,7 @@ namespace Hydras3LTPocket {
                         q_inside = (int)DC_TextOut_Absolute(g, q, 
                             d - (int)(f_height / 2), font, brush, r, 3);
                     } else {
-                        q_inside = (int)DC_TextOut_Absolute(g, ypos, 
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
                             d - (int)(f_height / 2), font, brush, r, 3);
                     }
                     break;
@@ -1393,7 +1393,7 @@ namespace Hydras3LTPocket {
                             case 0: //Left
                                 if (labelInside) {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
-                                        ypos, d - (int)(f_height / 2), font, 
+                                        labelRight, d - (int)(f_height / 2), font, 
                                         brush, r, 2);
                                 } else {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
@@ -1408,7 +1408,7 @@ namespace Hydras3LTPocket {
                                         font, brush, r, 2);
                                 } else {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
-                                        ypos, d - (int)(f_height / 2), 
+                                        labelRight, d - (int)(f_height / 2), 
                                         font, brush, r, 2);
                                 }
                                 break;
@@ -1510,7 +1510,7 @@ namespace Hydras3LTPocket {
                                     case 0: //Left
                                         if (labelInside) {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
-                                                ypos, d - (int)(f_height / 2), 
+                                                labelRight, d - (int)(f_height / 2), 
                                                 font, brush, r, 2);
                                         } else {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
@@ -1526,7 +1526,7 @@ namespace Hydras3LTPocket {
                                                 font, brush, r, 2);
                                         } else {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
-                                                ypos, d - 
+                                                labelRight, d - 
                                                 (int)(f_height / 2), font, 
                                                 brush, r, 2);
                                         }
@@ -1570,7 +1570,7 @@ namespace Hydras3LTPocket {
             switch (position) {
                 case 0: //Left
                     if (labelInside) {
-                        q_inside = (int)DC_TextOut_Absolute(g, ypos, 
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
                             d - (int)(f_height / 2), font, brush, r, 2);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
@@ -1583,7 +1583,7 @@ namespace Hydras3LTPocket {
                         q_inside = (int)DC_TextOut_Absolute(g, q, 
                             d - (int)(f_height / 2), font, brush, r, 2);
                     } else {
-                        q_inside = (int)DC_TextOut_Absolute(g, ypos, 
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
                             d - (int)(f_height / 2), font, brush, r, 2);
                     }
                     break;
