@@ -1073,7 +1073,7 @@ namespace Hydras3LTPocket {
             double YScale;
             Single p;
             int labelRight;
-            string l, r, h, k;
+            string l, r, maxLabel, minLabel;
             bool middle;
             int d, q, q_inside, q_max;
             middle = false;
@@ -1138,9 +1138,9 @@ namespace Hydras3LTPocket {
             // Widens the format by one decimal whenever two adjacent ticks would print the same
             // text, up to 10 characters. For example, a step of 0.5 with format "0" moves to
             // "0.0".
-            bool alright;
+            bool formatWidened;
             do {
-                alright = false;
+                formatWidened = false;
                 if (min < max) {
                     r = min.ToString(format_string);
                     if (min >= 0) {
@@ -1164,7 +1164,7 @@ namespace Hydras3LTPocket {
                             } else {
                                 format_string = format_string + "0";
                             }
-                            alright = true;
+                            formatWidened = true;
                             break;
                         }
                         r = l;
@@ -1190,7 +1190,7 @@ namespace Hydras3LTPocket {
                             } else {
                                 format_string = format_string + "0";
                             }
-                            alright = true;
+                            formatWidened = true;
                             break;
                         }
                         r = l;
@@ -1198,7 +1198,7 @@ namespace Hydras3LTPocket {
                     }
                 }
 
-            } while (alright & format_string.Length <= 10);
+            } while (formatWidened & format_string.Length <= 10);
 
             r = max.ToString(format_string);
             if (min.ToString(format_string).Length > r.Length) {
@@ -1211,7 +1211,7 @@ namespace Hydras3LTPocket {
                 r, 3) - 1;
 
             r = min.ToString(format_string);
-            k = r;
+            minLabel = r;
             switch (position) {
                 case 0: //Left                   
                     if (labelInside) {
@@ -1283,7 +1283,7 @@ namespace Hydras3LTPocket {
             }
 
             r = max.ToString(format_string);
-            h = r;
+            maxLabel = r;
             switch (position) {
                 case 0: //Left
                     if (labelInside) {
@@ -1384,7 +1384,7 @@ namespace Hydras3LTPocket {
                     r = p.ToString(format_string);
 
                     // Ticks whose text matches the min or max label are not written a second time.
-                    if (r != k && r != h)
+                    if (r != minLabel && r != maxLabel)
                     {
                         // Bottom-axis labels alternate between two rows, 12 pixels apart, so
                         // neighbouring labels do not overlap.
@@ -1503,7 +1503,7 @@ namespace Hydras3LTPocket {
                         {
                             r = p.ToString(format_string);
 
-                            if (r != k && r != h)
+                            if (r != minLabel && r != maxLabel)
                             {
                                 middle = !middle;
                                 switch (position) {
@@ -1565,7 +1565,7 @@ namespace Hydras3LTPocket {
             }
 
             d = abs_top;
-            r = h;
+            r = maxLabel;
 
             switch (position) {
                 case 0: //Left
