@@ -62,14 +62,12 @@ namespace Hydras3LTPocket {
         /// A zero visibleDT divides by zero.
         /// </summary>
         private int DateTimeToX(DateTime dt) {
-            TimeSpan ts;
-            ts = dt - sdt;
-            return abs_left + (int)(Math.Round((double)((abs_right - abs_left) * ts.TotalMilliseconds / visibleDT.TotalMilliseconds)));
+            return abs_left + (int)(Math.Round((abs_right - abs_left) * (dt - sdt).TotalMilliseconds / visibleDT.TotalMilliseconds));
         }
 
         private int ValueToX(float v) {
             double x;
-            x = (double)((abs_right - abs_left) * (v - YMin) / (YMax - YMin) + abs_left);
+            x = (abs_right - abs_left) * (v - YMin) / (YMax - YMin) + abs_left;
             // Clamped to the 16-bit range so far off-scale values still give drawable coordinates.
             if (x < -32768) {
                 x = -32768;
@@ -95,7 +93,7 @@ namespace Hydras3LTPocket {
 
         private int ValueToY(float v) {
             double y;
-            y = (double)((abs_top - abs_zero) * (v - YMin) / (YMax - YMin) + abs_zero);
+            y = (abs_top - abs_zero) * (v - YMin) / (YMax - YMin) + abs_zero;
 
             if (y < -32768) {
                 y = -32768;
@@ -343,15 +341,15 @@ namespace Hydras3LTPocket {
                 i--;
             }
 
-            VisMax[graphIndex] = (Single)memDB.MValues[paramIndex, i];
-            VisMin[graphIndex] = (Single)memDB.MValues[paramIndex, i];
+            VisMax[graphIndex] = memDB.MValues[paramIndex, i];
+            VisMin[graphIndex] = memDB.MValues[paramIndex, i];
 
             while (memDB.MTimes[i] <= end_ & i < memDB.valcount) {
                 if (memDB.MValues[paramIndex, i] > VisMax[graphIndex]) {
-                    VisMax[graphIndex] = (Single)memDB.MValues[paramIndex, i];
+                    VisMax[graphIndex] = memDB.MValues[paramIndex, i];
                 }
                 if (memDB.MValues[paramIndex, i] < VisMin[graphIndex]) {
-                    VisMin[graphIndex] = (Single)memDB.MValues[paramIndex, i];
+                    VisMin[graphIndex] = memDB.MValues[paramIndex, i];
                 }
                 i++;
             }
@@ -359,12 +357,12 @@ namespace Hydras3LTPocket {
             if (i < memDB.valcount  & end_.Hour != 0) {
                 // Index i is the first sample past the end.
                 if (memDB.MValues[paramIndex, i] > VisMax[graphIndex]) {
-                    VisMax[graphIndex] = (Single)memDB.MValues[paramIndex, 
+                    VisMax[graphIndex] = memDB.MValues[paramIndex, 
                         i];
                 }
 
                 if (memDB.MValues[paramIndex, i] < VisMin[graphIndex]) {
-                    VisMin[graphIndex] = (Single)memDB.MValues[paramIndex, 
+                    VisMin[graphIndex] = memDB.MValues[paramIndex, 
                         i];
                 }
             }
