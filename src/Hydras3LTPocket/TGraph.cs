@@ -1462,10 +1462,10 @@ namespace Hydras3LTPocket {
 
                     switch (position) {
                         case 0: //Left
-                            g.DrawLine(pen, abs_left - (int)(tick / 2), d, abs_left, d);
+                            g.DrawLine(pen, abs_left - tick / 2, d, abs_left, d);
                             break;
                         case 1: //Right
-                            g.DrawLine(pen, q + (int)(tick / 2), d, q, d);
+                            g.DrawLine(pen, q + tick / 2, d, q, d);
                             break;
                         case 2: //Bottom
                             g.DrawLine(pen, d, abs_zero + tick / 2, d, abs_zero);
@@ -1610,12 +1610,8 @@ namespace Hydras3LTPocket {
         /// the time of day from the fraction, so this origin must stay at a midnight.
         /// </summary>
         private double DateTimeToDouble(DateTime dt) {
-            TimeSpan ds;
-            double dres;
             DateTime zero = new DateTime(1899, 12, 31, 0, 0, 0, 0);
-            ds = dt.Subtract(zero);
-            dres = ds.TotalDays;
-            return dres;
+            return dt.Subtract(zero).TotalDays;
         }
 
         /// <summary>
@@ -1636,9 +1632,7 @@ namespace Hydras3LTPocket {
         }
 
         private DateTime BOY(DateTime dt) {
-            int y;
-            y = dt.Year;
-            return new DateTime(y, 1, 1, 0, 0, 0, 0);
+            return new DateTime(dt.Year, 1, 1, 0, 0, 0, 0);
         }
 
         /// <summary>
