@@ -21,37 +21,37 @@ namespace Hydras3LTPocket {
             Graphics g = BeginDraw(e);
             Font font = new Font(FontFamily.GenericSansSerif, 7, FontStyle.Regular);
             int f_height = (int)g.MeasureString("0", font).Height;
-            int a = axisOfFirstParam ? 0 : 1;
-            int[] p = { ParamNr1, ParamNr2 };
+            int axisGraph = axisOfFirstParam ? 0 : 1;
+            int[] paramNrs = { ParamNr1, ParamNr2 };
             double[] lo = new double[2], hi = new double[2];
 
             SetVisibleRange(rangeBarValue, zoomFactor, rangeInSeconds);
-            CalcParamRanges(p, lo, hi);
+            CalcParamRanges(paramNrs, lo, hi);
 
             ExtDrawXAxis(g, new Pen(Color.Black), new SolidBrush(Color.Black), font, 
                 0, sdt, edt, true, false, Color.Black, true, abs_zero, abs_top, 
                 abs_left, abs_right, f_height, tick);
-            YMin = lo[a]; YMax = hi[a];
-            ExtDrawYAxis(g, new Pen(Color.Black), new SolidBrush(GraphColors[a]), 
-                font, YMin, YMax, false, true, GraphColors[a], 0, 0, format_str, 
+            YMin = lo[axisGraph]; YMax = hi[axisGraph];
+            ExtDrawYAxis(g, new Pen(Color.Black), new SolidBrush(GraphColors[axisGraph]), 
+                font, YMin, YMax, false, true, GraphColors[axisGraph], 0, 0, format_str, 
                 abs_zero, abs_top, abs_left, abs_right, f_height, tick, true);
 
             for (int k = 0; k < graphcount; k++) {
                 YMin = lo[k]; YMax = hi[k];
-                DrawCurve(g, k, p[k]);
+                DrawCurve(g, k, paramNrs[k]);
             }
 
             // Mean and mean plus/minus one standard deviation of the axis parameter, as
             // CalculateBasicStatistics left them.
             if (withStatistics) {
-                YMin = lo[a]; YMax = hi[a];
-                double mean = memDB.MeanValues[p[a]];
-                double sd = memDB.StandardDeviation[p[a]];
-                Pen spen = new Pen(Color.Green);
+                YMin = lo[axisGraph]; YMax = hi[axisGraph];
+                double mean = memDB.MeanValues[paramNrs[axisGraph]];
+                double sd = memDB.StandardDeviation[paramNrs[axisGraph]];
+                Pen statsPen = new Pen(Color.Green);
                 foreach (double v in new double[] { mean - sd, mean, mean + sd }) {
                     int y = ValueToY((float)v);
                     if (y >= abs_top && y <= abs_zero) {
-                        g.DrawLine(spen, abs_left, y, abs_right, y);
+                        g.DrawLine(statsPen, abs_left, y, abs_right, y);
                     }
                 }
                 DC_TextOut_Absolute(g, abs_right, abs_top, font, 
@@ -71,8 +71,8 @@ namespace Hydras3LTPocket {
             Graphics g = BeginDraw(e);
             Font font = new Font(FontFamily.GenericSansSerif, 7, FontStyle.Regular);
             int f_height = (int)g.MeasureString("0", font).Height;
-            int a = axisOfFirstParam ? 0 : 1;
-            int[] p = { ParamNr1, ParamNr2 };
+            int axisGraph = axisOfFirstParam ? 0 : 1;
+            int[] paramNrs = { ParamNr1, ParamNr2 };
             double[] lo = new double[2], hi = new double[2];
 
             SetVisibleRange(rangeBarValue, zoomFactor, rangeInSeconds);
@@ -80,21 +80,21 @@ namespace Hydras3LTPocket {
             Depth0 = VisMin[0];
             Depth100 = VisMax[0];
             CalcAxisRange(ref Depth0, ref Depth100, 0, -1e9, 1e9, 5);
-            CalcParamRanges(p, lo, hi);
+            CalcParamRanges(paramNrs, lo, hi);
 
             // Deep end at the bottom: min above max selects the swapped labelling.
             YMin = Depth100; YMax = Depth0;
             ExtDrawYAxis(g, new Pen(Color.Black), new SolidBrush(Color.Black), font, 
                 Depth100, Depth0, false, true, Color.Black, 0, 0, format_str, 
                 abs_zero, abs_top, abs_left, abs_right, f_height, tick, true);
-            YMin = lo[a]; YMax = hi[a];
-            ExtDrawYAxis(g, new Pen(Color.Black), new SolidBrush(GraphColors[a]), 
-                font, YMin, YMax, true, true, GraphColors[a], 2, 1.0, format_str, 
+            YMin = lo[axisGraph]; YMax = hi[axisGraph];
+            ExtDrawYAxis(g, new Pen(Color.Black), new SolidBrush(GraphColors[axisGraph]), 
+                font, YMin, YMax, true, true, GraphColors[axisGraph], 2, 1.0, format_str, 
                 abs_zero, abs_top, abs_left, abs_right, f_height, tick, false);
 
             for (int k = 0; k < graphcount; k++) {
                 YMin = lo[k]; YMax = hi[k];
-                DrawCurve(g, k, p[k]);
+                DrawCurve(g, k, paramNrs[k]);
             }
 
             EndDraw(e, g);
@@ -113,9 +113,9 @@ namespace Hydras3LTPocket {
             sdt = edt - visibleDT;
         }
 
-        private void CalcParamRanges(int[] p, double[] lo, double[] hi) {
+        private void CalcParamRanges(int[] paramNrs, double[] lo, double[] hi) {
             for (int k = 0; k < graphcount; k++) {
-                CalcVisibleExtrema(k, p[k], sdt, edt);
+                CalcVisibleExtrema(k, paramNrs[k], sdt, edt);
                 lo[k] = VisMin[k];
                 hi[k] = VisMax[k];
                 CalcAxisRange(ref lo[k], ref hi[k], 0, -1e9, 1e9, 5);
