@@ -107,9 +107,9 @@ namespace Hydras3LTPocket
 		{
 			if (onlineMgr.graph == null || param1ComboBox.SelectedIndex < 0 || rangeComboBox.SelectedIndex < 0) return;
 
-			int p2 = (int)param2Indices[param2ComboBox.SelectedIndex];
-			onlineMgr.RefreshGraph(e, rangeSeconds[rangeComboBox.SelectedIndex], !(axisCheckBox.Checked && p2 >= 0),
-			                       (int)param1Indices[param1ComboBox.SelectedIndex], p2, statisticsCheckBox.Checked);
+			int paramNr2 = (int)param2Indices[param2ComboBox.SelectedIndex];
+			onlineMgr.RefreshGraph(e, rangeSeconds[rangeComboBox.SelectedIndex], !(axisCheckBox.Checked && paramNr2 >= 0),
+			                       (int)param1Indices[param1ComboBox.SelectedIndex], paramNr2, statisticsCheckBox.Checked);
 		}
 	}
 }
