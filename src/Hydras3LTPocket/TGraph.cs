@@ -574,7 +574,7 @@ namespace Hydras3LTPocket {
                         }
                     }
 
-                    bool moveexcludefirst; int labelhr = 0, labelmin = 0;
+                    bool labelOnTick; int labelhr = 0, labelmin = 0;
 
                     while (true) {
                         xold = xnew;
@@ -675,13 +675,13 @@ namespace Hydras3LTPocket {
                             // centre it between this tick and the previous one so it sits over the
                             // day it names.
                             if (main_labels_interval > 86400) {
-                                moveexcludefirst = true;
+                                labelOnTick = true;
                             } else {
-                                moveexcludefirst = false;
+                                labelOnTick = false;
                             }
 
                             if (!absolut) {
-                                moveexcludefirst = true;
+                                labelOnTick = true;
                             }
 
                             if (absolut) {
@@ -739,7 +739,7 @@ namespace Hydras3LTPocket {
                                         abslabel = i.ToString();
                                     }
                                 }
-                                if (moveexcludefirst == true) {
+                                if (labelOnTick == true) {
                                     labelX = xnew;
                                 } else {
                                     labelX = xnew + (xnew - xold) / 2;
