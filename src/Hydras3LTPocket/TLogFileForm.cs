@@ -425,13 +425,10 @@ namespace Hydras3LTPocket
                 return;
             }
 
-            byte theFileHandle;
-            theFileHandle = LogStatusFile.FileHandle;
-            // From here on, theFileHandle holds the slot index, not the handle. LogFileSetups and
-            // LogStatusFiles are indexed by that slot.
-            theFileHandle = ( byte ) (sonde.GetLogFileIndexFromHandle(theFileHandle));
+            // LogFileSetups and LogStatusFiles are indexed by the file's slot, not by its handle.
+            byte fileIndex = sonde.GetLogFileIndexFromHandle(LogStatusFile.FileHandle);
 
-            LogFileSetupForm = new TLogFileSetupForm(sonde, theFileHandle);
+            LogFileSetupForm = new TLogFileSetupForm(sonde, fileIndex);
             LogFileSetupForm.ShowDialog();
             LogFileSetupForm.Dispose();
 		}
@@ -450,27 +447,25 @@ namespace Hydras3LTPocket
             }
 
             // Get the logfilehandle and find the index
-            byte theFileHandle;
-            theFileHandle = LogStatusFile.FileHandle;
-            theFileHandle = ( byte ) (sonde.GetLogFileIndexFromHandle(theFileHandle));
+            byte fileIndex = sonde.GetLogFileIndexFromHandle(LogStatusFile.FileHandle);
 
             Cursor.Current = Cursors.WaitCursor;
-            sonde.GetLogFileSetup(theFileHandle, true);
-            DateTime minDT = sonde.LogFileSetups[theFileHandle].StartDT;
-            DateTime maxDT = sonde.LogFileSetups[theFileHandle].StopDT;
+            sonde.GetLogFileSetup(fileIndex, true);
+            DateTime minDT = sonde.LogFileSetups[fileIndex].StartDT;
+            DateTime maxDT = sonde.LogFileSetups[fileIndex].StopDT;
 
-            DateTime dlmaxDT;
-            int dlinterval = sonde.LogFileSetups[theFileHandle].IntervalSeconds;
-            uint dlscans = sonde.LogStatusFiles[theFileHandle].FileSizeScans;
+            DateTime lastScanDT;
+            int dlinterval = sonde.LogFileSetups[fileIndex].IntervalSeconds;
+            uint dlscans = sonde.LogStatusFiles[fileIndex].FileSizeScans;
             // The last scan time is start + (scans-1) * interval. For example, 100 scans at 60 s
             // end 5940 s after the start. The cast to long keeps the product from overflowing 32
             // bits. The download button is only enabled when the selected file has at least one
             // scan, because dlscans is a uint and 0 - 1 would wrap.
-            dlmaxDT = minDT.AddSeconds( (long)(dlscans-1) * dlinterval);
+            lastScanDT = minDT.AddSeconds( (long)(dlscans-1) * dlinterval);
             Cursor.Current = Cursors.Default;
 
             TLogFileSelectRangeForm selectRangeForm;
-            selectRangeForm = new TLogFileSelectRangeForm(sonde, theFileHandle, minDT, maxDT, dlinterval, dlmaxDT, dlscans);
+            selectRangeForm = new TLogFileSelectRangeForm(sonde, fileIndex, minDT, maxDT, dlinterval, lastScanDT, dlscans);
             selectRangeForm.ShowDialog();
             selectRangeForm.Dispose();
 		}
@@ -503,11 +498,9 @@ namespace Hydras3LTPocket
             }
 
             // Get the logfilehandle and find the index
-            byte theFileHandle;
-            theFileHandle = LogStatusFile.FileHandle;
-            theFileHandle = ( byte ) (sonde.GetLogFileIndexFromHandle(theFileHandle));
+            byte fileIndex = sonde.GetLogFileIndexFromHandle(LogStatusFile.FileHandle);
 
-            sonde.SetLogFileEraseFile(theFileHandle);
+            sonde.SetLogFileEraseFile(fileIndex);
             UpdateLogFileList();
             // Refreshes the labels and buttons against the rebuilt list, where the deleted file
             // may no longer be selected.
@@ -528,13 +521,11 @@ namespace Hydras3LTPocket
             }
 
             // Get the logfilehandle and find the index
-            byte theFileHandle;
-            theFileHandle = LogStatusFile.FileHandle;
-            theFileHandle = ( byte ) (sonde.GetLogFileIndexFromHandle(theFileHandle));
+            byte fileIndex = sonde.GetLogFileIndexFromHandle(LogStatusFile.FileHandle);
 
             if (LogFileDisabled)
             {
-                if (sonde.SetLogFileEnableFile(theFileHandle) == true)
+                if (sonde.SetLogFileEnableFile(fileIndex) == true)
                 {
                     // The local bit is changed only after the sonde accepts the change, so the
                     // display matches the instrument without re-reading its status.
@@ -545,7 +536,7 @@ namespace Hydras3LTPocket
             }
             else
             {
-                if ( sonde.SetLogFileDisableFile(theFileHandle) == true)
+                if ( sonde.SetLogFileDisableFile(fileIndex) == true)
                 {
                     LogStatusFile.LogFileTypeStatus = (byte)(LogStatusFile.LogFileTypeStatus | 128);
                     LogFileDisabled = ((LogStatusFile.LogFileTypeStatus & 128) != 0);
