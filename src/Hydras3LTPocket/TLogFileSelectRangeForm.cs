@@ -98,14 +98,14 @@ namespace Hydras3LTPocket
 			// SelectedIndex can only be set after the items are filled above. Otherwise the index
 			// is out of range.
 			startpicker.Value = SDT;
-			startHourComboBox.SelectedIndex = (int)SDT.Hour;
-			startMinuteComboBox.SelectedIndex = (int)SDT.Minute;
-			startSecondComboBox.SelectedIndex = (int)SDT.Second;
+			startHourComboBox.SelectedIndex = SDT.Hour;
+			startMinuteComboBox.SelectedIndex = SDT.Minute;
+			startSecondComboBox.SelectedIndex = SDT.Second;
 			
 			stoppicker.Value = EDT;
-			stopHourComboBox.SelectedIndex = (int)EDT.Hour;
-			stopMinuteComboBox.SelectedIndex = (int)EDT.Minute;
-			stopSecondComboBox.SelectedIndex = (int)EDT.Second;
+			stopHourComboBox.SelectedIndex = EDT.Hour;
+			stopMinuteComboBox.SelectedIndex = EDT.Minute;
+			stopSecondComboBox.SelectedIndex = EDT.Second;
 			
 			this.FileNr = FileNr;
 			this.sonde = sonde;
@@ -118,7 +118,7 @@ namespace Hydras3LTPocket
 			// Warns when the last observed record lies more than half an interval before the
 			// stored end time. The halving is integer division, so an interval of 15 gives -7
 			// seconds.
-			if (EndDT2 < EndDT.AddSeconds((double)(-interval / 2)))
+			if (EndDT2 < EndDT.AddSeconds(-interval / 2))
 			{
 				System.Windows.Forms.MessageBox.Show(
 					sonde.globalOptions.GetResString("LogEndWarning", "", "") + Convert.ToChar(13).ToString() + Convert.ToChar(10).ToString() +
@@ -385,7 +385,7 @@ namespace Hydras3LTPocket
 				ts = SelEndDT - SelStartDT;
 				// The end index is the start index plus the selected span in records. For example,
 				// a 30-minute span at 60 s per record adds 30.
-				EndIndex = (int)System.Math.Round((double)StartIndex + ts.TotalSeconds / interval);
+				EndIndex = (int)System.Math.Round(StartIndex + ts.TotalSeconds / interval);
 
 				if (EndIndex > FSize - 1) {
 					EndIndex = FSize - 1;
