@@ -45,7 +45,7 @@ namespace Hydras3LTPocket
 		// im Flash Datenspeicher hinterlegter Endzeitpunkt (entsprechend der Kalibrierung)
 		private DateTime EndDT;
 		// tatsächlicher letzterbeobachteter Zeitpunkt im Datenbereich, i.d.R. > EndDT
-		private DateTime EndDT2;
+		private DateTime LastScanDT;
 		// Datenintervall in Sekunden
 		private int interval;
 		// entspricht der geschätzten Anzahl Datensätze
@@ -111,14 +111,14 @@ namespace Hydras3LTPocket
 			this.sonde = sonde;
 			StartDT = SDT;
 			EndDT = EDT;
-			EndDT2 = EDT2;
+			LastScanDT = EDT2;
 			this.interval = interval;
 			this.ScanCount = ScanCount;
 
 			// Warns when the last observed record lies more than half an interval before the
 			// stored end time. The halving is integer division, so an interval of 15 gives -7
 			// seconds.
-			if (EndDT2 < EndDT.AddSeconds(-interval / 2))
+			if (LastScanDT < EndDT.AddSeconds(-interval / 2))
 			{
 				System.Windows.Forms.MessageBox.Show(
 					sonde.globalOptions.GetResString("LogEndWarning", "", "") + Convert.ToChar(13).ToString() + Convert.ToChar(10).ToString() +
@@ -338,7 +338,7 @@ namespace Hydras3LTPocket
 			DateTime SelStartDT, SelEndDT;
 			TimeSpan ts;
 			int FSize;
-			TLogFilePreviewForm Fvp;
+			TLogFilePreviewForm previewForm;
 
 
 			// With the whole file chosen, both indices stay 0 when handed to the preview.
@@ -397,9 +397,9 @@ namespace Hydras3LTPocket
 				}
 			}
 
-			Fvp = new TLogFilePreviewForm(sonde, FileNr, StartIndex, EndIndex);
-			Fvp.ShowDialog();
-			Fvp.Dispose();
+			previewForm = new TLogFilePreviewForm(sonde, FileNr, StartIndex, EndIndex);
+			previewForm.ShowDialog();
+			previewForm.Dispose();
 
 			this.Close();
 		}
