@@ -568,9 +568,9 @@ namespace Hydras3LTPocket
             Cursor.Current = Cursors.WaitCursor;
 
             // insert ALL parameters now available for this Sonde into the lefthand listbox
-            foreach (TParameterSetup tempsetup in this.sonde.Parameters)
+            foreach (TParameterSetup parameter in this.sonde.Parameters)
             {
-                this.InsertParameterInList(tempsetup, -1);
+                this.InsertParameterInList(parameter, -1);
             }
 
             ArrayList SelectedParameters = new ArrayList();
@@ -629,7 +629,7 @@ namespace Hydras3LTPocket
         {
             TSondeValue LogFileVar = new TSondeValue();
             DateTime TheDT;
-            int prevsecs, interval, circulatorsecs, hours, minutes, seconds;
+            int warmupsecs, interval, circulatorsecs, hours, minutes, seconds;
             TParameterSetup setup;
             String ErrorText = "";
 
@@ -664,10 +664,10 @@ namespace Hydras3LTPocket
             
             // Warmup has no hour combo, so the hour part is dropped: 3725 shows as 02:05. The same
             // applies to the circulator time below.
-            prevsecs = WarmupSeconds;
-            hours = prevsecs / 3600;
-            minutes = (prevsecs - 3600 * hours) / 60;
-            seconds = prevsecs - 3600 * hours - 60 * minutes;
+            warmupsecs = WarmupSeconds;
+            hours = warmupsecs / 3600;
+            minutes = (warmupsecs - 3600 * hours) / 60;
+            seconds = warmupsecs - 3600 * hours - 60 * minutes;
             this.warmupMinuteComboBox.SelectedIndex = minutes;
             this.warmupSecondComboBox.SelectedIndex = seconds;
 
