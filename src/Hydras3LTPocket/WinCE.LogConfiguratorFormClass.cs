@@ -797,8 +797,6 @@ namespace Hydras3LTPocket
                     ref int CirculatorSeconds, ref Boolean Audio)
         {
             // Return all datetime and audio information from GUI
-            bool SettingsChanged = false;
-
             int hours = this.startHourComboBox.SelectedIndex;
             int minutes = this.startMinuteComboBox.SelectedIndex;
             int seconds = this.startSecondComboBox.SelectedIndex;
@@ -826,8 +824,7 @@ namespace Hydras3LTPocket
 
             Audio = this.audioCheckBox.Checked;
 
-            SettingsChanged = true;
-            return SettingsChanged;
+            return true;
         }
 
 
@@ -1154,7 +1151,6 @@ namespace Hydras3LTPocket
             ArrayList retval = new ArrayList();
             string TemplatesStr;
             string TemplateStr;
-            string nametag;
 
             string PathAndFileName = sonde.globalOptions.appPath + "\\LogTemplates.txt";   
             if (File.Exists(PathAndFileName))
@@ -1167,8 +1163,7 @@ namespace Hydras3LTPocket
                 TemplateStr = ToolClass.ExtractAndRemoveTag("TEMPLATE", ref TemplatesStr);
                 while (TemplateStr != "")
                 {
-                    nametag = ToolClass.ExtractTag("NAME", TemplateStr);
-                    retval.Add(nametag);
+                    retval.Add(ToolClass.ExtractTag("NAME", TemplateStr));
                     TemplateStr = ToolClass.ExtractAndRemoveTag("TEMPLATE", ref TemplatesStr);
                 }
 
