@@ -627,7 +627,6 @@ namespace Hydras3LTPocket
         private void ShowLogFileConfig(DateTime StartDT, DateTime StopDT, int IntervalSeconds, int WarmupSeconds, int CirculatorSeconds, bool Audio, System.Collections.ArrayList Handles)
                         
         {
-            TSondeValue LogFileVar = new TSondeValue();
             DateTime TheDT;
             int warmupsecs, interval, circulatorsecs, hours, minutes, seconds;
             TParameterSetup setup;
@@ -844,7 +843,7 @@ namespace Hydras3LTPocket
         {
 
             TStringList ErrorList = new TStringList();
-            int i, j;
+            int i;
             Boolean Empty = true;
 
             i = 0;
@@ -885,20 +884,15 @@ namespace Hydras3LTPocket
 
             if (this.LogFileParamsChanged)
             {
-                j = 0;
-                int inc = this.sonde.LogStatusFiles[LogFileIndex].NoParameters;
-                int inc2 = this.paramListView.Items.Count;
                 // first clear the LogConfigurations of the Parameters selected before
                 for (i = 1; i <= this.sonde.LogStatusFiles[LogFileIndex].NoParameters; i++)
                 {
-                    j++;
                     this.sonde.SetLogFileDeleteParameter(LogFileIndex, sonde.LogFileSetups[LogFileIndex].Parameters[i].Handle);
                 }
 
                 // then assign the new LogConfigurations to the parameters
                 for (i = 0; i < this.paramListView.Items.Count; i++)
                 {
-                    j++;
                     if (this.paramListView.Items[i].Checked)
                     {
                         Setup = GetParameterSetupByListIndex(i);
