@@ -303,8 +303,7 @@ namespace PPC_Serial
                 return false;
             else
             {
-                string strException = String.Format("CreateFile Failed: {0}", iError);
-                throw new SerialException(strException);
+                throw new SerialException(String.Format("CreateFile Failed: {0}", iError));
             }
         }
         // Set before configuring, so Close can release the handle if a later step throws.
@@ -362,8 +361,7 @@ namespace PPC_Serial
         m_SerialSender.Open();
 
         //Listen to incoming data, use a separate thread due busy waiting
-        ThreadStart DelegatetoListen = new ThreadStart(m_SerialReceiver.Listen);
-        m_ReceiveThread = new Thread(DelegatetoListen);
+        m_ReceiveThread = new Thread(new ThreadStart(m_SerialReceiver.Listen));
         // A background thread does not keep the program running after its last window closes.
         m_ReceiveThread.IsBackground = true;
 
