@@ -21,7 +21,7 @@ namespace PPC_Serial
         private IntPtr m_hPort = new IntPtr(INVALID_HANDLE_VALUE);
 
         private byte[] m_Buffer;
-        private uint m_intBufferSize = 1024;
+        private uint m_BufferSize = 1024;
 
         // für Threading
         private ReceiveStatus m_ReceiveStatus = ReceiveStatus.idle;
@@ -40,18 +40,18 @@ namespace PPC_Serial
         }
 
         /// <summary>
-        /// Call before Open. Open sizes the buffer from intBufferSize, and Listen passes that same
+        /// Call before Open. Open sizes the buffer from bufferSize, and Listen passes that same
         /// size to ReadFile.
         /// </summary>
-        public void Init(IntPtr hPort, uint intBufferSize)
+        public void Init(IntPtr hPort, uint bufferSize)
         {
             m_hPort = hPort;
-            m_intBufferSize = intBufferSize;
+            m_BufferSize = bufferSize;
         }
 
         public void Open()
         {
-            m_Buffer = new byte[m_intBufferSize];
+            m_Buffer = new byte[m_BufferSize];
             m_ReceiveStatus = ReceiveStatus.receiving;
         }
 
@@ -78,7 +78,7 @@ namespace PPC_Serial
 
                     BytesRead = 0;
 
-                    CommAPI.ReadFile(m_hPort, m_Buffer, m_intBufferSize, ref BytesRead);
+                    CommAPI.ReadFile(m_hPort, m_Buffer, m_BufferSize, ref BytesRead);
                     if (BytesRead > 0 && DataReceived != null)
                     {
                         // The same buffer is refilled on every pass, so handlers must copy the
