@@ -64,14 +64,14 @@ class ModbusEx : Exception
     public ModbusEx(byte code) { Code = code; }
 }
 
-class W
+class ReplyWriter
 {
-    public List<byte> L = new List<byte>();
-    public W B(params byte[] b) { L.AddRange(b); return this; }
-    public W S(string s, int n) { byte[] b = Sonde.Latin1.GetBytes(s); for (int i = 0; i < n; i++) L.Add(i < b.Length ? b[i] : (byte)0); return this; }
-    public W U16(int v) => B((byte)v, (byte)(v >> 8));
-    public W U32(long v) => B(BitConverter.GetBytes((uint)v));
-    public W F(double v) => B(BitConverter.GetBytes((float)v));
+    public List<byte> Bytes = new List<byte>();
+    public ReplyWriter Add(params byte[] b) { Bytes.AddRange(b); return this; }
+    public ReplyWriter Text(string s, int n) { byte[] b = Sonde.Latin1.GetBytes(s); for (int i = 0; i < n; i++) Bytes.Add(i < b.Length ? b[i] : (byte)0); return this; }
+    public ReplyWriter U16(int v) => Add((byte)v, (byte)(v >> 8));
+    public ReplyWriter U32(long v) => Add(BitConverter.GetBytes((uint)v));
+    public ReplyWriter Float(double v) => Add(BitConverter.GetBytes((float)v));
 }
 
 static class Sonde
@@ -165,12 +165,12 @@ static class Sonde
     }
 
     // A variable's record fills the reply data up to 251 bytes after the prefix already in w.
-    static W VarRec(W w, Var v)
+    static ReplyWriter VarRec(ReplyWriter w, Var v)
     {
-        int prompt = 251 - w.L.Count - 119;
-        return w.S(v.Full, 33).S(v.Abbr, 9).S(v.Units, 9).S(v.Fmt, 9).B(v.Val).S(v.Range, 43).S(v.Prompt, prompt);
+        int prompt = 251 - w.Bytes.Count - 119;
+        return w.Text(v.Full, 33).Text(v.Abbr, 9).Text(v.Units, 9).Text(v.Fmt, 9).Add(v.Val).Text(v.Range, 43).Text(v.Prompt, prompt);
     }
-    static W ParamRec(W w, Param p) => w.U16(p.H).S(p.Full, 33).S(p.Abbr, 9).S(p.Units, 9).S(p.Range, 32).S(p.Fmt, 9).S(p.Fmt, 9).B(0);
+    static ReplyWriter ParamRec(ReplyWriter w, Param p) => w.U16(p.H).Text(p.Full, 33).Text(p.Abbr, 9).Text(p.Units, 9).Text(p.Range, 32).Text(p.Fmt, 9).Text(p.Fmt, 9).Add(0);
     static long Get(LogFile f, string abbr) => (long)f.Setup.First(v => v.Abbr == abbr).Get();
 
     // Files that are enabled log a scan every interval from their start until their stop time.
@@ -180,66 +180,66 @@ static class Sonde
             f.Scans = (int)Math.Max(f.Scans, (Math.Min(Clock, Get(f, "Stop DT")) - Get(f, "Start DT")) / Get(f, "Interval") + 1);
     }
 
-    static W Answer(byte f, byte[] d)
+    static ReplyWriter Answer(byte f, byte[] d)
     {
-        W w = new W();
+        ReplyWriter w = new ReplyWriter();
         if (f == 65)
         {
             if (Str(d, 1, d.Length) != Password) throw new ModbusEx(3);
             LoggedIn = true;
-            return w.B(d[0]);
+            return w.Add(d[0]);
         }
         if (f == 17)
-            return w.B((byte)SlaveVars[6].Get(), 0xFF).S("Stand-in", 16).S("Multiprobe", 16).S("000042", 16).S("3.40", 8).S("1.02", 8);
+            return w.Add((byte)SlaveVars[6].Get(), 0xFF).Text("Stand-in", 16).Text("Multiprobe", 16).Text("000042", 16).Text("3.40", 8).Text("1.02", 8);
         if (!LoggedIn) throw new ModbusEx(1);
         Log();
         switch (f)
         {
             case 66: LoggedIn = false; return w;
-            case 67: foreach (string p in Passwords) w.S(p, 9); return w;
-            case 68: Passwords[d[0] - 1] = Str(d, 1, 9); return w.B(Part(d, 0, 10));
+            case 67: foreach (string p in Passwords) w.Text(p, 9); return w;
+            case 68: Passwords[d[0] - 1] = Str(d, 1, 9); return w.Add(Part(d, 0, 10));
             case 70:
-                if (d[0] == 0) return w.B(0, (byte)SlaveVars.Count);
+                if (d[0] == 0) return w.Add(0, (byte)SlaveVars.Count);
                 SlaveVars[0].Set(Clock);
-                return VarRec(w.B(d[0]), SlaveVars[d[0] - 1]);
+                return VarRec(w.Add(d[0]), SlaveVars[d[0] - 1]);
             case 71:
                 {
                     Var v = Find(SlaveVars, d, 0);
                     Store(v, Part(d, 18, 16));
                     if (v == SlaveVars[0]) Offset += (long)v.Get() - Clock;
-                    return w.B(Part(d, 0, 18));
+                    return w.Add(Part(d, 0, 18));
                 }
-            case 72: return d[0] == 0 ? w.B(0, (byte)Params.Count) : ParamRec(w.B(d[0]), Params[d[0] - 1]);
+            case 72: return d[0] == 0 ? w.Add(0, (byte)Params.Count) : ParamRec(w.Add(d[0]), Params[d[0] - 1]);
             case 73:
             case 75:
                 {
                     List<Var> vars = f == 73 ? ByHandle(d[0] | d[1] << 8).Vars : ByHandle(d[0] | d[1] << 8).Cals;
-                    return d[2] == 0 ? w.B(d[0], d[1], 0, (byte)vars.Count) : VarRec(w.B(d[0], d[1], d[2]), vars[d[2] - 1]);
+                    return d[2] == 0 ? w.Add(d[0], d[1], 0, (byte)vars.Count) : VarRec(w.Add(d[0], d[1], d[2]), vars[d[2] - 1]);
                 }
-            case 74: Store(Find(ByHandle(d[0] | d[1] << 8).Vars, d, 2), Part(d, 20, 16)); return w.B(Part(d, 0, 20));
+            case 74: Store(Find(ByHandle(d[0] | d[1] << 8).Vars, d, 2), Part(d, 20, 16)); return w.Add(Part(d, 0, 20));
             case 76:
                 for (int at = 2; at + 34 <= d.Length; at += 34)
                     Store(Find(ByHandle(d[0] | d[1] << 8).Cals, d, at), Part(d, at + 18, 16));
-                return w.B(d[0], d[1]);
+                return w.Add(d[0], d[1]);
             case 77:
-                w.B(d[0], d[1]);
-                foreach (Param p in Params) w.B(0).F(Live(p, Clock));
+                w.Add(d[0], d[1]);
+                foreach (Param p in Params) w.Add(0).Float(Live(p, Clock));
                 return w;
             case 78:
                 {
                     long used = Files.Sum(x => (long)x.Scans * (4 + 5 * x.Params.Count)), full = 1000000;
                     long pct = (long)Live(ByHandle(51), Clock), days = (long)(BatteryAh * 15 * pct / 100);
                     if (d[0] == 0)
-                        return w.B(0, 1, (byte)Files.Count, (byte)SlaveVars[10].Get()).U32(full).U32(full - used).U32(365)
+                        return w.Add(0, 1, (byte)Files.Count, (byte)SlaveVars[10].Get()).U32(full).U32(full - used).U32(365)
                             .U32(BatteryType == 0 ? pct : 0).U32(BatteryType == 0 ? days : 0).U32(BatteryType == 1 ? pct : 0).U32(BatteryType == 1 ? days : 0);
                     LogFile x = Files[d[0] - 1];
-                    return w.B(d[0], x.H, (byte)(x.Type | (x.Disabled ? 0x80 : 0))).S(x.Name, 33).U32(x.SetupDT)
-                        .U32((long)x.Scans * (4 + 5 * x.Params.Count)).U32(x.Scans).B((byte)x.Params.Count, (byte)x.Setup.Count);
+                    return w.Add(d[0], x.H, (byte)(x.Type | (x.Disabled ? 0x80 : 0))).Text(x.Name, 33).U32(x.SetupDT)
+                        .U32((long)x.Scans * (4 + 5 * x.Params.Count)).U32(x.Scans).Add((byte)x.Params.Count, (byte)x.Setup.Count);
                 }
             case 79:
                 {
                     LogFile x = FileByHandle(d[0]);
-                    w.B(d[0], d[1], d[2]);
+                    w.Add(d[0], d[1], d[2]);
                     return d[1] == 0 ? VarRec(w, x.Setup[d[2] - 1]) : ParamRec(w, ByHandle(x.Params[d[2] - 1]));
                 }
             case 80:
@@ -251,18 +251,18 @@ static class Sonde
                         x.Type = d[1];
                         x.Disabled = true;
                         Files.Add(x);
-                        return w.B(0, x.H);
-                    case 1: FileByHandle(d[1]).Disabled = false; return w.B(d[0], d[1]);
-                    case 2: FileByHandle(d[1]).Disabled = true; return w.B(d[0], d[1]);
+                        return w.Add(0, x.H);
+                    case 1: FileByHandle(d[1]).Disabled = false; return w.Add(d[0], d[1]);
+                    case 2: FileByHandle(d[1]).Disabled = true; return w.Add(d[0], d[1]);
                     case 3:
                         Store(Find(FileByHandle(d[1]).Setup, d, 2), Part(d, 20, 16));
                         FileByHandle(d[1]).SetupDT = Clock;
-                        return w.B(Part(d, 0, 20));
+                        return w.Add(Part(d, 0, 20));
                     case 4:
                         if (!FileByHandle(d[1]).Params.Contains(ByHandle(d[2] | d[3] << 8).H))
                             FileByHandle(d[1]).Params.Add(ByHandle(d[2] | d[3] << 8).H);
-                        return w.B(Part(d, 0, 4));
-                    case 5: FileByHandle(d[1]).Params.Remove((ushort)(d[2] | d[3] << 8)); return w.B(Part(d, 0, 4));
+                        return w.Add(Part(d, 0, 4));
+                    case 5: FileByHandle(d[1]).Params.Remove((ushort)(d[2] | d[3] << 8)); return w.Add(Part(d, 0, 4));
                 }
                 throw new ModbusEx(1);
             case 81:
@@ -272,38 +272,38 @@ static class Sonde
                     {
                         long t = (uint)(d[2] | d[3] << 8 | d[5] << 16 | d[4] << 24);
                         long k = Math.Max(0, (t - Get(x, "Start DT") + Get(x, "Interval") - 1) / Get(x, "Interval"));
-                        return w.B(d[0], d[1], d[2], (byte)(k < x.Scans ? 0x80 : 0), (byte)(k >> 16), (byte)(k >> 8), (byte)k, 0, 0, 0);
+                        return w.Add(d[0], d[1], d[2], (byte)(k < x.Scans ? 0x80 : 0), (byte)(k >> 16), (byte)(k >> 8), (byte)k, 0, 0, 0);
                     }
                     int scan = d[2] | d[3] << 8 | d[4] << 16;
                     if (scan >= x.Scans) throw new ModbusEx(2);
                     long time = Get(x, "Start DT") + scan * Get(x, "Interval");
-                    w.B(Part(d, 0, 6)).B((byte)x.Params.Count).U32(time);
-                    foreach (ushort h in x.Params) w.B(0).F(Live(ByHandle(h), time));
+                    w.Add(Part(d, 0, 6)).Add((byte)x.Params.Count).U32(time);
+                    foreach (ushort h in x.Params) w.Add(0).Float(Live(ByHandle(h), time));
                     return w;
                 }
-            case 82: Files.Remove(FileByHandle(d[0])); return w.B(d[0]);
+            case 82: Files.Remove(FileByHandle(d[0])); return w.Add(d[0]);
             case 99:
                 if (d[0] >= Drivers.Length) throw new ModbusEx(2);
-                return w.B(d[0]).S(Drivers[d[0]].Substring(0, Drivers[d[0]].LastIndexOf(' ')).PadRight(16), 16)
-                    .S(Drivers[d[0]].Substring(Drivers[d[0]].LastIndexOf(' ') + 1).PadRight(9), 9);
+                return w.Add(d[0]).Text(Drivers[d[0]].Substring(0, Drivers[d[0]].LastIndexOf(' ')).PadRight(16), 16)
+                    .Text(Drivers[d[0]].Substring(Drivers[d[0]].LastIndexOf(' ') + 1).PadRight(9), 9);
             case 100: return w;
             case 102:
                 {
                     float ah = BitConverter.ToSingle(d, 1), start = BitConverter.ToSingle(d, 5), end = BitConverter.ToSingle(d, 9);
                     if (d[0] > 1 || ah <= 0 || start <= end) throw new ModbusEx(3);
                     BatteryType = d[0]; BatteryAh = ah; BatteryStartV = start; BatteryEndV = end;
-                    return w.B(d[0]);
+                    return w.Add(d[0]);
                 }
             case 103:
-                if (d.Length == 0) return w.B(Display.ToArray());
+                if (d.Length == 0) return w.Add(Display.ToArray());
                 if (d.Length > 14 || d.Any(n => n < 1 || n > Params.Count)) throw new ModbusEx(3);
                 Display = d.ToList();
                 return w;
             case 105:
-                if (d[0] == 255) return w.B(DateFormat, Delimiter);
+                if (d[0] == 255) return w.Add(DateFormat, Delimiter);
                 if (d[0] > 2 || d[1] > 1) throw new ModbusEx(3);
                 DateFormat = d[0]; Delimiter = d[1];
-                return w.B(d[0], d[1]);
+                return w.Add(d[0], d[1]);
         }
         throw new ModbusEx(1);
     }
@@ -324,7 +324,7 @@ static class Sonde
         List<byte> r = new List<byte> { req[0], req[1] };
         try
         {
-            List<byte> data = Answer(req[1], req.Skip(2).Take(req.Count - 4).ToArray()).L;
+            List<byte> data = Answer(req[1], req.Skip(2).Take(req.Count - 4).ToArray()).Bytes;
             r.Add((byte)data.Count);
             r.AddRange(data);
         }
