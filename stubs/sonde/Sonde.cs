@@ -41,7 +41,7 @@ class Var
 
 class Param
 {
-    public ushort H;
+    public ushort Handle;
     public string Full, Abbr, Units, Range, Fmt;
     public double Base, Amp;
     public List<Var> Vars = new List<Var>(), Cals = new List<Var>();
@@ -49,7 +49,7 @@ class Param
 
 class LogFile
 {
-    public byte H, Type;
+    public byte Handle, Type;
     public string Name;
     public bool Disabled;
     public long SetupDT;
@@ -102,35 +102,35 @@ static class Sonde
         new Var("Log files", "Files", "", "U", 1, 9, "1 File\n3 Files\n9 Files", 3) };
 
     static List<Param> Params = new List<Param> {
-        new Param { H = 1, Full = "Temperature", Abbr = "Temp", Units = "\u00f8C", Range = "-5.00 to 50.00", Fmt = "5.2F", Base = 12, Amp = 3,
+        new Param { Handle = 1, Full = "Temperature", Abbr = "Temp", Units = "\u00f8C", Range = "-5.00 to 50.00", Fmt = "5.2F", Base = 12, Amp = 3,
             Vars = { new Var("Filter", "Filter", "", "U", 0, 2, "Filter (0:None 1:Low 2:High)", 1) },
             Cals = { new Var("Offset", "Offset", "\u00f8C", "5.2F", -5, 5, "-5.00 to 5.00", 0) } },
-        new Param { H = 18, Full = "Depth", Abbr = "Depth", Units = "m", Range = "0.00 to 100.00", Fmt = "6.2F", Base = 5, Amp = 0.5,
+        new Param { Handle = 18, Full = "Depth", Abbr = "Depth", Units = "m", Range = "0.00 to 100.00", Fmt = "6.2F", Base = 5, Amp = 0.5,
             Vars = { new Var("Water density", "Density", "kg/l", "5.3F", 0.9, 1.1, "0.900 to 1.100", 1) },
             Cals = { new Var("Zero offset", "Offset", "m", "6.2F", -10, 10, "-10.00 to 10.00", 0) } },
-        new Param { H = 21, Full = "Int. battery", Abbr = "IBatt", Units = "V", Range = "0.0 to 20.0", Fmt = "4.1F", Base = 12.2, Amp = 0.2 },
-        new Param { H = 51, Full = "Int. battery", Abbr = "IBatt", Units = "%", Range = "0 to 100", Fmt = "3.0F" },
-        new Param { H = 35, Full = "pH", Abbr = "pH", Units = "pH", Range = "0.00 to 14.00", Fmt = "5.2F", Base = 7.2, Amp = 0.3,
+        new Param { Handle = 21, Full = "Int. battery", Abbr = "IBatt", Units = "V", Range = "0.0 to 20.0", Fmt = "4.1F", Base = 12.2, Amp = 0.2 },
+        new Param { Handle = 51, Full = "Int. battery", Abbr = "IBatt", Units = "%", Range = "0 to 100", Fmt = "3.0F" },
+        new Param { Handle = 35, Full = "pH", Abbr = "pH", Units = "pH", Range = "0.00 to 14.00", Fmt = "5.2F", Base = 7.2, Amp = 0.3,
             Vars = { new Var("Temp. compensation", "TempComp", "", "U", 0, 1, "Temp. compensation (ON/OFF)", 1) },
             Cals = { new Var("Offset", "Offset", "pH", "5.2F", -2, 2, "-2.00 to 2.00", 0), new Var("Slope", "Slope", "%", "5.1F", 80, 120, "80.0 to 120.0", 100) } },
-        new Param { H = 36, Full = "pH mV", Abbr = "pHmV", Units = "mV", Range = "-600 to 600", Fmt = "5.1F" },
-        new Param { H = 8, Full = "Specific conductance", Abbr = "SpCond", Units = "uS/cm", Range = "0 to 100000", Fmt = "7.1F", Base = 450, Amp = 20,
+        new Param { Handle = 36, Full = "pH mV", Abbr = "pHmV", Units = "mV", Range = "-600 to 600", Fmt = "5.1F" },
+        new Param { Handle = 8, Full = "Specific conductance", Abbr = "SpCond", Units = "uS/cm", Range = "0 to 100000", Fmt = "7.1F", Base = 450, Amp = 20,
             Vars = { new Var("Temp. coefficient", "TempCo", "%/\u00f8C", "4.2F", 0, 4, "0.00 to 4.00", 1.91) },
             Cals = { new Var("Slope", "Slope", "%", "5.1F", 50, 150, "50.0 to 150.0", 100) } },
-        new Param { H = 12, Full = "Dissolved oxygen", Abbr = "DO%", Units = "%Sat", Range = "0.0 to 500.0", Fmt = "5.1F", Base = 98, Amp = 4,
+        new Param { Handle = 12, Full = "Dissolved oxygen", Abbr = "DO%", Units = "%Sat", Range = "0.0 to 500.0", Fmt = "5.1F", Base = 98, Amp = 4,
             Vars = { new Var("Salinity", "Salinity", "ppt", "4.1F", 0, 70, "0.0 to 70.0", 0) },
             Cals = { new Var("Slope", "Slope", "%", "5.1F", 50, 150, "50.0 to 150.0", 100) } },
-        new Param { H = 2, Full = "Temperature", Abbr = "Temp", Units = "\u00f8F", Range = "23.00 to 122.00", Fmt = "5.2F" },
-        new Param { H = 3, Full = "Temperature", Abbr = "Temp", Units = "\u00f8K", Range = "268.15 to 323.15", Fmt = "6.2F" },
-        new Param { H = 22, Full = "Ext. battery", Abbr = "EBatt", Units = "V", Range = "0.0 to 20.0", Fmt = "4.1F", Base = 11.8, Amp = 0.1 },
-        new Param { H = 52, Full = "Ext. battery", Abbr = "EBatt", Units = "%", Range = "0 to 100", Fmt = "3.0F" } };
+        new Param { Handle = 2, Full = "Temperature", Abbr = "Temp", Units = "\u00f8F", Range = "23.00 to 122.00", Fmt = "5.2F" },
+        new Param { Handle = 3, Full = "Temperature", Abbr = "Temp", Units = "\u00f8K", Range = "268.15 to 323.15", Fmt = "6.2F" },
+        new Param { Handle = 22, Full = "Ext. battery", Abbr = "EBatt", Units = "V", Range = "0.0 to 20.0", Fmt = "4.1F", Base = 11.8, Amp = 0.1 },
+        new Param { Handle = 52, Full = "Ext. battery", Abbr = "EBatt", Units = "%", Range = "0 to 100", Fmt = "3.0F" } };
 
     static List<byte> Display = new List<byte> { 1, 2, 5, 7, 8 };
     static string[] Drivers = { "Temp/Depth 1.10", "pH/ORP 2.03", "Conductivity 1.21", "Optical DO 1.05" };
     static List<LogFile> Files = new List<LogFile>();
 
     static LogFile NewFile(byte h, string name, long start, long stop, int interval, params ushort[] ps) => new LogFile {
-        H = h, Type = 4, Name = name, SetupDT = start, Params = ps.ToList(), Setup = new List<Var> {
+        Handle = h, Type = 4, Name = name, SetupDT = start, Params = ps.ToList(), Setup = new List<Var> {
             new Var("Start date/time", "Start DT", "", "LU", 0, uint.MaxValue, "", start),
             new Var("Stop date/time", "Stop DT", "", "LU", 0, uint.MaxValue, "", stop),
             new Var("Log interval", "Interval", "s", "LU", 1, 86400, "1 to 86400", interval),
@@ -141,8 +141,8 @@ static class Sonde
     static Var Find(List<Var> vars, byte[] d, int at) =>
         vars.First(v => v.Abbr == Str(d, at, 9) && v.Units == Str(d, at + 9, 9));
     static string Str(byte[] d, int at, int n) => Latin1.GetString(d, at, Math.Min(n, d.Length - at)).Split('\0')[0];
-    static Param ByHandle(int h) => Params.First(p => p.H == h);
-    static LogFile FileByHandle(byte h) => Files.First(f => f.H == h);
+    static Param ByHandle(int h) => Params.First(p => p.Handle == h);
+    static LogFile FileByHandle(byte h) => Files.First(f => f.Handle == h);
     static byte[] Part(byte[] d, int at, int n) => d.Skip(at).Take(n).ToArray();
 
     static void Store(Var v, byte[] val)
@@ -154,11 +154,11 @@ static class Sonde
 
     static double Live(Param p, long t)
     {
-        double v = p.H == 2 ? Live(ByHandle(1), t) * 1.8 + 32
-            : p.H == 3 ? Live(ByHandle(1), t) + 273.15
-            : p.H == 36 ? (7 - Live(ByHandle(35), t)) * 59
-            : p.H == 51 || p.H == 52 ? Math.Max(0, Math.Min(100, (Live(ByHandle(p.H - 30), t) - BatteryEndV) / (BatteryStartV - BatteryEndV) * 100))
-            : p.Base + p.Amp * Math.Sin(t / 300.0 + p.H);
+        double v = p.Handle == 2 ? Live(ByHandle(1), t) * 1.8 + 32
+            : p.Handle == 3 ? Live(ByHandle(1), t) + 273.15
+            : p.Handle == 36 ? (7 - Live(ByHandle(35), t)) * 59
+            : p.Handle == 51 || p.Handle == 52 ? Math.Max(0, Math.Min(100, (Live(ByHandle(p.Handle - 30), t) - BatteryEndV) / (BatteryStartV - BatteryEndV) * 100))
+            : p.Base + p.Amp * Math.Sin(t / 300.0 + p.Handle);
         foreach (Var c in p.Cals)
             v = c.Abbr == "Slope" ? v * c.Get() / 100 : v + c.Get();
         return v;
@@ -170,7 +170,7 @@ static class Sonde
         int prompt = 251 - w.Bytes.Count - 119;
         return w.Text(v.Full, 33).Text(v.Abbr, 9).Text(v.Units, 9).Text(v.Fmt, 9).Add(v.Val).Text(v.Range, 43).Text(v.Prompt, prompt);
     }
-    static ReplyWriter ParamRec(ReplyWriter w, Param p) => w.U16(p.H).Text(p.Full, 33).Text(p.Abbr, 9).Text(p.Units, 9).Text(p.Range, 32).Text(p.Fmt, 9).Text(p.Fmt, 9).Add(0);
+    static ReplyWriter ParamRec(ReplyWriter w, Param p) => w.U16(p.Handle).Text(p.Full, 33).Text(p.Abbr, 9).Text(p.Units, 9).Text(p.Range, 32).Text(p.Fmt, 9).Text(p.Fmt, 9).Add(0);
     static long Get(LogFile f, string abbr) => (long)f.Setup.First(v => v.Abbr == abbr).Get();
 
     // Files that are enabled log a scan every interval from their start until their stop time.
@@ -233,7 +233,7 @@ static class Sonde
                         return w.Add(0, 1, (byte)Files.Count, (byte)SlaveVars[10].Get()).U32(full).U32(full - used).U32(365)
                             .U32(BatteryType == 0 ? pct : 0).U32(BatteryType == 0 ? days : 0).U32(BatteryType == 1 ? pct : 0).U32(BatteryType == 1 ? days : 0);
                     LogFile x = Files[d[0] - 1];
-                    return w.Add(d[0], x.H, (byte)(x.Type | (x.Disabled ? 0x80 : 0))).Text(x.Name, 33).U32(x.SetupDT)
+                    return w.Add(d[0], x.Handle, (byte)(x.Type | (x.Disabled ? 0x80 : 0))).Text(x.Name, 33).U32(x.SetupDT)
                         .U32((long)x.Scans * (4 + 5 * x.Params.Count)).U32(x.Scans).Add((byte)x.Params.Count, (byte)x.Setup.Count);
                 }
             case 79:
@@ -247,11 +247,11 @@ static class Sonde
                 {
                     case 0:
                         if (Files.Count >= 9) throw new ModbusEx(3);
-                        LogFile x = NewFile((byte)(Files.Max(y => (int?)y.H).GetValueOrDefault() + 1), Str(d, 2, 33), Clock, Unset, 60);
+                        LogFile x = NewFile((byte)(Files.Max(y => (int?)y.Handle).GetValueOrDefault() + 1), Str(d, 2, 33), Clock, Unset, 60);
                         x.Type = d[1];
                         x.Disabled = true;
                         Files.Add(x);
-                        return w.Add(0, x.H);
+                        return w.Add(0, x.Handle);
                     case 1: FileByHandle(d[1]).Disabled = false; return w.Add(d[0], d[1]);
                     case 2: FileByHandle(d[1]).Disabled = true; return w.Add(d[0], d[1]);
                     case 3:
@@ -259,8 +259,8 @@ static class Sonde
                         FileByHandle(d[1]).SetupDT = Clock;
                         return w.Add(Part(d, 0, 20));
                     case 4:
-                        if (!FileByHandle(d[1]).Params.Contains(ByHandle(d[2] | d[3] << 8).H))
-                            FileByHandle(d[1]).Params.Add(ByHandle(d[2] | d[3] << 8).H);
+                        if (!FileByHandle(d[1]).Params.Contains(ByHandle(d[2] | d[3] << 8).Handle))
+                            FileByHandle(d[1]).Params.Add(ByHandle(d[2] | d[3] << 8).Handle);
                         return w.Add(Part(d, 0, 4));
                     case 5: FileByHandle(d[1]).Params.Remove((ushort)(d[2] | d[3] << 8)); return w.Add(Part(d, 0, 4));
                 }
