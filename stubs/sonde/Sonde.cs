@@ -180,20 +180,20 @@ static class Sonde
             f.Scans = (int)Math.Max(f.Scans, (Math.Min(Clock, Get(f, "Stop DT")) - Get(f, "Start DT")) / Get(f, "Interval") + 1);
     }
 
-    static ReplyWriter Answer(byte f, byte[] d)
+    static ReplyWriter Answer(byte functionCode, byte[] d)
     {
         ReplyWriter w = new ReplyWriter();
-        if (f == 65)
+        if (functionCode == 65)
         {
             if (Str(d, 1, d.Length) != Password) throw new ModbusEx(3);
             LoggedIn = true;
             return w.Add(d[0]);
         }
-        if (f == 17)
+        if (functionCode == 17)
             return w.Add((byte)SlaveVars[6].Get(), 0xFF).Text("Stand-in", 16).Text("Multiprobe", 16).Text("000042", 16).Text("3.40", 8).Text("1.02", 8);
         if (!LoggedIn) throw new ModbusEx(1);
         Log();
-        switch (f)
+        switch (functionCode)
         {
             case 66: LoggedIn = false; return w;
             case 67: foreach (string p in Passwords) w.Text(p, 9); return w;
@@ -213,7 +213,7 @@ static class Sonde
             case 73:
             case 75:
                 {
-                    List<Var> vars = f == 73 ? ByHandle(d[0] | d[1] << 8).Vars : ByHandle(d[0] | d[1] << 8).Cals;
+                    List<Var> vars = functionCode == 73 ? ByHandle(d[0] | d[1] << 8).Vars : ByHandle(d[0] | d[1] << 8).Cals;
                     return d[2] == 0 ? w.Add(d[0], d[1], 0, (byte)vars.Count) : VarRec(w.Add(d[0], d[1], d[2]), vars[d[2] - 1]);
                 }
             case 74: Store(Find(ByHandle(d[0] | d[1] << 8).Vars, d, 2), Part(d, 20, 16)); return w.Add(Part(d, 0, 20));
@@ -362,15 +362,15 @@ static class Sonde
         Log();
         // O_RDWR | O_NOCTTY. The slave side stays open here, so it keeps raw mode and the program
         // can close and reopen the port without the master seeing a hang-up.
-        int m = posix_openpt(2 | 0x100);
-        grantpt(m);
-        unlockpt(m);
-        string pts = Marshal.PtrToStringAnsi(ptsname(m));
-        int s = open(pts, 2 | 0x100);
+        int master = posix_openpt(2 | 0x100);
+        grantpt(master);
+        unlockpt(master);
+        string pts = Marshal.PtrToStringAnsi(ptsname(master));
+        int slave = open(pts, 2 | 0x100);
         byte[] t = new byte[256];
-        tcgetattr(s, t);
+        tcgetattr(slave, t);
         cfmakeraw(t);
-        tcsetattr(s, 0, t);
+        tcsetattr(slave, 0, t);
         unlink(link);
         symlink(pts, link);
         Console.WriteLine(link + " -> " + pts);
@@ -379,16 +379,16 @@ static class Sonde
         while (true)
         {
             // A frame ends with a pause on the line.
-            PollFd p = new PollFd { fd = m, events = 1 };
+            PollFd p = new PollFd { fd = master, events = 1 };
             if (poll(ref p, 1, req.Count == 0 ? -1 : 20) > 0)
             {
-                req.AddRange(buf.Take((int)read(m, buf, (IntPtr)buf.Length)));
+                req.AddRange(buf.Take((int)read(master, buf, (IntPtr)buf.Length)));
                 continue;
             }
             if (req.Count >= 4 && Crc(req, req.Count - 2) == (req[req.Count - 2] | req[req.Count - 1] << 8) && req[0] == (byte)SlaveVars[6].Get())
             {
                 byte[] r = Reply(req);
-                write(m, r, (IntPtr)r.Length);
+                write(master, r, (IntPtr)r.Length);
             }
             req.Clear();
         }
