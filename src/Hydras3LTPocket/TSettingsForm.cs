@@ -878,25 +878,25 @@ namespace Hydras3LTPocket
 
         private void DisplaySettings()
         {
-            int slaveVariablesIndexFromArray1 = this.sonde.GetSlaveVariablesIndexFromArray("Circltr", "");
-            if (slaveVariablesIndexFromArray1 > 0)
+            int circIndex = this.sonde.GetSlaveVariablesIndexFromArray("Circltr", "");
+            if (circIndex > 0)
             {
                 // A value of 1 means the circulator is running, so only the stop button is
                 // enabled.
-                bool flag = (int) this.sonde.SlaveVariables[slaveVariablesIndexFromArray1].CurrentValue.AsByte == 1;
-                this.circStartButton.Enabled = !flag;
-                this.circStopButton.Enabled = flag;
+                bool circRunning = (int) this.sonde.SlaveVariables[circIndex].CurrentValue.AsByte == 1;
+                this.circStartButton.Enabled = !circRunning;
+                this.circStopButton.Enabled = circRunning;
             }
-            int slaveVariablesIndexFromArray2 = this.sonde.GetSlaveVariablesIndexFromArray("Audio", "");
-            if (slaveVariablesIndexFromArray2 > 0)
+            int audioIndex = this.sonde.GetSlaveVariablesIndexFromArray("Audio", "");
+            if (audioIndex > 0)
             {
                 // Audio byte 0 means off, so only the on button is enabled.
-                this.audioOnButton.Enabled = (int) this.sonde.SlaveVariables[slaveVariablesIndexFromArray2].CurrentValue.AsByte == 0;
+                this.audioOnButton.Enabled = (int) this.sonde.SlaveVariables[audioIndex].CurrentValue.AsByte == 0;
                 this.audioOffButton.Enabled = !this.audioOnButton.Enabled;
             }
-            int slaveVariablesIndexFromArray3 = this.sonde.GetSlaveVariablesIndexFromArray("SiteID", "");
-            if (slaveVariablesIndexFromArray3 > 0)
-                this.instrumentIDTextBox.Text = this.sonde.globalOptions.EightBitToUnicode(this.sonde.SlaveVariables[slaveVariablesIndexFromArray3].CurrentValue.AsString);
+            int siteIDIndex = this.sonde.GetSlaveVariablesIndexFromArray("SiteID", "");
+            if (siteIDIndex > 0)
+                this.instrumentIDTextBox.Text = this.sonde.globalOptions.EightBitToUnicode(this.sonde.SlaveVariables[siteIDIndex].CurrentValue.AsString);
             // The button stays disabled until the user edits the ID. Filling the box above fires
             // TextChanged, so it is disabled again here.
             this.setIDButton.Enabled = false;
@@ -916,12 +916,12 @@ namespace Hydras3LTPocket
             else
                 this.baudrateComboBox.SelectedIndex = 1;
             this.modbusAddressUpDown.Value = (Decimal) this.sonde.GetSlaveVariableValue("HYDBUS", "Address").AsByte;
-            char asCharacter = this.sonde.GetSlaveVariableValue("SDI-12", "Address").AsCharacter;
-            this.SDIEnabledCheckBox.Checked = asCharacter != 'X';
+            char sdiAddress = this.sonde.GetSlaveVariableValue("SDI-12", "Address").AsCharacter;
+            this.SDIEnabledCheckBox.Checked = sdiAddress != 'X';
             // 88 is the ASCII code of 'X', which the sonde uses to mean SDI-12 is disabled. Any
             // other character is taken as an ASCII digit, so '3' gives address 3.
-            if ((int) asCharacter != 88)
-                this.SDIAddressUpDown.Value = (Decimal) ((int) Convert.ToByte(asCharacter) - 48);
+            if ((int) sdiAddress != 88)
+                this.SDIAddressUpDown.Value = (Decimal) ((int) Convert.ToByte(sdiAddress) - 48);
             this.SDIDelayUpDown.Value = (Decimal) this.sonde.GetSlaveVariableValue("SDI-12", "Delay").AsByte;
             // Continuous mode exists only from firmware 3.15 onward. Older firmware keeps the box
             // hidden and unchecked.
@@ -937,12 +937,12 @@ namespace Hydras3LTPocket
             // batterySaveSettingsbutton_Click checks the same limit.
             if (this.sonde.ModBusKom.firmware_version < 3.35)
             {
-                int index1 = 0;
+                int tabIndex = 0;
                 // The tab is searched for by reference because earlier removals shift the indexes.
-                while (index1 < this.TabControl.TabPages.Count && this.TabControl.TabPages[index1] != this.BatteryTabPage)
-                    ++index1;
-                if (index1 < this.TabControl.TabPages.Count)
-                    this.TabControl.TabPages.RemoveAt(index1);
+                while (tabIndex < this.TabControl.TabPages.Count && this.TabControl.TabPages[tabIndex] != this.BatteryTabPage)
+                    ++tabIndex;
+                if (tabIndex < this.TabControl.TabPages.Count)
+                    this.TabControl.TabPages.RemoveAt(tabIndex);
             }
             // The date format settings are shown only when the firmware version is strictly above
             // 3.35.
@@ -970,18 +970,18 @@ namespace Hydras3LTPocket
             // shown as "---" so that no row has blank columns.
             for (int N = this.sonde.ModBusKom.FirstDriverSlot; N <= 6; ++N)
             {
-                string str1 = this.sonde.DriverInformation1[N].Trim();
-                if (str1.Length == 0)
-                    str1 = "---";
-                string str2 = this.sonde.DriverInformation2[N].Trim();
-                if (str2.Length == 0)
-                    str2 = "---";
+                string driverName = this.sonde.DriverInformation1[N].Trim();
+                if (driverName.Length == 0)
+                    driverName = "---";
+                string driverVersion = this.sonde.DriverInformation2[N].Trim();
+                if (driverVersion.Length == 0)
+                    driverVersion = "---";
                 this.listView.Items.Add(new ListViewItem()
                 {
                   Text = N.ToString(),
                   SubItems = {
-                    str1,
-                    str2
+                    driverName,
+                    driverVersion
                   }
                 });
             }
@@ -991,46 +991,47 @@ namespace Hydras3LTPocket
         {
             // The list is cleared because this method runs again after a failed store.
             this.logFilesComboBox.Items.Clear();
-            TSondeValue tsondeValue = this.sonde.GetSlaveVariableValue("AutoLog", "");
+            TSondeValue autoLog = this.sonde.GetSlaveVariableValue("AutoLog", "");
             // A null value means the sonde has no AutoLog variable, so its controls are hidden.
-            if (tsondeValue != null)
-                this.autoLogCheckBox.Checked = (int) tsondeValue.AsByte == 1;
+            if (autoLog != null)
+                this.autoLogCheckBox.Checked = (int) autoLog.AsByte == 1;
             else
             {
                 this.autoLogCheckBox.Visible = false;
                 this.autoLogSaveSettingButton.Visible = false;
             }
-            int index1 = this.sonde.GetSlaveVariablesIndexFromArray("Files", "");
-            if (index1 > 0)
+            int filesIndex = this.sonde.GetSlaveVariablesIndexFromArray("Files", "");
+            if (filesIndex > 0)
             {
-                string str1 = this.sonde.SlaveVariables[index1].RangePrompt;
-                // RangePrompt holds the options as LF-separated lines. Each pass takes the text
-                // before the next LF as one entry, then removes that text and the LF from str1.
-                for (int startIndex = str1.IndexOf(Convert.ToChar(10)); startIndex > -1; startIndex = str1.IndexOf(Convert.ToChar(10)))
+                string rangePrompt = this.sonde.SlaveVariables[filesIndex].RangePrompt;
+                // RangePrompt holds the options as LF-separated lines. Each pass takes the
+                // text before the next LF as one entry, then removes that text and the LF from
+                // rangePrompt.
+                for (int startIndex = rangePrompt.IndexOf(Convert.ToChar(10)); startIndex > -1; startIndex = rangePrompt.IndexOf(Convert.ToChar(10)))
                 {
-                    string str2 = str1.Substring(0, startIndex);
-                    this.logFilesComboBox.Items.Add((object) this.sonde.globalOptions.TranslateText(str2));
-                    str1 = str1.Remove(0, startIndex + 1);
+                    string option = rangePrompt.Substring(0, startIndex);
+                    this.logFilesComboBox.Items.Add((object) this.sonde.globalOptions.TranslateText(option));
+                    rangePrompt = rangePrompt.Remove(0, startIndex + 1);
                 }
                 // The text after the last LF is also an option, unless the prompt ended with an
                 // LF.
-                if (str1 != "")
-                    this.logFilesComboBox.Items.Add((object) this.sonde.globalOptions.TranslateText(str1));
-                string str3 = this.sonde.SlaveVariables[index1].CurrentValue.SondeValToStr(this.sonde.SlaveVariables[index1].DataFormat);
-                int num1 = str3.Length;
-                int num2 = -1;
-                int index2 = 0;
-                while (index2 < this.logFilesComboBox.Items.Count)
+                if (rangePrompt != "")
+                    this.logFilesComboBox.Items.Add((object) this.sonde.globalOptions.TranslateText(rangePrompt));
+                string currentValue = this.sonde.SlaveVariables[filesIndex].CurrentValue.SondeValToStr(this.sonde.SlaveVariables[filesIndex].DataFormat);
+                int valueLength = currentValue.Length;
+                int selectedIndex = -1;
+                int i = 0;
+                while (i < this.logFilesComboBox.Items.Count)
                 {
-                    // Each entry is compared only on its first num1 characters, because entries
-                    // carry descriptive text after the value. For example, a current value "4"
-                    // matches an entry "4 files". If several entries match, the last one wins. If
-                    // none match, num2 stays -1 and the combo box shows no selection.
-                    if (this.logFilesComboBox.Items[index2].ToString().Substring(0, num1) == str3)
-                        num2 = index2;
-                    ++index2;
+                    // Each entry is compared only on its first valueLength characters, because
+                    // entries carry descriptive text after the value. For example, a current value
+                    // "4" matches an entry "4 files". If several entries match, the last one wins.
+                    // If none match, selectedIndex stays -1 and the combo box shows no selection.
+                    if (this.logFilesComboBox.Items[i].ToString().Substring(0, valueLength) == currentValue)
+                        selectedIndex = i;
+                    ++i;
                 }
-                this.logFilesComboBox.SelectedIndex = num2;
+                this.logFilesComboBox.SelectedIndex = selectedIndex;
             }
             else
             {
@@ -1039,13 +1040,13 @@ namespace Hydras3LTPocket
                 this.logFilesSaveSettingsButton.Visible = false;
                 // When AutoLog exists, the tab stays so the AutoLog checkbox can still be used. It
                 // is removed only when neither setting exists.
-                if (tsondeValue != null)
+                if (autoLog != null)
                     return;
-                int index2 = 0;
-                while (index2 < this.TabControl.TabPages.Count && this.TabControl.TabPages[index2] != this.logFilesTabPage)
-                    ++index2;
-                if (index2 < this.TabControl.TabPages.Count)
-                    this.TabControl.TabPages.RemoveAt(index2);
+                int tabIndex = 0;
+                while (tabIndex < this.TabControl.TabPages.Count && this.TabControl.TabPages[tabIndex] != this.logFilesTabPage)
+                    ++tabIndex;
+                if (tabIndex < this.TabControl.TabPages.Count)
+                    this.TabControl.TabPages.RemoveAt(tabIndex);
             }
         }
 
@@ -1064,11 +1065,11 @@ namespace Hydras3LTPocket
                 // Cancel and No both leave the clock unchanged.
                 if (dialogResult != DialogResult.Yes)
                     return;
-                TSondeValue tsondeValue = new TSondeValue();
+                TSondeValue timeValue = new TSondeValue();
                 // The sonde clock is stored as a Unix-time value taken from the handheld's local
                 // clock.
-                tsondeValue.AsLongInt = ToolClass.DateTimeToUnixTime(DateTime.Now);
-                this.sonde.SetSlaveVariableValue("Date-Time", "", tsondeValue);
+                timeValue.AsLongInt = ToolClass.DateTimeToUnixTime(DateTime.Now);
+                this.sonde.SetSlaveVariableValue("Date-Time", "", timeValue);
                 this.sonde.StoreSlaveVariablesSetup(this.sonde.GetSlaveVariablesIndexFromArray("Date-Time", ""));
             }
         }
@@ -1084,15 +1085,15 @@ namespace Hydras3LTPocket
                 DialogResult dialogResult = MessageBox.Show(this.sonde.globalOptions.GetResString("AffectLogFiles", "", "") + "\r\n" + this.sonde.globalOptions.GetResString("SetTimeNow", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
                 if (dialogResult != DialogResult.Yes)
                     return;
-                TSondeValue tsondeValue = new TSondeValue();
-                int num2 = this.hourComboBox.SelectedIndex;
-                int num3 = this.minuteComboBox.SelectedIndex;
-                int num4 = this.secondComboBox.SelectedIndex;
+                TSondeValue timeValue = new TSondeValue();
+                int hour = this.hourComboBox.SelectedIndex;
+                int minute = this.minuteComboBox.SelectedIndex;
+                int second = this.secondComboBox.SelectedIndex;
                 // The day comes from the date picker and the time from the three combo boxes. For
                 // example, 14:05:30 gives 3600*14 + 60*5 + 30 = 50730 seconds added to midnight.
-                int second = 3600 * num2 + 60 * num3 + num4;
-                tsondeValue.AsLongInt = ToolClass.DateTimeToUnixTime(this.manualpicker.Value.Date.AddSeconds((double) second));
-                this.sonde.SetSlaveVariableValue("Date-Time", "", tsondeValue);
+                int secondsOfDay = 3600 * hour + 60 * minute + second;
+                timeValue.AsLongInt = ToolClass.DateTimeToUnixTime(this.manualpicker.Value.Date.AddSeconds((double) secondsOfDay));
+                this.sonde.SetSlaveVariableValue("Date-Time", "", timeValue);
                 this.sonde.StoreSlaveVariablesSetup(this.sonde.GetSlaveVariablesIndexFromArray("Date-Time", ""));
             }
         }
@@ -1176,18 +1177,18 @@ namespace Hydras3LTPocket
                 // An index below 1 means the sonde has no SiteID variable.
                 if (index < 1)
                     return;
-                string str1 = this.sonde.globalOptions.UnicodeToEightBit(this.instrumentIDTextBox.Text.Trim());
-                TSondeValue tsondeValue = new TSondeValue();
-                for (int index1 = 1; index1 <= str1.Length; ++index1)
-                    tsondeValue.ByteArray[index1 - 1] = Convert.ToByte(str1[index1 - 1]);
+                string siteID = this.sonde.globalOptions.UnicodeToEightBit(this.instrumentIDTextBox.Text.Trim());
+                TSondeValue idValue = new TSondeValue();
+                for (int i = 1; i <= siteID.Length; ++i)
+                    idValue.ByteArray[i - 1] = Convert.ToByte(siteID[i - 1]);
                 // The terminating zero goes right after the last character. Only the first 15
                 // bytes are copied to the sonde below, so an ID that reaches that length keeps no
                 // terminator within them.
-                tsondeValue.ByteArray[str1.Length] = (byte) 0;
+                idValue.ByteArray[siteID.Length] = (byte) 0;
                 // Only these 15 bytes of the cached SiteID value are overwritten, and then that
                 // slot is stored to the sonde.
-                for (int index1 = 0; index1 < 15; ++index1)
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[index1] = tsondeValue.ByteArray[index1];
+                for (int i = 0; i < 15; ++i)
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[i] = idValue.ByteArray[i];
                 this.sonde.StoreSlaveVariablesSetup(index);
                 this.setIDButton.Enabled = false;
                 // The soft keyboard is hidden after a successful store.
@@ -1272,7 +1273,7 @@ namespace Hydras3LTPocket
                 if (index < 1)
                     return;
                 // The old count is kept so it can be restored if the store fails.
-                byte asByte = this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0];
+                byte oldCount = this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0];
                 // The first character of the chosen entry is read as an ASCII digit, and 48 ('0')
                 // is subtracted to get the count. For example, an entry starting with "4" stores
                 // the byte 4. This depends on every Files option text starting with a single
@@ -1283,7 +1284,7 @@ namespace Hydras3LTPocket
                     // If the sonde rejects the write, the old byte is put back into the cached
                     // value so it still matches the device. The page is then redrawn from that
                     // restored value.
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = asByte;
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = oldCount;
                     int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("LogNrNotChanged", "", "") + "\r\n" + this.sonde.globalOptions.GetResString("LogChangeOnlyEmptyFiles", "", ""), this.sonde.globalOptions.GetResString("Settings", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     this.DisplayLogFileSettings();
                 }
@@ -1303,7 +1304,7 @@ namespace Hydras3LTPocket
                 int index = this.sonde.GetSlaveVariablesIndexFromArray("AutoLog", "");
                 if (index < 1)
                     return;
-                byte asByte = this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0];
+                byte oldAutoLog = this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0];
                 if (this.autoLogCheckBox.Checked)
                     this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 1;
                 else
@@ -1312,7 +1313,7 @@ namespace Hydras3LTPocket
                 {
                     // If the store fails, the previous AutoLog byte is restored so the cached
                     // value matches the sonde again before the page is redrawn.
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = asByte;
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = oldAutoLog;
                     int num2 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorAutoLog", "", ""), this.sonde.globalOptions.GetResString("Settings", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     this.DisplayLogFileSettings();
                 }
@@ -1343,45 +1344,45 @@ namespace Hydras3LTPocket
             {
                 // The wait cursor covers the several sequential stores below.
                 Cursor.Current = Cursors.WaitCursor;
-                int SlaveIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Address");
+                int sdiAddressIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Address");
                 if (this.SDIEnabledCheckBox.Checked)
-                    this.sonde.SlaveVariables[SlaveIndex].CurrentValue.ByteArray[0] = (byte) (this.SDIAddressUpDown.Value + new Decimal(48));
+                    this.sonde.SlaveVariables[sdiAddressIndex].CurrentValue.ByteArray[0] = (byte) (this.SDIAddressUpDown.Value + new Decimal(48));
                 else
-                    this.sonde.SlaveVariables[SlaveIndex].CurrentValue.AsCharacter = 'X';
+                    this.sonde.SlaveVariables[sdiAddressIndex].CurrentValue.AsCharacter = 'X';
                 // Each SDI-12 setting is stored separately. A failure is reported but does not
                 // stop the remaining settings from being written.
-                if (!this.sonde.StoreSlaveVariablesSetup(SlaveIndex))
+                if (!this.sonde.StoreSlaveVariablesSetup(sdiAddressIndex))
                 {
                   int num = (int) MessageBox.Show("ERROR: Setting SDI Address");
                 }
-                int index1 = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Delay");
-                this.sonde.SlaveVariables[index1].CurrentValue.AsByte = (byte) this.SDIDelayUpDown.Value;
-                if (!this.sonde.StoreSlaveVariablesSetup(index1))
+                int sdiDelayIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Delay");
+                this.sonde.SlaveVariables[sdiDelayIndex].CurrentValue.AsByte = (byte) this.SDIDelayUpDown.Value;
+                if (!this.sonde.StoreSlaveVariablesSetup(sdiDelayIndex))
                 {
                   int num = (int) MessageBox.Show("ERROR: Setting SDI Delay");
                 }
-                int index2 = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Cont");
+                int sdiContIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Cont");
                 // The Cont variable exists only on newer firmware, so it is skipped when missing.
-                if (index2 > 0)
+                if (sdiContIndex > 0)
                 {
                     if (this.SDIContinuousModeCheckBox.Checked)
-                        this.sonde.SlaveVariables[index2].CurrentValue.AsByte = (byte) 1;
+                        this.sonde.SlaveVariables[sdiContIndex].CurrentValue.AsByte = (byte) 1;
                     else
-                        this.sonde.SlaveVariables[index2].CurrentValue.AsByte = (byte) 0;
-                    this.sonde.StoreSlaveVariablesSetup(index2);
+                        this.sonde.SlaveVariables[sdiContIndex].CurrentValue.AsByte = (byte) 0;
+                    this.sonde.StoreSlaveVariablesSetup(sdiContIndex);
                 }
-                int index3 = this.sonde.GetSlaveVariablesIndexFromArray("HYDBUS", "Address");
-                byte num1 = (byte) this.modbusAddressUpDown.Value;
-                this.sonde.SlaveVariables[index3].CurrentValue.AsByte = num1;
-                this.sonde.StoreSlaveVariablesSetup(index3);
+                int busAddressIndex = this.sonde.GetSlaveVariablesIndexFromArray("HYDBUS", "Address");
+                byte busAddress = (byte) this.modbusAddressUpDown.Value;
+                this.sonde.SlaveVariables[busAddressIndex].CurrentValue.AsByte = busAddress;
+                this.sonde.StoreSlaveVariablesSetup(busAddressIndex);
                 // The local slave address is updated after the new bus address is stored, so that
                 // later requests go to the sonde under its new address.
-                this.sonde.ModBusKom.SlaveAdr = num1;
-                int index4 = this.sonde.GetSlaveVariablesIndexFromArray("BaudRate", "");
+                this.sonde.ModBusKom.SlaveAdr = busAddress;
+                int baudRateIndex = this.sonde.GetSlaveVariablesIndexFromArray("BaudRate", "");
                 // Only the first character of "9600" or "19200" is stored, which is '9' or '1'.
                 // DisplaySettings relies on that '9' to decode the value.
-                this.sonde.SlaveVariables[index4].CurrentValue.AsCharacter = this.baudrateComboBox.Text[0];
-                this.sonde.StoreSlaveVariablesSetup(index4);
+                this.sonde.SlaveVariables[baudRateIndex].CurrentValue.AsCharacter = this.baudrateComboBox.Text[0];
+                this.sonde.StoreSlaveVariablesSetup(baudRateIndex);
                 Cursor.Current = Cursors.Default;
                 this.communicationSaveSettingsButton.Enabled = false;
                 this.communicationSettingsChanged = false;
@@ -1488,9 +1489,9 @@ namespace Hydras3LTPocket
                     this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 1;
                 else
                     this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 0;
-                bool flag = (int) this.sonde.SlaveVariables[index].CurrentValue.AsByte == 1;
-                this.circStartButton.Enabled = !flag;
-                this.circStopButton.Enabled = flag;
+                bool circRunning = (int) this.sonde.SlaveVariables[index].CurrentValue.AsByte == 1;
+                this.circStartButton.Enabled = !circRunning;
+                this.circStopButton.Enabled = circRunning;
                 this.sonde.StoreSlaveVariablesSetup(index);
                 // The input panel is enabled and then disabled at once, so it ends up hidden
                 // whatever its previous state was.
