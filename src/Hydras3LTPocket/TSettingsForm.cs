@@ -1057,7 +1057,7 @@ namespace Hydras3LTPocket
             // only level 1.
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1078,7 +1078,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1106,7 +1106,7 @@ namespace Hydras3LTPocket
                 return;
             if ((int) this.sonde.LoginLevel < 2)
             {
-              int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+              MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1120,7 +1120,7 @@ namespace Hydras3LTPocket
                 }
                 catch
                 {
-                    int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NoFloat", "", ""));
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("NoFloat", "", ""));
                     this.batteryCapacityTextBox.Focus();
                     return;
                 }
@@ -1131,7 +1131,7 @@ namespace Hydras3LTPocket
                 }
                 catch
                 {
-                    int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NoFloat", "", ""));
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("NoFloat", "", ""));
                     this.batteryStartVoltageTextBox.Focus();
                     return;
                 }
@@ -1142,7 +1142,7 @@ namespace Hydras3LTPocket
                 }
                 catch
                 {
-                    int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NoFloat", "", ""));
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("NoFloat", "", ""));
                     this.batteryEndVoltageTextBox.Focus();
                     return;
                 }
@@ -1150,7 +1150,7 @@ namespace Hydras3LTPocket
                 // rejected as well.
                 if ((double) FinalVoltage >= (double) InitVoltage)
                 {
-                    int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("EndVoltageLowerStart", "", ""));
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("EndVoltageLowerStart", "", ""));
                     this.batteryStartVoltageTextBox.Focus();
                 }
                 else
@@ -1160,7 +1160,7 @@ namespace Hydras3LTPocket
                     char Type = Convert.ToChar(this.batteryTypeComboBox.SelectedIndex);
                     if (this.sonde.SetBatteryType(Type, Capacity, InitVoltage, FinalVoltage))
                         return;
-                    int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorBattery", "", ""));
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorBattery", "", ""));
                 }
             }
         }
@@ -1169,7 +1169,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1221,28 +1221,28 @@ namespace Hydras3LTPocket
             {
                 this.batterySettingsChanged = false;
                 this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.BatteryTabPage);
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("BatterySettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                MessageBox.Show(this.sonde.globalOptions.GetResString("BatterySettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else if (this.communicationSettingsChanged)
             {
                 this.communicationSettingsChanged = false;
                 this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.communicationTabPage);
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("CommunicationSettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                MessageBox.Show(this.sonde.globalOptions.GetResString("CommunicationSettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else if (this.logfileCountSettingsChanged)
             {
                 this.logfileCountSettingsChanged = false;
                 this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.logFilesTabPage);
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("LogSettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                MessageBox.Show(this.sonde.globalOptions.GetResString("LogSettingsNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else if (this.autoLogSettingsChanged)
             {
                 this.autoLogSettingsChanged = false;
                 this.TabControl.SelectedIndex = this.TabControl.TabPages.IndexOf(this.logFilesTabPage);
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("AutoLogSettingNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                MessageBox.Show(this.sonde.globalOptions.GetResString("AutoLogSettingNotSaved", "", ""), this.sonde.globalOptions.GetResString("Warning", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                 e.Cancel = true;
             }
             else
@@ -1265,7 +1265,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1285,7 +1285,7 @@ namespace Hydras3LTPocket
                     // value so it still matches the device. The page is then redrawn from that
                     // restored value.
                     this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = oldCount;
-                    int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("LogNrNotChanged", "", "") + "\r\n" + this.sonde.globalOptions.GetResString("LogChangeOnlyEmptyFiles", "", ""), this.sonde.globalOptions.GetResString("Settings", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("LogNrNotChanged", "", "") + "\r\n" + this.sonde.globalOptions.GetResString("LogChangeOnlyEmptyFiles", "", ""), this.sonde.globalOptions.GetResString("Settings", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     this.DisplayLogFileSettings();
                 }
                 this.logFilesSaveSettingsButton.Enabled = false;
@@ -1297,7 +1297,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1314,7 +1314,7 @@ namespace Hydras3LTPocket
                     // If the store fails, the previous AutoLog byte is restored so the cached
                     // value matches the sonde again before the page is redrawn.
                     this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = oldAutoLog;
-                    int num2 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorAutoLog", "", ""), this.sonde.globalOptions.GetResString("Settings", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                    MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorAutoLog", "", ""), this.sonde.globalOptions.GetResString("Settings", "", ""), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                     this.DisplayLogFileSettings();
                 }
                 this.autoLogSaveSettingButton.Enabled = false;
@@ -1338,7 +1338,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1353,13 +1353,13 @@ namespace Hydras3LTPocket
                 // stop the remaining settings from being written.
                 if (!this.sonde.StoreSlaveVariablesSetup(sdiAddressIndex))
                 {
-                  int num = (int) MessageBox.Show("ERROR: Setting SDI Address");
+                  MessageBox.Show("ERROR: Setting SDI Address");
                 }
                 int sdiDelayIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Delay");
                 this.sonde.SlaveVariables[sdiDelayIndex].CurrentValue.AsByte = (byte) this.SDIDelayUpDown.Value;
                 if (!this.sonde.StoreSlaveVariablesSetup(sdiDelayIndex))
                 {
-                  int num = (int) MessageBox.Show("ERROR: Setting SDI Delay");
+                  MessageBox.Show("ERROR: Setting SDI Delay");
                 }
                 int sdiContIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Cont");
                 // The Cont variable exists only on newer firmware, so it is skipped when missing.
@@ -1411,7 +1411,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1437,7 +1437,7 @@ namespace Hydras3LTPocket
             this.sonde.DateFormat = Convert.ToChar(this.dateFormatComboBox.SelectedIndex);
             if (!this.sonde.SetDateTimeFormat())
             {
-              int num = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorDateTimeFormat", "", ""));
+              MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorDateTimeFormat", "", ""));
             }
         }
 
@@ -1452,7 +1452,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 2)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
             else
             {
@@ -1474,7 +1474,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 1)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "1", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "1", ""));
             }
             else
             {
@@ -1504,7 +1504,7 @@ namespace Hydras3LTPocket
         {
             if ((int) this.sonde.LoginLevel < 1)
             {
-                int num1 = (int) MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "1", ""));
+                MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "1", ""));
             }
             else
             {
