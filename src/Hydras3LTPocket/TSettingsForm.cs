@@ -883,7 +883,7 @@ namespace Hydras3LTPocket
             {
                 // A value of 1 means the circulator is running, so only the stop button is
                 // enabled.
-                bool circRunning = (int) this.sonde.SlaveVariables[circIndex].CurrentValue.AsByte == 1;
+                bool circRunning = this.sonde.SlaveVariables[circIndex].CurrentValue.AsByte == 1;
                 this.circStartButton.Enabled = !circRunning;
                 this.circStopButton.Enabled = circRunning;
             }
@@ -891,7 +891,7 @@ namespace Hydras3LTPocket
             if (audioIndex > 0)
             {
                 // Audio byte 0 means off, so only the on button is enabled.
-                this.audioOnButton.Enabled = (int) this.sonde.SlaveVariables[audioIndex].CurrentValue.AsByte == 0;
+                this.audioOnButton.Enabled = this.sonde.SlaveVariables[audioIndex].CurrentValue.AsByte == 0;
                 this.audioOffButton.Enabled = !this.audioOnButton.Enabled;
             }
             int siteIDIndex = this.sonde.GetSlaveVariablesIndexFromArray("SiteID", "");
@@ -915,20 +915,20 @@ namespace Hydras3LTPocket
                 this.baudrateComboBox.SelectedIndex = 0;
             else
                 this.baudrateComboBox.SelectedIndex = 1;
-            this.modbusAddressUpDown.Value = (Decimal) this.sonde.GetSlaveVariableValue("HYDBUS", "Address").AsByte;
+            this.modbusAddressUpDown.Value = this.sonde.GetSlaveVariableValue("HYDBUS", "Address").AsByte;
             char sdiAddress = this.sonde.GetSlaveVariableValue("SDI-12", "Address").AsCharacter;
             this.SDIEnabledCheckBox.Checked = sdiAddress != 'X';
             // 88 is the ASCII code of 'X', which the sonde uses to mean SDI-12 is disabled. Any
             // other character is taken as an ASCII digit, so '3' gives address 3.
             if ((int) sdiAddress != 88)
-                this.SDIAddressUpDown.Value = (Decimal) ((int) Convert.ToByte(sdiAddress) - 48);
-            this.SDIDelayUpDown.Value = (Decimal) this.sonde.GetSlaveVariableValue("SDI-12", "Delay").AsByte;
+                this.SDIAddressUpDown.Value = Convert.ToByte(sdiAddress) - 48;
+            this.SDIDelayUpDown.Value = this.sonde.GetSlaveVariableValue("SDI-12", "Delay").AsByte;
             // Continuous mode exists only from firmware 3.15 onward. Older firmware keeps the box
             // hidden and unchecked.
             if (this.sonde.ModBusKom.firmware_version < 3.15)
                 this.SDIContinuousModeCheckBox.Visible = false;
             else
-                this.SDIContinuousModeCheckBox.Checked = (int) this.sonde.GetSlaveVariableValue("SDI-12", "Cont").AsByte == 1;
+                this.SDIContinuousModeCheckBox.Checked = this.sonde.GetSlaveVariableValue("SDI-12", "Cont").AsByte == 1;
             this.SetSDI_GUI(this.SDIEnabledCheckBox.Checked);
             if (this.sonde.ModBusKom.firmware_version < 3.36)
                 this.SetParameterOrderButton.Visible = false;
@@ -948,8 +948,8 @@ namespace Hydras3LTPocket
             // 3.35.
             if (this.sonde.ModBusKom.firmware_version > 3.35)
             {
-                this.dateFormatComboBox.SelectedIndex = (int) Convert.ToByte(this.sonde.DateFormat);
-                this.useDTDelimiterCheckBox.Checked = (int) this.sonde.LogDateTimeDelemiterEnable == 1;
+                this.dateFormatComboBox.SelectedIndex = Convert.ToByte(this.sonde.DateFormat);
+                this.useDTDelimiterCheckBox.Checked = this.sonde.LogDateTimeDelemiterEnable == 1;
             }
             else
             {
@@ -994,7 +994,7 @@ namespace Hydras3LTPocket
             TSondeValue autoLog = this.sonde.GetSlaveVariableValue("AutoLog", "");
             // A null value means the sonde has no AutoLog variable, so its controls are hidden.
             if (autoLog != null)
-                this.autoLogCheckBox.Checked = (int) autoLog.AsByte == 1;
+                this.autoLogCheckBox.Checked = autoLog.AsByte == 1;
             else
             {
                 this.autoLogCheckBox.Visible = false;
@@ -1010,13 +1010,13 @@ namespace Hydras3LTPocket
                 for (int startIndex = rangePrompt.IndexOf(Convert.ToChar(10)); startIndex > -1; startIndex = rangePrompt.IndexOf(Convert.ToChar(10)))
                 {
                     string option = rangePrompt.Substring(0, startIndex);
-                    this.logFilesComboBox.Items.Add((object) this.sonde.globalOptions.TranslateText(option));
+                    this.logFilesComboBox.Items.Add(this.sonde.globalOptions.TranslateText(option));
                     rangePrompt = rangePrompt.Remove(0, startIndex + 1);
                 }
                 // The text after the last LF is also an option, unless the prompt ended with an
                 // LF.
                 if (rangePrompt != "")
-                    this.logFilesComboBox.Items.Add((object) this.sonde.globalOptions.TranslateText(rangePrompt));
+                    this.logFilesComboBox.Items.Add(this.sonde.globalOptions.TranslateText(rangePrompt));
                 string currentValue = this.sonde.SlaveVariables[filesIndex].CurrentValue.SondeValToStr(this.sonde.SlaveVariables[filesIndex].DataFormat);
                 int valueLength = currentValue.Length;
                 int selectedIndex = -1;
@@ -1055,7 +1055,7 @@ namespace Hydras3LTPocket
         {
             // Changing the clock requires login level 2 or higher. The circulator and audio need
             // only level 1.
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1076,7 +1076,7 @@ namespace Hydras3LTPocket
 
         private void setClockManuallyButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1092,7 +1092,7 @@ namespace Hydras3LTPocket
                 // The day comes from the date picker and the time from the three combo boxes. For
                 // example, 14:05:30 gives 3600*14 + 60*5 + 30 = 50730 seconds added to midnight.
                 int secondsOfDay = 3600 * hour + 60 * minute + second;
-                timeValue.AsLongInt = ToolClass.DateTimeToUnixTime(this.manualpicker.Value.Date.AddSeconds((double) secondsOfDay));
+                timeValue.AsLongInt = ToolClass.DateTimeToUnixTime(this.manualpicker.Value.Date.AddSeconds(secondsOfDay));
                 this.sonde.SetSlaveVariableValue("Date-Time", "", timeValue);
                 this.sonde.StoreSlaveVariablesSetup(this.sonde.GetSlaveVariablesIndexFromArray("Date-Time", ""));
             }
@@ -1104,7 +1104,7 @@ namespace Hydras3LTPocket
             // those versions.
             if (this.sonde.ModBusKom.firmware_version < 3.35)
                 return;
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
               MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1148,7 +1148,7 @@ namespace Hydras3LTPocket
                 }
                 // The end voltage must be strictly below the start voltage. Equal values are
                 // rejected as well.
-                if ((double) FinalVoltage >= (double) InitVoltage)
+                if (FinalVoltage >= InitVoltage)
                 {
                     MessageBox.Show(this.sonde.globalOptions.GetResString("EndVoltageLowerStart", "", ""));
                     this.batteryStartVoltageTextBox.Focus();
@@ -1167,7 +1167,7 @@ namespace Hydras3LTPocket
 
         private void setIDButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1184,7 +1184,7 @@ namespace Hydras3LTPocket
                 // The terminating zero goes right after the last character. Only the first 15
                 // bytes are copied to the sonde below, so an ID that reaches that length keeps no
                 // terminator within them.
-                idValue.ByteArray[siteID.Length] = (byte) 0;
+                idValue.ByteArray[siteID.Length] = 0;
                 // Only these 15 bytes of the cached SiteID value are overwritten, and then that
                 // slot is stored to the sonde.
                 for (int i = 0; i < 15; ++i)
@@ -1255,7 +1255,7 @@ namespace Hydras3LTPocket
                 return;
             // The time is shown at once instead of waiting for the next tick. The manual-time
             // boxes are preset to the handheld's current hour and minute, with seconds at 0.
-            this.timer_Tick((object) null, (EventArgs) null);
+            this.timer_Tick(null, null);
             this.hourComboBox.SelectedIndex = DateTime.Now.Hour;
             this.minuteComboBox.SelectedIndex = DateTime.Now.Minute;
             this.secondComboBox.SelectedIndex = 0;
@@ -1263,7 +1263,7 @@ namespace Hydras3LTPocket
 
         private void logFilesSaveSettingsButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1278,7 +1278,7 @@ namespace Hydras3LTPocket
                 // is subtracted to get the count. For example, an entry starting with "4" stores
                 // the byte 4. This depends on every Files option text starting with a single
                 // digit.
-                this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) ((int) Convert.ToByte(this.logFilesComboBox.Text[0]) - 48);
+                this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) (Convert.ToByte(this.logFilesComboBox.Text[0]) - 48);
                 if (!this.sonde.StoreSlaveVariablesSetup(index))
                 {
                     // If the sonde rejects the write, the old byte is put back into the cached
@@ -1295,7 +1295,7 @@ namespace Hydras3LTPocket
 
         private void autoLogSaveSettingButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1306,9 +1306,9 @@ namespace Hydras3LTPocket
                     return;
                 byte oldAutoLog = this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0];
                 if (this.autoLogCheckBox.Checked)
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 1;
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = 1;
                 else
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 0;
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = 0;
                 if (!this.sonde.StoreSlaveVariablesSetup(index))
                 {
                     // If the store fails, the previous AutoLog byte is restored so the cached
@@ -1336,7 +1336,7 @@ namespace Hydras3LTPocket
 
         private void communicationSaveSettingsButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1346,7 +1346,7 @@ namespace Hydras3LTPocket
                 Cursor.Current = Cursors.WaitCursor;
                 int sdiAddressIndex = this.sonde.GetSlaveVariablesIndexFromArray("SDI-12", "Address");
                 if (this.SDIEnabledCheckBox.Checked)
-                    this.sonde.SlaveVariables[sdiAddressIndex].CurrentValue.ByteArray[0] = (byte) (this.SDIAddressUpDown.Value + new Decimal(48));
+                    this.sonde.SlaveVariables[sdiAddressIndex].CurrentValue.ByteArray[0] = (byte) (this.SDIAddressUpDown.Value + 48);
                 else
                     this.sonde.SlaveVariables[sdiAddressIndex].CurrentValue.AsCharacter = 'X';
                 // Each SDI-12 setting is stored separately. A failure is reported but does not
@@ -1366,9 +1366,9 @@ namespace Hydras3LTPocket
                 if (sdiContIndex > 0)
                 {
                     if (this.SDIContinuousModeCheckBox.Checked)
-                        this.sonde.SlaveVariables[sdiContIndex].CurrentValue.AsByte = (byte) 1;
+                        this.sonde.SlaveVariables[sdiContIndex].CurrentValue.AsByte = 1;
                     else
-                        this.sonde.SlaveVariables[sdiContIndex].CurrentValue.AsByte = (byte) 0;
+                        this.sonde.SlaveVariables[sdiContIndex].CurrentValue.AsByte = 0;
                     this.sonde.StoreSlaveVariablesSetup(sdiContIndex);
                 }
                 int busAddressIndex = this.sonde.GetSlaveVariablesIndexFromArray("HYDBUS", "Address");
@@ -1409,7 +1409,7 @@ namespace Hydras3LTPocket
 
         private void activateTTYModeButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1450,7 +1450,7 @@ namespace Hydras3LTPocket
 
         private void SetParameterOrderButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 2)
+            if (this.sonde.LoginLevel < 2)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "2", ""));
             }
@@ -1472,7 +1472,7 @@ namespace Hydras3LTPocket
 
         private void circStartButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 1)
+            if (this.sonde.LoginLevel < 1)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "1", ""));
             }
@@ -1485,11 +1485,11 @@ namespace Hydras3LTPocket
                     return;
                 // One handler serves both circulator buttons, and the sender decides the value:
                 // the start button writes 1 and the stop button writes 0.
-                if (object.ReferenceEquals(sender, (object) this.circStartButton))
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 1;
+                if (object.ReferenceEquals(sender, this.circStartButton))
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = 1;
                 else
-                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = (byte) 0;
-                bool circRunning = (int) this.sonde.SlaveVariables[index].CurrentValue.AsByte == 1;
+                    this.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = 0;
+                bool circRunning = this.sonde.SlaveVariables[index].CurrentValue.AsByte == 1;
                 this.circStartButton.Enabled = !circRunning;
                 this.circStopButton.Enabled = circRunning;
                 this.sonde.StoreSlaveVariablesSetup(index);
@@ -1502,7 +1502,7 @@ namespace Hydras3LTPocket
 
         private void audioOnButton_Click(object sender, EventArgs e)
         {
-            if ((int) this.sonde.LoginLevel < 1)
+            if (this.sonde.LoginLevel < 1)
             {
                 MessageBox.Show(this.sonde.globalOptions.GetResString("NeedLevel", "1", ""));
             }
@@ -1512,10 +1512,10 @@ namespace Hydras3LTPocket
                 // The on and off buttons share this handler, and the sender decides whether 1 or 0
                 // is written. The enabled states are swapped rather than recomputed, so they stay
                 // correct only while exactly one of the two buttons is enabled.
-                if (object.ReferenceEquals(sender, (object) this.audioOnButton))
-                    this.sonde.SlaveVariables[index].CurrentValue.AsByte = (byte) 1;
+                if (object.ReferenceEquals(sender, this.audioOnButton))
+                    this.sonde.SlaveVariables[index].CurrentValue.AsByte = 1;
                 else
-                    this.sonde.SlaveVariables[index].CurrentValue.AsByte = (byte) 0;
+                    this.sonde.SlaveVariables[index].CurrentValue.AsByte = 0;
                 this.audioOnButton.Enabled = !this.audioOnButton.Enabled;
                 this.audioOffButton.Enabled = !this.audioOffButton.Enabled;
                 this.sonde.StoreSlaveVariablesSetup(index);
