@@ -908,19 +908,19 @@ namespace Hydras3LTPocket
             this.baudrateComboBox.Items.Clear();
             this.baudrateComboBox.Items.Add("9600");
             this.baudrateComboBox.Items.Add("19200");
-            // 57 is the ASCII code of '9', so a stored rate starting with '9' selects 9600. Any
-            // other character selects 19200. The save handler writes back the first character of
-            // the combo text, which keeps this round trip consistent.
-            if ((int) this.sonde.GetSlaveVariableValue("BaudRate", "").AsCharacter == 57)
+            // A stored rate starting with '9' selects 9600. Any other character selects 19200.
+            // The save handler writes back the first character of the combo text, which keeps
+            // this round trip consistent.
+            if (this.sonde.GetSlaveVariableValue("BaudRate", "").AsCharacter == '9')
                 this.baudrateComboBox.SelectedIndex = 0;
             else
                 this.baudrateComboBox.SelectedIndex = 1;
             this.modbusAddressUpDown.Value = this.sonde.GetSlaveVariableValue("HYDBUS", "Address").AsByte;
             char sdiAddress = this.sonde.GetSlaveVariableValue("SDI-12", "Address").AsCharacter;
             this.SDIEnabledCheckBox.Checked = sdiAddress != 'X';
-            // 88 is the ASCII code of 'X', which the sonde uses to mean SDI-12 is disabled. Any
-            // other character is taken as an ASCII digit, so '3' gives address 3.
-            if ((int) sdiAddress != 88)
+            // The sonde uses 'X' to mean SDI-12 is disabled. Any other character is taken as an
+            // ASCII digit, so '3' gives address 3.
+            if (sdiAddress != 'X')
                 this.SDIAddressUpDown.Value = Convert.ToByte(sdiAddress) - 48;
             this.SDIDelayUpDown.Value = this.sonde.GetSlaveVariableValue("SDI-12", "Delay").AsByte;
             // Continuous mode exists only from firmware 3.15 onward. Older firmware keeps the box
