@@ -1009,8 +1009,7 @@ namespace Hydras3LTPocket
                 // rangePrompt.
                 for (int startIndex = rangePrompt.IndexOf(Convert.ToChar(10)); startIndex > -1; startIndex = rangePrompt.IndexOf(Convert.ToChar(10)))
                 {
-                    string option = rangePrompt.Substring(0, startIndex);
-                    this.logFilesComboBox.Items.Add(this.sonde.globalOptions.TranslateText(option));
+                    this.logFilesComboBox.Items.Add(this.sonde.globalOptions.TranslateText(rangePrompt.Substring(0, startIndex)));
                     rangePrompt = rangePrompt.Remove(0, startIndex + 1);
                 }
                 // The text after the last LF is also an option, unless the prompt ended with an
@@ -1157,8 +1156,7 @@ namespace Hydras3LTPocket
                 {
                     // The combo box index is passed as the type code, with Internal as 0 and
                     // External as 1, following the order of the items added in the constructor.
-                    char Type = Convert.ToChar(this.batteryTypeComboBox.SelectedIndex);
-                    if (this.sonde.SetBatteryType(Type, Capacity, InitVoltage, FinalVoltage))
+                    if (this.sonde.SetBatteryType(Convert.ToChar(this.batteryTypeComboBox.SelectedIndex), Capacity, InitVoltage, FinalVoltage))
                         return;
                     MessageBox.Show(this.sonde.globalOptions.GetResString("ErrorBattery", "", ""));
                 }
