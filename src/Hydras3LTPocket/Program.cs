@@ -65,8 +65,7 @@ namespace Hydras3LTPocket {
         }
         public DateTime GetFirstDateTime() {
             // Reads slot 0 even when valcount is 0, returning the default DateTime.
-            DateTime dt = MTimes[0];
-            return dt;
+            return MTimes[0];
         }
         public DateTime GetLastDateTime() {
             DateTime dt;
@@ -111,9 +110,9 @@ namespace Hydras3LTPocket {
             for (int iLoop = 0; iLoop < 100 && index >= 0; iLoop++, index--) {
                 fSum += MValues[paramIndex, index];
                 if (MValues[paramIndex, index] < MinValues[paramIndex])
-                    MinValues[paramIndex] = (float)MValues[paramIndex, index];
+                    MinValues[paramIndex] = MValues[paramIndex, index];
                 if (MValues[paramIndex, index] > MaxValues[paramIndex])
-                    MaxValues[paramIndex] = (float)(MValues[paramIndex, index]);
+                    MaxValues[paramIndex] = MValues[paramIndex, index];
                 iCount1++;
             }
             if (iCount1 == 0)
@@ -133,7 +132,7 @@ namespace Hydras3LTPocket {
             // it is set to 0. Example: readings 2 and 4 give mean 3, squared sum 2, deviation
             // sqrt(2 / 1) ≈ 1.41.
             if (iCount2 > 1)
-                StandardDeviation[paramIndex] = (double)Math.Sqrt(fSumSquared / (iCount2 - 1));
+                StandardDeviation[paramIndex] = Math.Sqrt(fSumSquared / (iCount2 - 1));
             else
                 StandardDeviation[paramIndex] = 0;
             return iCount2;
