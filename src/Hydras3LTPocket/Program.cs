@@ -102,8 +102,8 @@ namespace Hydras3LTPocket {
             MaxValues[paramIndex] = MValues[paramIndex, index];
 
             // summieren der letzten 100 Messungen wenn die Anzahl ausreicht, ansonsten alle Messungen
-            int iCount1 = 0;
-            int iCount2 = 0;
+            int meanCount = 0;
+            int deviationCount = 0;
             // Statistics cover at most the 100 newest readings, walking back from valcount - 1;
             // with fewer stored, e.g. 40, all 40 are used. The loop also stops at index 0, so it
             // never reads below the array.
@@ -113,11 +113,11 @@ namespace Hydras3LTPocket {
                     MinValues[paramIndex] = MValues[paramIndex, index];
                 if (MValues[paramIndex, index] > MaxValues[paramIndex])
                     MaxValues[paramIndex] = MValues[paramIndex, index];
-                iCount1++;
+                meanCount++;
             }
-            if (iCount1 == 0)
+            if (meanCount == 0)
                 return 0;
-            meanValue = fSum / iCount1;
+            meanValue = fSum / meanCount;
             MeanValues[paramIndex] = meanValue;
 
             // standardabweichung von der anzahl der letzten messungen
@@ -126,16 +126,16 @@ namespace Hydras3LTPocket {
                 // Second pass over the same window, so squared deviations use the final mean
                 // rather than a running one.
                 fSumSquared += (MValues[paramIndex, index] - meanValue) * (MValues[paramIndex, index] - meanValue);
-                iCount2++;
+                deviationCount++;
             }
             // Sample standard deviation divides by n - 1; with one reading that would be zero, so
             // it is set to 0. Example: readings 2 and 4 give mean 3, squared sum 2, deviation
             // sqrt(2 / 1) ≈ 1.41.
-            if (iCount2 > 1)
-                StandardDeviation[paramIndex] = Math.Sqrt(fSumSquared / (iCount2 - 1));
+            if (deviationCount > 1)
+                StandardDeviation[paramIndex] = Math.Sqrt(fSumSquared / (deviationCount - 1));
             else
                 StandardDeviation[paramIndex] = 0;
-            return iCount2;
+            return deviationCount;
         }
     }
 
