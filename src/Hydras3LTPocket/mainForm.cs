@@ -684,7 +684,7 @@ namespace Hydras3LTPocket
 
 		private bool ConnectToSonde()
 		{
-			bool opended_port = false;
+			bool loggedIn = false;
 
 			sonde.ModBusKom.ComNr = sonde.globalOptions.COM_Nr;
             
@@ -711,15 +711,15 @@ namespace Hydras3LTPocket
                         }
                         else
                         {
-                            opended_port = true;
+                            loggedIn = true;
                         }
 
                     }
                     else
                     {
-                        opended_port = true;
+                        loggedIn = true;
                     }
-                    if (opended_port)
+                    if (loggedIn)
                     {
                         // The two setup reads split the progress bar: slave variable setups fill 0
                         // to 0.5, parameter setups fill 0.5 to 1.0.
