@@ -101,7 +101,7 @@ namespace Hydras3LTPocket
             item.SubItems.Add(this.sonde.globalOptions.TranslateText(units));
             // ImageIndex carries the parameter handle, not an image, and selectButton_Click reads
             // it back.
-            item.ImageIndex = (int)setup.Setup.Handle;
+            item.ImageIndex = setup.Setup.Handle;
             this.paramListView.Items.Add(item);
         }
 
