@@ -346,10 +346,10 @@ namespace Hydras3LTPocket
                 chkSample = VS.control1 as System.Windows.Forms.CheckBox;
                 if (chkSample.Checked)
                 {
-                    VS.CurrentValue.AsByte = (byte)1;
+                    VS.CurrentValue.AsByte = 1;
                 }
                 else{
-                    VS.CurrentValue.AsByte = (byte)0;
+                    VS.CurrentValue.AsByte = 0;
                 }
             }
             return true;
