@@ -118,7 +118,7 @@ namespace Hydras3LTPocket
                 if (!setup.CalibValsLoaded) setup.GetAllCalibValSetups();
                 // On these page handles a voltage label is added as well; DisplayCalibValue uses
                 // the same list and reads the voltage from handle + 1.
-                bool VOTpage = ((setup.Setup.Handle == 105) || (setup.Setup.Handle == 107) || (setup.Setup.Handle == 35) || (setup.Setup.Handle == 39) || (setup.Setup.Handle == 41) || (setup.Setup.Handle == 121) || (setup.Setup.Handle == 123));
+                bool voltagePage = ((setup.Setup.Handle == 105) || (setup.Setup.Handle == 107) || (setup.Setup.Handle == 35) || (setup.Setup.Handle == 39) || (setup.Setup.Handle == 41) || (setup.Setup.Handle == 121) || (setup.Setup.Handle == 123));
                 CurrentValueLabel = new System.Windows.Forms.Label();
                 CurrentValueLabel.Parent = this;
                 CurrentValueLabel.Left = 4;
@@ -131,7 +131,7 @@ namespace Hydras3LTPocket
                 CurrentTempLabel.Top = lastpos;
                 CurrentTempLabel.Width = 230;
                 lastpos += CurrentTempLabel.Height + 1;
-                if (VOTpage)
+                if (voltagePage)
                 {
                     CurrentVoltageLabel = new System.Windows.Forms.Label();
                     CurrentVoltageLabel.Parent = this;
@@ -168,18 +168,18 @@ namespace Hydras3LTPocket
         /// </summary>
         private void AddDynamicUIElement(string Prompt, string DataFormat, string FullName, string Units, TSondeValue Value, ref System.Windows.Forms.Control control1)
         {
-            System.Windows.Forms.Label label, labelx;
+            System.Windows.Forms.Label label, promptLabel;
             System.Windows.Forms.Panel panel;
             System.Windows.Forms.ComboBox cmb;
-            System.Windows.Forms.CheckBox chkSample;
+            System.Windows.Forms.CheckBox checkBox;
             System.Windows.Forms.TextBox txtbox;
             string formatStr = DataFormat.ToUpper();
             string resultStr;
             string overridestr = "";
             int x;
-            int ux, lx;
-            int liftoff;
-            int cmbnr;
+            int nextItemPos, itemLength;
+            int parenPos;
+            int itemNr;
             TStringList Items = new TStringList();
             Items.Text = Prompt;
             // Matched example: "Mode (0:Off 1:On)" fails the OFF test, but "Range (1:Low 2:High)"
@@ -191,22 +191,22 @@ namespace Hydras3LTPocket
                 if( x >= 0 ) overridestr = sonde.globalOptions.TranslateText(Prompt.Substring(0, x));
                 // Numbering starts at 0 if the prompt contains "0:", otherwise at 1, and each
                 // later item is found by searching for the next number followed by ":".
-                if (Prompt.IndexOf("0:") >= 0) cmbnr = 0; else cmbnr = 1;
-                x = Prompt.IndexOf(cmbnr.ToString() + ":");
+                if (Prompt.IndexOf("0:") >= 0) itemNr = 0; else itemNr = 1;
+                x = Prompt.IndexOf(itemNr.ToString() + ":");
                 while (x >= 0)
                 {
-                    ux = Prompt.IndexOf((cmbnr + 1).ToString() + ":");
-                    if( ux < 0 ) ux = Prompt.Length;
-                    resultStr = Prompt.Substring(x, ux -x);
-                   lx = resultStr.Length;
+                    nextItemPos = Prompt.IndexOf((itemNr + 1).ToString() + ":");
+                    if( nextItemPos < 0 ) nextItemPos = Prompt.Length;
+                    resultStr = Prompt.Substring(x, nextItemPos -x);
+                   itemLength = resultStr.Length;
                    // Run twice so that both a trailing ":" and a trailing ")" can be stripped from
                    // an item.
-                   if ((resultStr[lx - 1] == ')') || (resultStr[lx - 1] == ':')) resultStr = resultStr.Remove(lx - 1, 1);
-                   lx = resultStr.Length;
-                   if ((resultStr[lx - 1] == ')') || (resultStr[lx - 1] == ':')) resultStr = resultStr.Remove(lx - 1, 1);
+                   if ((resultStr[itemLength - 1] == ')') || (resultStr[itemLength - 1] == ':')) resultStr = resultStr.Remove(itemLength - 1, 1);
+                   itemLength = resultStr.Length;
+                   if ((resultStr[itemLength - 1] == ')') || (resultStr[itemLength - 1] == ':')) resultStr = resultStr.Remove(itemLength - 1, 1);
                   Items.Add(resultStr);
-                   cmbnr++;
-                   x = Prompt.IndexOf(cmbnr.ToString() + ":");
+                   itemNr++;
+                   x = Prompt.IndexOf(itemNr.ToString() + ":");
                  }
             }
             for (x = 0; x <= Items.Count - 1; x++)
@@ -251,20 +251,20 @@ namespace Hydras3LTPocket
             }
             else if ((formatStr.IndexOf("U") >= 0) && (Items.Text.IndexOf("(") >= 0) && (Items.Text.ToUpper().IndexOf("ON") >= 0) && (Items.Text.ToUpper().IndexOf("OFF") >= 0))
             {
-                chkSample = new System.Windows.Forms.CheckBox();
-                chkSample.Parent = this;
-                chkSample.Left = 4;
-                chkSample.Top = lastpos;
-                chkSample.Height = 21;
-                chkSample.Width = 236;
-                liftoff = Items.Strings(0).IndexOf("(");
-                if (liftoff < 0) {
-                    liftoff = Items.Strings(0).Length + 1;
+                checkBox = new System.Windows.Forms.CheckBox();
+                checkBox.Parent = this;
+                checkBox.Left = 4;
+                checkBox.Top = lastpos;
+                checkBox.Height = 21;
+                checkBox.Width = 236;
+                parenPos = Items.Strings(0).IndexOf("(");
+                if (parenPos < 0) {
+                    parenPos = Items.Strings(0).Length + 1;
                 }
-                chkSample.Text = Items.Strings(0).Substring(0, liftoff);
-                chkSample.Checked = (Value.AsShortUnsignedInt == 1);
-                control1 = chkSample;
-                lastpos = lastpos + chkSample.Height + 2;
+                checkBox.Text = Items.Strings(0).Substring(0, parenPos);
+                checkBox.Checked = (Value.AsShortUnsignedInt == 1);
+                control1 = checkBox;
+                lastpos = lastpos + checkBox.Height + 2;
             }
             else if ((formatStr.IndexOf("U") >= 0) || (formatStr.IndexOf("F") >= 0))
             {
@@ -290,13 +290,13 @@ namespace Hydras3LTPocket
                 this.lastpos = lastpos + panel.Height + 2;
                 txtbox.GotFocus += new System.EventHandler(this.TextBox_GotFocus);
                 control1 = txtbox;
-                labelx = new System.Windows.Forms.Label();
-                labelx.Parent = panel;
-                labelx.Left = 4;
-                labelx.Top = txtbox.Top + txtbox.Height + 2;
-                labelx.Width = panel.ClientSize.Width - 16 - 16;
-                labelx.Height = panel.ClientSize.Height - labelx.Top - 2;
-                labelx.Text = sonde.globalOptions.TranslateText(Prompt);
+                promptLabel = new System.Windows.Forms.Label();
+                promptLabel.Parent = panel;
+                promptLabel.Left = 4;
+                promptLabel.Top = txtbox.Top + txtbox.Height + 2;
+                promptLabel.Width = panel.ClientSize.Width - 16 - 16;
+                promptLabel.Height = panel.ClientSize.Height - promptLabel.Top - 2;
+                promptLabel.Text = sonde.globalOptions.TranslateText(Prompt);
             }
             // Each call moves the save button below the last control added.
             saveSettingsButton.Top = lastpos + 2 - 1;
@@ -311,7 +311,7 @@ namespace Hydras3LTPocket
         {
             System.Windows.Forms.TextBox txtbox;
             System.Windows.Forms.ComboBox cmb;
-            System.Windows.Forms.CheckBox chkSample;
+            System.Windows.Forms.CheckBox checkBox;
             TSondeValue tempValue = new TSondeValue();
             VS.CurrentValue.CopyTo(tempValue);
             if( VS.control1 is System.Windows.Forms.TextBox )
@@ -343,8 +343,8 @@ namespace Hydras3LTPocket
             }
             if (VS.control1 is System.Windows.Forms.CheckBox)
             {
-                chkSample = VS.control1 as System.Windows.Forms.CheckBox;
-                if (chkSample.Checked)
+                checkBox = VS.control1 as System.Windows.Forms.CheckBox;
+                if (checkBox.Checked)
                 {
                     VS.CurrentValue.AsByte = 1;
                 }
@@ -463,12 +463,12 @@ namespace Hydras3LTPocket
         private void DisplayCalibValue()
         {
             string unitstr;
-            bool secPage;
+            bool voltagePage;
             ushort page;
             TParameterSetup ps = null;
             sonde.GetAllParametersData();
             page = setup.Setup.Handle;
-            secPage = (page == 105) || (page == 107) || (page == 35) || (page == 39) || (page == 41) || (page == 121) || (page == 123);
+            voltagePage = (page == 105) || (page == 107) || (page == 35) || (page == 39) || (page == 41) || (page == 121) || (page == 123);
             unitstr = setup.Setup.Units.Trim();
             unitstr = ToolClass.OEMToChar(unitstr);
             CurrentValueLabel.Text = sonde.globalOptions.GetResString("CurrentValue", "", "") + ": " + setup.CurrValue.SondeValToStr(setup.Setup.DisplayMax) + sonde.GetSelvenorErrorSymbol(setup.CurrValue.flag) + " [" + sonde.globalOptions.TranslateText(unitstr) + "]";
@@ -492,7 +492,7 @@ namespace Hydras3LTPocket
             unitstr = ps.Setup.Units.Trim();
             unitstr = ToolClass.OEMToChar(unitstr);
             CurrentTempLabel.Text = sonde.globalOptions.TranslateText("TEMP") + ": " + ps.CurrValue.SondeValToStr(ps.Setup.DisplayMax) + sonde.GetSelvenorErrorSymbol(ps.CurrValue.flag) + " [" + sonde.globalOptions.TranslateText(unitstr) + "]";
-            if (secPage)
+            if (voltagePage)
             {
                 ps = sonde.GetParameterSetupByHandle((ushort)(page + 1));
                 unitstr = ps.Setup.Units.Trim();
