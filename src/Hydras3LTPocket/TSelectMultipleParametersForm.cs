@@ -26,8 +26,8 @@ namespace Hydras3LTPocket
 			// Closing without OK counts as cancel, whatever an earlier selection left.
 			sonde.dialogResult = DialogResult.Cancel;
 
-			TStringList tsl = new TStringList();
-			tsl.LoadFromFile(listFile);
+			TStringList handleList = new TStringList();
+			handleList.LoadFromFile(listFile);
 			foreach (TParameterSetup PS in sonde.Parameters)
 			{
 				if (onlyMonitored && !PS.IsMonitored) continue;
@@ -35,7 +35,7 @@ namespace Hydras3LTPocket
 				item.SubItems.Add(sonde.globalOptions.TranslateText(ToolClass.OEMToChar(PS.Setup.Units)));
 				item.ImageIndex = PS.Setup.Handle;
 				// Without a saved list every parameter is ticked.
-				item.Checked = !File.Exists(listFile) || (tsl.IndexOf(PS.Setup.Handle.ToString()) >= 0);
+				item.Checked = !File.Exists(listFile) || (handleList.IndexOf(PS.Setup.Handle.ToString()) >= 0);
 				paramListView.Items.Add(item);
 			}
 		}
@@ -67,13 +67,13 @@ namespace Hydras3LTPocket
 
 		private void okButton_Click(object sender, EventArgs e)
 		{
-			TStringList tsl = new TStringList();
+			TStringList handleList = new TStringList();
 			sonde.selectedHandleList.Clear();
 			foreach (ListViewItem item in paramListView.Items)
 			{
 				if (!item.Checked) continue;
 				sonde.selectedHandleList.Add((ushort)item.ImageIndex);
-				tsl.Add(item.ImageIndex.ToString());
+				handleList.Add(item.ImageIndex.ToString());
 			}
 
 			if (sonde.selectedHandleList.Count == 0)
@@ -82,7 +82,7 @@ namespace Hydras3LTPocket
 				return;
 			}
 
-			tsl.SaveToFile(listFile);
+			handleList.SaveToFile(listFile);
 			sonde.dialogResult = DialogResult.OK;
 			this.Close();
 		}
