@@ -876,7 +876,7 @@ public static extern void SystemIdleTimerReset();
         {
             int numScans;
             int numScansToDownload;
-            bool Result;
+            bool downloadAll;
             int ParameterCount;
             byte FileHandle;
             int scanNr;
@@ -886,7 +886,7 @@ public static extern void SystemIdleTimerReset();
             int vLen;
             int i;
 
-            Result = (StartScan == 0) && (EndScan == 0); //Download all File
+            downloadAll = (StartScan == 0) && (EndScan == 0); //Download all File
             this.cancelLogFileDownload = false;
             if (!LogFileSetups[FileNr].Loaded)
             {
@@ -896,7 +896,7 @@ public static extern void SystemIdleTimerReset();
             FileHandle = GetLogFileHandleFromIndex(FileNr);
             scanNr = 0;
             numScans = (int)LogStatusFiles[FileNr].FileSizeScans;
-            if (Result)
+            if (downloadAll)
             {
                 numScansToDownload = numScans;
             }
@@ -1266,8 +1266,8 @@ public static extern void SystemIdleTimerReset();
             int ParameterCount;
             DateTime tmpDT;
             char attr;
-            int rawProgress;
-            int ParamProgress;
+            int rowCount;
+            int ParamIdx;
             int i;
             TSondeValue val;
             int vOfs;
@@ -1283,39 +1283,39 @@ public static extern void SystemIdleTimerReset();
             }      
 
             //Create db
-            TMemoryDataBaseClass rawProgressDataBaseLocal = new TMemoryDataBaseClass(AllParameters);
-            rawProgress = 0;
+            TMemoryDataBaseClass db = new TMemoryDataBaseClass(AllParameters);
+            rowCount = 0;
             val = new TSondeValue();
             for (int k = 0; k < this.RawMsgLines.Length; k++)
             {
                 RawMsgLine = this.RawMsgLines[k];
                 if ((RawMsgLine.Length != 96) && (RawMsgLine.Length > 0))
 				{
-                    for (ParamProgress = 0; ParamProgress < ParameterCount; ParamProgress++)
+                    for (ParamIdx = 0; ParamIdx < ParameterCount; ParamIdx++)
                     {
                         tmpDT = ToolClass.UnixTimeToDateTime(
                                             System.Convert.ToByte(RawMsgLine[10]) +
                                             System.Convert.ToByte(RawMsgLine[11]) * 256 +
                                             System.Convert.ToByte(RawMsgLine[12]) * 65536 +
                                             System.Convert.ToByte(RawMsgLine[13]) * 65536 * 256);
-                        if (ParamProgress == 0)
+                        if (ParamIdx == 0)
                         {
-                            rawProgress++;
-                            rawProgressDataBaseLocal.SetTime(rawProgress - 1, tmpDT);
+                            rowCount++;
+                            db.SetTime(rowCount - 1, tmpDT);
                         }
-                        vOfs = 15 + ParamProgress * 5;
+                        vOfs = 15 + ParamIdx * 5;
                         attr = RawMsgLine[vOfs - 1];
                         for (i = 0; i < 4; i++)
                         {
                             val.ByteArray[i] = System.Convert.ToByte(RawMsgLine[vOfs + i]);
                         }
-                        rawProgressDataBaseLocal.SetValue(ParamProgress, rawProgress - 1, val.AsSingle, (byte)attr);
+                        db.SetValue(ParamIdx, rowCount - 1, val.AsSingle, (byte)attr);
                     }
                 }
             }
 
-            rawProgressDataBaseLocal.valcount = rawProgress;            
-            return rawProgressDataBaseLocal;
+            db.valcount = rowCount;            
+            return db;
         }
 
 
@@ -1473,7 +1473,7 @@ public static extern void SystemIdleTimerReset();
         public string GetLogFileHeader(int FileNr, int Type, ArrayList AL)
         {
             string Result;
-            int VariableCount;
+            int ParameterCount;
             int j;
             DateTime tmpDT;
             int VarIdx;
@@ -1589,8 +1589,8 @@ public static extern void SystemIdleTimerReset();
                 tmpD = '\"' + GetSelvenorDateFormat().ToUpper() + "\",\"" + tmpL.ToUpper() + "\",\"\"";
             }
             AL.Add("");
-            VariableCount = LogFileSetups[FileNr].LogFileSetupParameterCount;
-            for (j = 1; j <= VariableCount; j++)
+            ParameterCount = LogFileSetups[FileNr].LogFileSetupParameterCount;
+            for (j = 1; j <= ParameterCount; j++)
             {
                 s = LogFileSetups[FileNr].Parameters[j].AbbrevName.TrimStart().Trim();
                 tmpL = ToolClass.OEMToChar(LogFileSetups[FileNr].Parameters[j].Units.TrimStart().Trim());
