@@ -1152,32 +1152,32 @@ public static extern void SystemIdleTimerReset();
         /// </summary>
         public string GetSelvenorErrorSymbol(byte attr)
         {
-            byte tmpB;
+            byte mask;
             string Result;
 
             Result = "";
-            tmpB = 112;
-            if ((attr & tmpB) == 16)
+            mask = 112;
+            if ((attr & mask) == 16)
             {
                 Result = "N/A"; 
             }
-            if ((attr & tmpB) == 32)
+            if ((attr & mask) == 32)
             {
                 Result = "#"; 
             }
-            if ((attr & tmpB) == 48)
+            if ((attr & mask) == 48)
             {
                 Result = "?"; 
             }
-            if ((attr & tmpB) == 64)
+            if ((attr & mask) == 64)
             {
                 Result = "*"; 
             }
-            if ((attr & tmpB) == 80)
+            if ((attr & mask) == 80)
             {
                 Result = "~"; 
             }
-            if ((attr & tmpB) == 96)
+            if ((attr & mask) == 96)
             {
                 Result = "@"; 
             }
@@ -1702,10 +1702,10 @@ public static extern void SystemIdleTimerReset();
         /// </summary>
         public void ReadStabilityConfiguration()
         {
-            ushort i;
-            bool Boolean;
-            float Float;
-            int j;
+            ushort handle;
+            bool enabled;
+            float delta;
+            int samples;
             TParameterSetup param = null;
             string s;
             TStringList strList;
@@ -1720,27 +1720,27 @@ public static extern void SystemIdleTimerReset();
                 if (s.IndexOf('[') > -1)
                 {
                     s = s.Replace('[', ' ').Replace(']', ' ').Trim();
-                    i = System.Convert.ToUInt16(s);
-                    param = GetParameterSetupByHandle(i);
+                    handle = System.Convert.ToUInt16(s);
+                    param = GetParameterSetupByHandle(handle);
                 }
                 else if (s.IndexOf("SAMPLES") > -1)
                 {
                     // The number of characters removed equals the key plus '='. SAMPLES= is 8
                     // characters and CHECK= is 6.
                     s = s.Remove(0, 8);
-                    j = System.Convert.ToInt32(s);
+                    samples = System.Convert.ToInt32(s);
                     if (param != null)
                     {
-                        param.StabilitySamples = j;
+                        param.StabilitySamples = samples;
                     }
                 }
                 else if (s.IndexOf("CHECK") > -1)
                 {
                     s = s.Remove(0, 6);
-                    Boolean = s == "1";
+                    enabled = s == "1";
                     if (param != null)
                     {
-                        param.StabilityCheck = Boolean;
+                        param.StabilityCheck = enabled;
                     }
                 }
                 else if (s.IndexOf("DELTA") > -1)
@@ -1748,19 +1748,19 @@ public static extern void SystemIdleTimerReset();
                     // DELTA= is 6 characters. The separator is converted before parsing so the
                     // value is read correctly under any regional setting.
                     s = s.Remove(0, 6);
-                    Float = float.Parse(ToolClass.ConvertSeparator(s));
+                    delta = float.Parse(ToolClass.ConvertSeparator(s));
                     if (param != null)
                     {
-                        param.StabilityDelta = Float;
+                        param.StabilityDelta = delta;
                     }
                 }
                 else if (s.IndexOf("PERCENT") > -1)
                 {
                     s = s.Remove(0, 8);
-                    Boolean = s == "1";
+                    enabled = s == "1";
                     if (param != null)
                     {
-                        param.StabilityInPercent = Boolean;
+                        param.StabilityInPercent = enabled;
                     }
                 }
             }
@@ -1983,29 +1983,29 @@ public static extern void SystemIdleTimerReset();
         /// </summary>
         public bool GetDateTimeFormat()
         {
-            string l;
+            string s;
             bool Result = false;
 
-            l = ModBusKom.RTUWriteRead((byte)105,
+            s = ModBusKom.RTUWriteRead((byte)105,
                                        System.Convert.ToChar(255).ToString() +
                                        System.Convert.ToChar(0));
-            Result = l.Length == 7;
+            Result = s.Length == 7;
             if (Result)
             {
-                DateFormat = l[3];
-                LogDateTimeDelemiterEnable = l[4];
+                DateFormat = s[3];
+                LogDateTimeDelemiterEnable = s[4];
             }
             return Result;
         }
 
         public bool SetDateTimeFormat()
         {
-            string l;
+            string s;
 
-            l = ModBusKom.RTUWriteRead(105,
+            s = ModBusKom.RTUWriteRead(105,
                                        DateFormat.ToString() +
                                        LogDateTimeDelemiterEnable.ToString());
-            return l.Length == 7;
+            return s.Length == 7;
         }
 
         /// <summary>
