@@ -979,71 +979,71 @@ public static extern void SystemIdleTimerReset();
         /// </summary>
         public string GetSelvenorDateFormat()
         {
-            string tmpL;
+            string yearFormat;
             string Result;
-            string tmpC;
-            string tmpD;
+            string pattern;
+            string separator;
             int i;
 
             Result = "";
             if (globalOptions.HL_year_digits == 2)
             {
-                tmpL = "yy";
+                yearFormat = "yy";
             }
             else
             {
-                tmpL = "yyyy";
+                yearFormat = "yyyy";
             }
             if (globalOptions.HL_date_separator == 0) //System
             {
-                tmpD = System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator;
+                separator = System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator;
             }
             else if (globalOptions.HL_date_separator == 1) //None
             {
-                tmpD = "";
+                separator = "";
             }
             else if (globalOptions.HL_date_separator == 2) //Slash
             {
-                tmpD = "/";
+                separator = "/";
             }
             else if (globalOptions.HL_date_separator == 3) //Dot
             {
-                tmpD = ".";
+                separator = ".";
             }
             else
             {
-                tmpD = "/";//unknown case
+                separator = "/";//unknown case
             }
 
             if (globalOptions.HL_date_order == 0) //System
             {
-                tmpC = System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern;
+                pattern = System.Globalization.DateTimeFormatInfo.CurrentInfo.ShortDatePattern;
             }
             else if (globalOptions.HL_date_order == 1)//Year Month Day
             {
-                tmpC = tmpL + tmpD + "MM" + tmpD + "dd";
+                pattern = yearFormat + separator + "MM" + separator + "dd";
             }
             else if (globalOptions.HL_date_order == 2)//Day Month Year
             {
-                tmpC = "dd" + tmpD + "MM" + tmpD + tmpL;
+                pattern = "dd" + separator + "MM" + separator + yearFormat;
             }
             else if (globalOptions.HL_date_order == 3)//Month Day Year
             {
-                tmpC = "MM" + tmpD + "dd" + tmpD + tmpL;
+                pattern = "MM" + separator + "dd" + separator + yearFormat;
             }
             else //Invalid
             {
-                tmpC = "yyyy/MM/dd";
+                pattern = "yyyy/MM/dd";
             }
-            for (i = 0; i < tmpC.Length; i++)
+            for (i = 0; i < pattern.Length; i++)
             {
-                if ((tmpC[i] == 'd') || (tmpC[i] == 'M') || (tmpC[i] == 'y'))
+                if ((pattern[i] == 'd') || (pattern[i] == 'M') || (pattern[i] == 'y'))
                 {
-                    Result = Result + tmpC[i];
+                    Result = Result + pattern[i];
                 }
                 else
                 {
-                    Result += tmpD;
+                    Result += separator;
                 }
             }
             return Result;
@@ -1058,30 +1058,30 @@ public static extern void SystemIdleTimerReset();
         {
             string tmpC;
             string Result;
-            string tmpD;
+            string separator;
             int i;
 
             Result = "";
             tmpC = GetSelvenorDateFormat();
             if (globalOptions.HL_date_separator == 0) //System
             {
-                tmpD = System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator;
+                separator = System.Globalization.DateTimeFormatInfo.CurrentInfo.DateSeparator;
             }
             else if (globalOptions.HL_date_separator == 1) //None
             {
-                tmpD = "";
+                separator = "";
             }
             else if (globalOptions.HL_date_separator == 2) //Slash
             {
-                tmpD = "/";
+                separator = "/";
             }
             else if (globalOptions.HL_date_separator == 3) //Dot
             {
-                tmpD = ".";
+                separator = ".";
             }
             else
             {
-                tmpD = "/";//unknown case
+                separator = "/";//unknown case
             }
 
             tmpC = DT.ToString(tmpC);
@@ -1093,7 +1093,7 @@ public static extern void SystemIdleTimerReset();
                 }
                 else
                 {
-                    Result += tmpD;
+                    Result += separator;
                 }
             }
             return Result;
