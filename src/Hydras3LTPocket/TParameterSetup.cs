@@ -55,7 +55,7 @@ namespace Hydras3LTPocket
             pageH = System.Convert.ToByte(page / 256);
             pageL = System.Convert.ToByte(page & 0xff);
             // A third byte of 0 requests the count rather than a single record.
-            ResponseString = SondeParent.ModBusKom.RTUWriteRead((byte)73, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(0).ToString());
+            ResponseString = SondeParent.ModBusKom.RTUWriteRead(73, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(0).ToString());
             if (ResponseString.Length == 9)
                 result = (byte)ResponseString[6];
             return result;
@@ -73,7 +73,7 @@ namespace Hydras3LTPocket
             ushort page = Setup.Handle;
             pageH = System.Convert.ToByte(page / 256);
             pageL = System.Convert.ToByte(page & 0xff);
-            ResponseString = SondeParent.ModBusKom.RTUWriteRead((byte)73, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(VariableNr).ToString());
+            ResponseString = SondeParent.ModBusKom.RTUWriteRead(73, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(VariableNr).ToString());
             if (ResponseString.Length == 256)
             {
                 result = new TParameterVariableSetupRec(this);
@@ -116,7 +116,7 @@ namespace Hydras3LTPocket
             ushort page = Setup.Handle;
             pageH = System.Convert.ToByte(page / 256);
             pageL = System.Convert.ToByte(page & 0xff);
-            ResponseString = SondeParent.ModBusKom.RTUWriteRead((byte)75, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(0).ToString());
+            ResponseString = SondeParent.ModBusKom.RTUWriteRead(75, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(0).ToString());
             if (ResponseString.Length == 9)
                 result = System.Convert.ToByte(ResponseString[6]);
             return result;
@@ -130,7 +130,7 @@ namespace Hydras3LTPocket
             ushort page = Setup.Handle;
             pageH = System.Convert.ToByte(page / 256);
             pageL = System.Convert.ToByte(page & 0xff);
-            ResponseString = SondeParent.ModBusKom.RTUWriteRead((byte)75, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(CalibValNr).ToString());
+            ResponseString = SondeParent.ModBusKom.RTUWriteRead(75, System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString() + System.Convert.ToChar(CalibValNr).ToString());
             if (ResponseString.Length == 256)
             {
                 result = new TParameterCalibrationValueRec(this);
@@ -175,7 +175,7 @@ namespace Hydras3LTPocket
             {
                 DataString += s.AbbrevName.PadRight(9, '\0') + s.Units.PadRight(9, '\0') + s.CurrentValue.AsString.PadRight(16, '\0');
             }
-            ResponseString = SondeParent.ModBusKom.RTUWriteRead((byte)76, DataString);
+            ResponseString = SondeParent.ModBusKom.RTUWriteRead(76, DataString);
             return (ResponseString.Length == 0x07);
         }
     }

@@ -131,7 +131,7 @@ public static extern void SystemIdleTimerReset();
                 {
                     // A leading NUL means the slot has no password. Slot 2, for example, starts at
                     // 3 + 9 = 12.
-                    if ((int)s[3 + 9 * (pc - 1)] == 0)
+                    if (s[3 + 9 * (pc - 1)] == 0)
                     {
                         Passwords[pc] = "";
                     }
@@ -140,7 +140,7 @@ public static extern void SystemIdleTimerReset();
                         Passwords[pc] = "";
                         for (i = 0; i <= 8; i++)
                         {
-                            if ((int)s[3 + 9 * (pc - 1) + i] ==
+                            if (s[3 + 9 * (pc - 1) + i] ==
                                 0)
                             {
                                 break;
@@ -169,7 +169,7 @@ public static extern void SystemIdleTimerReset();
 
             s = 
                     (char)PasswordNr + 
-                    Passwords[(int)PasswordNr].PadRight(9, '\0');
+                    Passwords[PasswordNr].PadRight(9, '\0');
                 s = ModBusKom.RTUWriteRead(68, s);
             return s.Length == 15;
         }
@@ -189,7 +189,7 @@ public static extern void SystemIdleTimerReset();
             if (this.DispStatus != null)
             {
                 percent = (byte)Math.Round(100.0 * 
-                                           (ProgressMin + (ProgressMax-ProgressMin)*((float)percent/100.0)));
+                                           (ProgressMin + (ProgressMax-ProgressMin)*(percent/100.0)));
                 this.DispStatus(s, percent);
             }
         }
@@ -202,7 +202,7 @@ public static extern void SystemIdleTimerReset();
             string s;
             int result = -1;
 
-            s = ModBusKom.RTUWriteRead((byte)72, 
+            s = ModBusKom.RTUWriteRead(72, 
                                        System.Convert.ToChar(0).ToString());
             if (s.Length == 7)
             {
@@ -258,7 +258,7 @@ public static extern void SystemIdleTimerReset();
             TParameterSetup Result = null;
             string s;
 
-			s = ModBusKom.RTUWriteRead((byte)72, System.Convert.ToChar(ParamNr).ToString());
+			s = ModBusKom.RTUWriteRead(72, System.Convert.ToChar(ParamNr).ToString());
 		  	if (s.Length == 110)
 			{
 			   Result = new TParameterSetup();
@@ -345,7 +345,7 @@ public static extern void SystemIdleTimerReset();
             string s;
             int result = -1;
 
-            s = ModBusKom.RTUWriteRead((byte)70, 
+            s = ModBusKom.RTUWriteRead(70, 
                                        System.Convert.ToChar(0).ToString());
             if (s.Length == 7)
             {
@@ -373,7 +373,7 @@ public static extern void SystemIdleTimerReset();
 
             Result = new TSlaveVariableSetupRec();
             Result.SlaveAddress = 0;
-            s = ModBusKom.RTUWriteRead((byte)70, 
+            s = ModBusKom.RTUWriteRead(70, 
                                        System.Convert.ToChar(VarNr).ToString());
             if (s.Length == 256)
             {
@@ -403,7 +403,7 @@ public static extern void SystemIdleTimerReset();
                     if (slaveVar.SlaveAddress != 0)
                     {
                         this.VariableCount++;
-                        this.SlaveVariables[(int)this.VariableCount] = slaveVar;
+                        this.SlaveVariables[this.VariableCount] = slaveVar;
                         this.DisplayStatus(slaveVar.FullName,
                                            (byte)Math.Round((double)(VarNr * 
                                                  100 / numSlaveVars)));
@@ -530,7 +530,7 @@ public static extern void SystemIdleTimerReset();
 
             if (FileNr == 0)
             {
-                s = ModBusKom.RTUWriteRead((byte)78, System.Convert.ToChar(0).ToString());
+                s = ModBusKom.RTUWriteRead(78, System.Convert.ToChar(0).ToString());
                 if (s.Length == 37)
                 {
 	                LogStatus.ReadFromString(s);
@@ -546,7 +546,7 @@ public static extern void SystemIdleTimerReset();
                 {
                     FileNr = 9;
                 }
-                s = ModBusKom.RTUWriteRead((byte)78, 
+                s = ModBusKom.RTUWriteRead(78, 
                                            System.Convert.ToChar(FileNr).ToString());
                 if (s.Length == 55)
                 {
@@ -603,7 +603,7 @@ public static extern void SystemIdleTimerReset();
             {
                 // Request: file handle, kind (0 for variable, 1 for parameter), then the 1-based
                 // item number.
-                s = ModBusKom.RTUWriteRead((byte)79, 
+                s = ModBusKom.RTUWriteRead(79, 
                                            System.Convert.ToChar(FileHandle).ToString() +
                                            System.Convert.ToChar(0) + 
                                            System.Convert.ToChar(i)
@@ -624,7 +624,7 @@ public static extern void SystemIdleTimerReset();
             {
                 for (i = 1; i <= ParameterCount; i++)
                 {
-                    s = ModBusKom.RTUWriteRead((byte)79,
+                    s = ModBusKom.RTUWriteRead(79,
                                                System.Convert.ToChar(FileHandle).ToString() + 
                                                System.Convert.ToChar(1) +
                                                System.Convert.ToChar(i)
@@ -656,7 +656,7 @@ public static extern void SystemIdleTimerReset();
             string s;
             bool Result = false;
 
-            s = ModBusKom.RTUWriteRead((byte)80,
+            s = ModBusKom.RTUWriteRead(80,
                                        System.Convert.ToChar(0).ToString() +
                                        System.Convert.ToChar(type).ToString() +
                                        globalOptions.UnicodeToEightBit(newFileName)
@@ -699,7 +699,7 @@ public static extern void SystemIdleTimerReset();
             {
                 s = s + System.Convert.ToChar(0);
             }
-            s = ModBusKom.RTUWriteRead((byte)82, s);
+            s = ModBusKom.RTUWriteRead(82, s);
             if (s.Length == 6)
             {
                 Result = true;
@@ -722,7 +722,7 @@ public static extern void SystemIdleTimerReset();
 
             // Command 80 sub-codes: 0 create, 1 enable, 2 disable, 3 change a setup variable, 4
             // add a parameter, 5 delete a parameter.
-            s = ModBusKom.RTUWriteRead((byte)80,
+            s = ModBusKom.RTUWriteRead(80,
                                        System.Convert.ToChar(1).ToString() + 
                                        System.Convert.ToChar(GetLogFileHandleFromIndex(FileNr)));
             return s.Length == 7;
@@ -732,7 +732,7 @@ public static extern void SystemIdleTimerReset();
         {
             string s;
 
-            s = ModBusKom.RTUWriteRead((byte)80,
+            s = ModBusKom.RTUWriteRead(80,
                                        System.Convert.ToChar(2).ToString() + 
                                        System.Convert.ToChar(GetLogFileHandleFromIndex(FileNr)));
             return s.Length == 7;
@@ -772,7 +772,7 @@ public static extern void SystemIdleTimerReset();
             // The handle is sent low byte first. For 300, that is low 44 followed by high 1.
             HandleHiByte = System.Convert.ToByte(ParamHandle / 256);
             HandleLoByte = System.Convert.ToByte(ParamHandle & 255);
-            s = ModBusKom.RTUWriteRead((byte)80, 
+            s = ModBusKom.RTUWriteRead(80, 
                                        System.Convert.ToChar(4).ToString() +
                                        System.Convert.ToChar(GetLogFileHandleFromIndex(FileNr)) +
                                        System.Convert.ToChar(HandleLoByte) +
@@ -788,7 +788,7 @@ public static extern void SystemIdleTimerReset();
 
             HandleHiByte = System.Convert.ToByte(ParamHandle / 256);
             HandleLoByte = System.Convert.ToByte(ParamHandle & 255);
-            s = ModBusKom.RTUWriteRead((byte)80, 
+            s = ModBusKom.RTUWriteRead(80, 
                                        System.Convert.ToChar(5).ToString() +
                                        System.Convert.ToChar(GetLogFileHandleFromIndex(FileNr)) +
                                        System.Convert.ToChar(HandleLoByte) +
@@ -857,7 +857,7 @@ public static extern void SystemIdleTimerReset();
             array[4] = HiWord_Hi;
             array[5] = HiWord_Lo;
             s = ChrArrStr(array);
-			s = ModBusKom.RTUWriteRead((byte)81, s);
+			s = ModBusKom.RTUWriteRead(81, s);
             if ((s.Length == 15) && ((System.Convert.ToByte(s[6]) & 128) > 0))
             {
                 Result = System.Convert.ToByte(s[9]) + 
@@ -938,7 +938,7 @@ public static extern void SystemIdleTimerReset();
                 array[4] = ScanNrHiHiByte;
                 // Flag 128 in the last request byte is set for every scan request.
                 array[5] = 128;
-                s = ModBusKom.RTUWriteRead((byte)81, ChrArrStr(array));
+                s = ModBusKom.RTUWriteRead(81, ChrArrStr(array));
                 if ((s.Length == msg96BytesLength) || (s.Length == vLen))
                 {
                     RawMsgLines[i] = s;
@@ -1235,7 +1235,7 @@ public static extern void SystemIdleTimerReset();
 						val.ByteArray[i] = System.Convert.ToByte(RawMsgLine[vOfs + i]);
 					}
 					valcount = valcount + 1;
-					Values[index, valcount] = (float)val.AsSingle;
+					Values[index, valcount] = val.AsSingle;
 					Times[valcount] = tmpDT;
 					if (tmpDT < startDT)
 					{
@@ -1425,7 +1425,7 @@ public static extern void SystemIdleTimerReset();
                         {
                             case 1:
                                 {
-                                    tmpD = GetSelvenorErrorSymbol(System.Convert.ToByte(attr));
+                                    tmpD = GetSelvenorErrorSymbol(attr);
                                     if (tmpD.Length == 0)
                                     {
                                         tmpC = tmpC + s.PadLeft(6, ' ') + ' ';
@@ -1446,7 +1446,7 @@ public static extern void SystemIdleTimerReset();
                             case 2:
                                 {
                                     tmpC = tmpC + ',' + '\"' + s.Trim() + '\"' + ',' + 
-                                        '\"' + GetSelvenorErrorSymbol(System.Convert.ToByte(attr)) +
+                                        '\"' + GetSelvenorErrorSymbol(attr) +
                                            '\"';
                                     break;
                                 }
@@ -1672,7 +1672,7 @@ public static extern void SystemIdleTimerReset();
             {
                 param_len = 7 + ParameterCount * 5;
 
-                s = ModBusKom.RTUWriteRead((byte)77,
+                s = ModBusKom.RTUWriteRead(77,
                                            System.Convert.ToChar(0).ToString() +
                                            (char)128);
                 if (s.Length == param_len)
@@ -1986,7 +1986,7 @@ public static extern void SystemIdleTimerReset();
             string s;
             bool Result = false;
 
-            s = ModBusKom.RTUWriteRead((byte)105,
+            s = ModBusKom.RTUWriteRead(105,
                                        System.Convert.ToChar(255).ToString() +
                                        System.Convert.ToChar(0));
             Result = s.Length == 7;
@@ -2050,7 +2050,7 @@ public static extern void SystemIdleTimerReset();
             slot = ModBusKom.FirstDriverSlot;
             for (; slot <= 6; slot++)
             {
-                s = ModBusKom.RTUWriteRead((byte)99, System.Convert.ToChar(slot).ToString());
+                s = ModBusKom.RTUWriteRead(99, System.Convert.ToChar(slot).ToString());
                 if (s.Length == 31)
                 {
                     DriverInformation1[slot] = s.Substring(4, 16).Trim();

@@ -699,7 +699,7 @@ public class TLogFileSetupRec
         set
         {
             int i = this.GetLogFileVariableIndexFromArray("Circltr", "");
-            this.Variables[i].CurrentValue.AsLongInt = (int)value;
+            this.Variables[i].CurrentValue.AsLongInt = value;
         }
     }
     public bool Audio

@@ -286,7 +286,7 @@ public class TSondeValue
             else 
             {
                 Single_ = float.Parse(valuestr); 
-                AsSingle = (float)Math.Round((double)Single_, 3);
+                AsSingle = (float)Math.Round(Single_, 3);
             }
             return;
         }
