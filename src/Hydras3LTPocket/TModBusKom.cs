@@ -61,8 +61,8 @@ namespace Hydras3LTPocket
         /// </summary>
         public string Login(ref byte level, string password)
         {
-            string s = RTUWriteRead(65, (char)level + password);
-            if (s == "")
+            string reply = RTUWriteRead(65, (char)level + password);
+            if (reply == "")
             {
                 return "";
             }
@@ -71,14 +71,14 @@ namespace Hydras3LTPocket
             {
                 return "";
             }
-            level = (byte)s[3];
+            level = (byte)reply[3];
             Manufacturer = IdString(id, 5, 16);
             Model = IdString(id, 21, 16);
             SerialNumber = IdString(id, 37, 16);
             SoftwareRevision = IdString(id, 53, 8);
             ModbusSupportRevision = IdString(id, 61, 8);
             firmware_version = double.Parse(SoftwareRevision, CultureInfo.InvariantCulture);
-            return s;
+            return reply;
         }
 
         public void Logout()

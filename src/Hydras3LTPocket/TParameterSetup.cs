@@ -171,9 +171,9 @@ namespace Hydras3LTPocket
             pageL = System.Convert.ToByte(page & 0xff);
             DataString = System.Convert.ToChar(pageL).ToString() + System.Convert.ToChar(pageH).ToString();
             // Values go out in CalibVals order, so that list must stay in the order it was read.
-            foreach( TParameterCalibrationValueRec s in CalibVals)
+            foreach( TParameterCalibrationValueRec calibVal in CalibVals)
             {
-                DataString += s.AbbrevName.PadRight(9, '\0') + s.Units.PadRight(9, '\0') + s.CurrentValue.AsString.PadRight(16, '\0');
+                DataString += calibVal.AbbrevName.PadRight(9, '\0') + calibVal.Units.PadRight(9, '\0') + calibVal.CurrentValue.AsString.PadRight(16, '\0');
             }
             ResponseString = SondeParent.ModBusKom.RTUWriteRead(76, DataString);
             return (ResponseString.Length == 0x07);

@@ -215,7 +215,7 @@ public class TParameterVariableSetupRec : TSetupRec
 
     /// <summary>
     /// ParameterParent must be a TParameterSetup. With any other parent, the 'as' cast gives null
-    /// and reading pvr.Setup throws.
+    /// and reading parameterSetup.Setup throws.
     /// </summary>
     public bool StoreVariableSetup()
     {
@@ -224,9 +224,9 @@ public class TParameterVariableSetupRec : TSetupRec
         byte handle_l;
         byte handle_h;
         bool result = false;
-        TParameterSetup pvr = ParameterParent as TParameterSetup;
+        TParameterSetup parameterSetup = ParameterParent as TParameterSetup;
 
-        handle = pvr.Setup.Handle;
+        handle = parameterSetup.Setup.Handle;
         // The handle is split low byte first to match the layout it is read with. For example,
         // 0x1234 gives handle_l = 0x34 and handle_h = 0x12.
         handle_h = (byte)(handle / 256);
@@ -236,7 +236,7 @@ public class TParameterVariableSetupRec : TSetupRec
         // raw value bytes, for 36 chars in all. PadRight never truncates, so a name longer than 9
         // shifts every later byte.
         buf = Convert.ToChar(handle_l).ToString() + Convert.ToChar(handle_h).ToString() + this.AbbrevName.PadRight(9, '\0') + this.Units.PadRight(9, '\0') + this.CurrentValue.AsString;
-        buf = pvr.SondeParent.ModBusKom.RTUWriteRead(74, buf);
+        buf = parameterSetup.SondeParent.ModBusKom.RTUWriteRead(74, buf);
         // Success is judged only by the reply being exactly 25 characters long. Its contents are
         // not checked.
         result = buf.Length == 25;
