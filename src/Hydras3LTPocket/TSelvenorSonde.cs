@@ -883,7 +883,7 @@ public static extern void SystemIdleTimerReset();
             string s;
             byte ScanNrHiByte, ScanNrLoByte, ScanNrHiHiByte;
             int msg96BytesLength;
-            int vLen;
+            int scanLength;
             int i;
 
             downloadAll = (StartScan == 0) && (EndScan == 0); //Download all File
@@ -911,7 +911,7 @@ public static extern void SystemIdleTimerReset();
             }
             // A data scan is 11 header characters plus 5 per value, including one extra value.
             // Replies of 96 characters are text records and are kept as well.
-            vLen = 11 + (1 + ParameterCount) * 5;
+            scanLength = 11 + (1 + ParameterCount) * 5;
             if (StartScan > 0)
             {
                 scanNr = StartScan;
@@ -939,7 +939,7 @@ public static extern void SystemIdleTimerReset();
                 // Flag 128 in the last request byte is set for every scan request.
                 array[5] = 128;
                 s = ModBusKom.RTUWriteRead(81, ChrArrStr(array));
-                if ((s.Length == msg96BytesLength) || (s.Length == vLen))
+                if ((s.Length == msg96BytesLength) || (s.Length == scanLength))
                 {
                     RawMsgLines[i] = s;
                     if (progressBar != null)
@@ -1332,7 +1332,7 @@ public static extern void SystemIdleTimerReset();
             string RawMsgLine;
             string tmpC;
             string s;
-            string tmpD;
+            string symbol;
             byte attr;
             DateTime tmpDT;
             int i;
@@ -1340,14 +1340,14 @@ public static extern void SystemIdleTimerReset();
             int MsgLength;
             int ParameterCount;
             int vOfs;
-            string tmpL;
+            string dateFormat;
             ArrayList AL;
             ArrayList Result;
 
             emptyFile = true;
             val = new TSondeValue();
             ParameterCount = LogFileSetups[FileNr].LogFileSetupParameterCount;
-            tmpL = GetSelvenorDateFormat();
+            dateFormat = GetSelvenorDateFormat();
             Result = new ArrayList();
             GetLogFileHeader(FileNr, type, Result);
             firstScan = true;
@@ -1387,7 +1387,7 @@ public static extern void SystemIdleTimerReset();
                         {
                             // The text format prints the date only once, taken from the first
                             // scan, and then prints only times.
-                            Result.Add("Date (" + tmpL.ToUpper() + ") : "
+                            Result.Add("Date (" + dateFormat.ToUpper() + ") : "
                                                + FormatSelvenorDateString(tmpDT));
                         }
                     }
@@ -1425,21 +1425,21 @@ public static extern void SystemIdleTimerReset();
                         {
                             case 1:
                                 {
-                                    tmpD = GetSelvenorErrorSymbol(attr);
-                                    if (tmpD.Length == 0)
+                                    symbol = GetSelvenorErrorSymbol(attr);
+                                    if (symbol.Length == 0)
                                     {
                                         tmpC = tmpC + s.PadLeft(6, ' ') + ' ';
                                     }
-                                    if (tmpD.Length == 1)
+                                    if (symbol.Length == 1)
                                     {
-                                        tmpC = tmpC + s.PadLeft(6, ' ') + tmpD;
+                                        tmpC = tmpC + s.PadLeft(6, ' ') + symbol;
                                     }
                                     // For a multi-character symbol such as "N/A", the value is
                                     // replaced by "-" and only the first character is shown as the
                                     // flag.
-                                    if (tmpD.Length > 1)
+                                    if (symbol.Length > 1)
                                     {
-                                        tmpC = tmpC + "-".PadLeft(6, ' ') + tmpD[0];
+                                        tmpC = tmpC + "-".PadLeft(6, ' ') + symbol[0];
                                     }
                                     break;
                                 }
