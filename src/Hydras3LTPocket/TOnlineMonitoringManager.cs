@@ -39,7 +39,7 @@ namespace Hydras3LTPocket
     public  bool        DataSaved;
     private DateTime    LastTimeStamp;
     private DateTime    CurrentTimeStamp;
-    private string      timestr;
+    private string      lastTimestr;
     private DateTime    FirstTimeStamp;
     public  TSelvenorSonde sonde;
 
@@ -180,14 +180,14 @@ namespace Hydras3LTPocket
 
       // The timer may fire more than once in the same wall-clock second; this check makes readings
       // and saves happen at most once per second.
-      string timestr = DateTime.Now.ToString("HHmmss");
-      if (timestr == this.timestr)
+      string nowTimestr = DateTime.Now.ToString("HHmmss");
+      if (nowTimestr == lastTimestr)
       {
         return false;
       }
 
       CurrentTimeStamp = DateTime.Now;
-      this.timestr = CurrentTimeStamp.ToString("HHmmss");
+      lastTimestr = CurrentTimeStamp.ToString("HHmmss");
 
       // All parameter values are refreshed before the mode handler runs, so each handler sees
       // values from the same second.
@@ -467,7 +467,7 @@ namespace Hydras3LTPocket
     {
       // A row is written and counted only while one slot stays free after it, so the last written
       // row index is maxvalcount - 2 and valcount never counts rows that were not stored.
-      int index = -1;
+      int column = -1;
       if (memDB.valcount + 1 < maxvalcount)
       {
         memDB.valcount++; // increment values counter
@@ -481,10 +481,10 @@ namespace Hydras3LTPocket
           ParamSetup = sonde.Parameters[i] as TParameterSetup;
           if (ParamSetup.IsMonitored == true)
           {
-            // index counts only monitored parameters, which matches the memDB column order set in
+            // column counts only monitored parameters, which matches the memDB column order set in
             // the constructor.
-            index++;
-            memDB.SetValue(index, memDB.valcount - 1, (float)ParamSetup.CurrValue.AsSingle, ParamSetup.CurrValue.flag);
+            column++;
+            memDB.SetValue(column, memDB.valcount - 1, ParamSetup.CurrValue.AsSingle, ParamSetup.CurrValue.flag);
           }
         }
       }
@@ -529,35 +529,33 @@ namespace Hydras3LTPocket
       try
       {
         ArrayList ParamFormats = new ArrayList();
-        TParameterSetup lParam = null;
-        foreach (TParameterSetup tempTParameter99 in sonde.Parameters)
+        foreach (TParameterSetup param in sonde.Parameters)
         {
-          lParam = tempTParameter99;
-          ParamFormats.Add(ToolClass.GetFormatString(lParam.Setup.DisplayMax));
+          ParamFormats.Add(ToolClass.GetFormatString(param.Setup.DisplayMax));
         }
 
         ArrayList strings = new ArrayList();
 
-        int i1;
+        int separatorPos;
         // The extension and the directory are removed, so the header shows only the bare file name:
         // a path ending in "\\log1.txt" gives "log1".
-        i1 = fname.LastIndexOf(".");
-        if (i1 > -1)
+        separatorPos = fname.LastIndexOf(".");
+        if (separatorPos > -1)
         {
-          fname = fname.Substring(0, i1);
+          fname = fname.Substring(0, separatorPos);
         }
 
-        i1 = fname.LastIndexOf("\\");
-        if (i1 > -1)
+        separatorPos = fname.LastIndexOf("\\");
+        if (separatorPos > -1)
         {
-          fname = fname.Remove(0, i1 + 1);
+          fname = fname.Remove(0, separatorPos + 1);
         }
 
         this.GetLogFileHeader(sonde.globalOptions.log_file_format, valuePositions, strings, true, fname);
 
-        foreach (string line2 in strings)
+        foreach (string line in strings)
         {
-          sw.WriteLine(line2);
+          sw.WriteLine(line);
         }
 
         int index = 0;
@@ -629,18 +627,14 @@ namespace Hydras3LTPocket
 
     public string GetCurrentDepthAsString()
     {
-      string DepthStr;
       string units = ToolClass.OEMToChar(DepthProfileParam.Setup.Units);
-      DepthStr = Math.Round(DepthProfileParam.CurrValue.AsSingle, DepthAccuracy).ToString() + " [" + ToolClass.sonde.globalOptions.TranslateText(units) + "]";
-      return DepthStr;
+      return Math.Round(DepthProfileParam.CurrValue.AsSingle, DepthAccuracy).ToString() + " [" + ToolClass.sonde.globalOptions.TranslateText(units) + "]";
     }
 
     public string GetNextDepthAsString()
     {
-      string DepthStr;
       string units = ToolClass.OEMToChar(DepthProfileParam.Setup.Units);
-      DepthStr = Math.Round(NextDepth,DepthAccuracy).ToString() + " [" + ToolClass.sonde.globalOptions.TranslateText(units) + "]";
-      return DepthStr;
+      return Math.Round(NextDepth,DepthAccuracy).ToString() + " [" + ToolClass.sonde.globalOptions.TranslateText(units) + "]";
     }
 
     /// <summary>
@@ -688,13 +682,12 @@ namespace Hydras3LTPocket
     /// <param name="filename">[string] log file name</param>
     private void GetLogFileHeader(int Type, ArrayList ParamList, ArrayList AL, bool complete, string filename)
     {
-      string                tempstr;
+      string                modelAndSerial;
       string                strlineboth, strlinename, strlineunit, units;
-      string                formatstr, ttimestr;
-      DateTime              tempdate;
+      string                dateFormat, timeFormat;
+      DateTime              intervalTime;
 
       int                   i;
-      int                   value;
 
       TParameterSetup       ParamSetup = null;
 
@@ -711,60 +704,60 @@ namespace Hydras3LTPocket
           if ((Type < 1) || (Type > 2))
               Type = 2;
 
-          formatstr = sonde.GetSelvenorDateFormat();
-          ttimestr = "HH:mm:ss";
+          dateFormat = sonde.GetSelvenorDateFormat();
+          timeFormat = "HH:mm:ss";
 
-          tempstr = sonde.ModBusKom.Model.Trim('\0') + " " + sonde.ModBusKom.SerialNumber.Trim('\0');
+          modelAndSerial = sonde.ModBusKom.Model.Trim('\0') + " " + sonde.ModBusKom.SerialNumber.Trim('\0');
 
           strlineboth = "Log File Name : " + filename;
           if (Type == 2)
           {  
-              AL.Add(tempstr);
+              AL.Add(modelAndSerial);
               AL.Add(this.AddQM(strlineboth));
           }
           else
           {
-              AL.Add(tempstr);
+              AL.Add(modelAndSerial);
               AL.Add(strlineboth);
           }
 
           // Setup and start both use the first saved row; stop uses the last saved row.
-          strlineboth = "Setup Date (" + formatstr.ToUpper() + ") : " + sonde.FormatSelvenorDateString(FirstTimeStamp);
+          strlineboth = "Setup Date (" + dateFormat.ToUpper() + ") : " + sonde.FormatSelvenorDateString(FirstTimeStamp);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
           }
           AL.Add(strlineboth);
 
-          strlineboth = "Setup Time (" + ttimestr.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(FirstTimeStamp);
+          strlineboth = "Setup Time (" + timeFormat.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(FirstTimeStamp);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
           }
           AL.Add(strlineboth);
 
-          strlineboth = "Starting Date (" + formatstr.ToUpper() + ") : " + sonde.FormatSelvenorDateString(FirstTimeStamp);
+          strlineboth = "Starting Date (" + dateFormat.ToUpper() + ") : " + sonde.FormatSelvenorDateString(FirstTimeStamp);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
           }
           AL.Add(strlineboth);
 
-          strlineboth = "Starting Time (" + ttimestr.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(FirstTimeStamp);
+          strlineboth = "Starting Time (" + timeFormat.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(FirstTimeStamp);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
           }
           AL.Add(strlineboth);
 
-          strlineboth = "Stopping Date (" + formatstr.ToUpper() + ") : " + sonde.FormatSelvenorDateString(LastTimeStamp);
+          strlineboth = "Stopping Date (" + dateFormat.ToUpper() + ") : " + sonde.FormatSelvenorDateString(LastTimeStamp);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
           }
           AL.Add(strlineboth);
 
-          strlineboth = "Stopping Time (" + ttimestr.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(LastTimeStamp);
+          strlineboth = "Stopping Time (" + timeFormat.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(LastTimeStamp);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
@@ -773,9 +766,9 @@ namespace Hydras3LTPocket
 
           // The interval is shown as a clock time by adding its seconds to midnight: 90 seconds
           // gives 00:01:30.
-          tempdate = new DateTime(2000, 1, 1, 0, 0, 0);
-          tempdate = tempdate.AddSeconds(interval);
-          strlineboth = "Interval (" + ttimestr.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(tempdate);
+          intervalTime = new DateTime(2000, 1, 1, 0, 0, 0);
+          intervalTime = intervalTime.AddSeconds(interval);
+          strlineboth = "Interval (" + timeFormat.ToUpper() + ") : " + sonde.FormatSelvenorTimeString(intervalTime);
           if (Type == 2)
           {
               strlineboth = this.AddQM(strlineboth);
@@ -785,7 +778,7 @@ namespace Hydras3LTPocket
           if (Type == 1)
           {
               strlinename = "  Time   ";
-              strlineunit = ttimestr.ToUpper();
+              strlineunit = timeFormat.ToUpper();
               while (strlineunit.Length < 9)
               {
                   strlineunit += " ";
@@ -795,7 +788,7 @@ namespace Hydras3LTPocket
           if (Type == 2)
           {
               strlinename = "\"Date\",\"Time\",\"\"";
-              strlineunit = "\"" + formatstr.ToUpper() + "\",\"" + ttimestr.ToUpper() + "\",\"\"";
+              strlineunit = "\"" + dateFormat.ToUpper() + "\",\"" + timeFormat.ToUpper() + "\",\"\"";
           }
       }
 
@@ -803,9 +796,9 @@ namespace Hydras3LTPocket
       if (ParamList == null)
       {
         ParamList = new ArrayList();
-        for (value = 0; value < sonde.Parameters.Count; value++)
+        for (i = 0; i < sonde.Parameters.Count; i++)
         {
-          ParamList.Add(value);
+          ParamList.Add(i);
         }
       }
 
