@@ -185,7 +185,7 @@ namespace Hydras3LTPocket
             // clamped to index 1. With count 10 and 5 samples, indices 6 to 10 are scanned.
             float max = PSO.SampleArray[mgr.sonde.StabilityCurrSamplesCount];
             float min = max;
-            float depth=0.0f,maxdepth=0.0f,mindepth=0.0f;
+            float depthTolerance=0.0f,maxdepth=0.0f,mindepth=0.0f;
 
             int end = mgr.sonde.StabilityCurrSamplesCount-1;
             int start = mgr.sonde.StabilityCurrSamplesCount - PSO.StabilitySamples+1;
@@ -211,7 +211,7 @@ namespace Hydras3LTPocket
             }
 
             // calculate max minus min
-            float resval = max - min;
+            float range = max - min;
 
             // For the depth profile parameter, both min and max must also lie within the tolerance
             // of NextDepth.
@@ -220,14 +220,14 @@ namespace Hydras3LTPocket
                 if (PSO.StabilityInPercent)
                 {
                     // With min 10 and delta 5 this gives 0.5.
-                    depth=Math.Abs(min) * PSO.StabilityDelta / 100.0f;
+                    depthTolerance=Math.Abs(min) * PSO.StabilityDelta / 100.0f;
                 }
                 else
                 {
-                    depth=PSO.StabilityDelta;
+                    depthTolerance=PSO.StabilityDelta;
                 }
 
-                if (Math.Abs(NextDepth - min) > depth || Math.Abs(NextDepth - max) > depth)
+                if (Math.Abs(NextDepth - min) > depthTolerance || Math.Abs(NextDepth - max) > depthTolerance)
                 {
                     result = false;
                 }
@@ -237,14 +237,14 @@ namespace Hydras3LTPocket
             // 0.8 is compared against 1.0 and passes. A min of 0 fails any nonzero range.
             if (PSO.StabilityInPercent)
             {
-                if (resval > Math.Abs(min) * (PSO.StabilityDelta / 100))
+                if (range > Math.Abs(min) * (PSO.StabilityDelta / 100))
                 {
                     result = false;
                 }
             }
             else
             {
-                if (resval > PSO.StabilityDelta)
+                if (range > PSO.StabilityDelta)
                 {
                     result = false;
                 }
@@ -282,7 +282,7 @@ namespace Hydras3LTPocket
         private bool AllValuesAreValid()
         {
             bool result = true;
-            byte i,flag;
+            byte state,flag;
             // Bits 4 to 6 hold the value state. Codes 0x10 to 0x60 reject, while 0x00 and 0x70
             // pass.
             byte mask = 0x70;
@@ -295,28 +295,28 @@ namespace Hydras3LTPocket
                 if (PSO.StabilityCheck)
                 {
                     flag = PSO.CurrValue.flag;
-                    i = (byte)(flag & mask);
-                    if (i == 0x10)
+                    state = (byte)(flag & mask);
+                    if (state == 0x10)
                     {
                         result = false;
                     }
-                    if (i == 0x20)
+                    if (state == 0x20)
                     {
                         result = false;
                     }
-                    if (i == 0x30)
+                    if (state == 0x30)
                     {
                         result = false;
                     }
-                    if (i == 0x40)
+                    if (state == 0x40)
                     {
                         result = false;
                     }
-                    if (i == 0x50)
+                    if (state == 0x50)
                     {
                         result = false;
                     }
-                    if (i == 0x60)
+                    if (state == 0x60)
                     {
                         result = false;
                     }
