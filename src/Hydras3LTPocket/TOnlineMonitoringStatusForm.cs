@@ -59,9 +59,9 @@ namespace Hydras3LTPocket
 				// Byte 0 of the "Circltr" slave variable is the circulator state: 1 means running.
 				// The two buttons are kept mutually exclusive, so only the action that changes the
 				// state is offered.
-				bool flag = (onlineMgr.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] == 1);
-				startCirculatorButton.Enabled = !flag;
-				stopCirculatorButton.Enabled = flag;
+				bool circulatorRunning = (onlineMgr.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] == 1);
+				startCirculatorButton.Enabled = !circulatorRunning;
+				stopCirculatorButton.Enabled = circulatorRunning;
 			}
 		
 			// Depth labels are only meaningful in mode 1. UpdateStatusDisplay refreshes them only
@@ -404,19 +404,19 @@ namespace Hydras3LTPocket
 
 		private void timer_Tick(object sender, System.EventArgs e)
 		{
-			bool tableRecord = false;
+			bool valuesUpdated = false;
 		
 			if (onlineMgr != null)
 			{
 				// OnTimer reports new data to graph and statistics through its return value.
-				// tableRecord is set separately when a full record was logged, and only then are
+				// valuesUpdated is set separately when fresh values were read, and only then are
 				// the labels and table refreshed.
-				if (onlineMgr.OnTimer(ref tableRecord)) 
+				if (onlineMgr.OnTimer(ref valuesUpdated)) 
 				{
 					//Update the graph
 					if (onlineGraphForm != null) 
 					{
-						((Control)onlineGraphForm).Invalidate();
+						onlineGraphForm.Invalidate();
 					}
 
 					//Update statistics
@@ -424,7 +424,7 @@ namespace Hydras3LTPocket
 						statisticsForm.UpdateDisplay();
 				}
 
-				if (tableRecord)
+				if (valuesUpdated)
 				{
 					UpdateStatusDisplay();
 
@@ -454,15 +454,15 @@ namespace Hydras3LTPocket
 			// external battery. Each value is formatted with the precision implied by its
 			// DisplayMin and followed by the sonde's error symbol for its flag.
 			param = onlineMgr.sonde.GetParameterSetupByHandle(21);
-			string str = param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " V [";
+			string internalBattery = param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " V [";
 			param = onlineMgr.sonde.GetParameterSetupByHandle(51);
-			str = str + param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " %]";
+			internalBattery = internalBattery + param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " %]";
 			param = onlineMgr.sonde.GetParameterSetupByHandle(22);
-			string str2 = param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " V [";
+			string externalBattery = param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " V [";
 			param = onlineMgr.sonde.GetParameterSetupByHandle(52);
-			str2 = str2 + param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " %]";
-			internalBatteryLabel.Text = str;
-			externalBatteryLabel.Text = str2;
+			externalBattery = externalBattery + param.CurrValue.AsSingle.ToString(ToolClass.GetFormatString(param.Setup.DisplayMin)) + onlineMgr.sonde.GetSelvenorErrorSymbol(param.CurrValue.flag) + " %]";
+			internalBatteryLabel.Text = internalBattery;
+			externalBatteryLabel.Text = externalBattery;
 
 			// Saving is only allowed once logging has stopped, and stopping only while it runs.
 			saveFileButton.Enabled = onlineMgr.LoggingStopped;
@@ -498,7 +498,7 @@ namespace Hydras3LTPocket
 			onlineGraphForm = new TOnlineMonitoringGraphForm(onlineMgr);
 			onlineGraphForm.ShowDialog();
 
-			 ((Control)onlineGraphForm).Dispose();
+			 onlineGraphForm.Dispose();
 			onlineGraphForm = null;
 			onlineMgr.graph = null;
 		}
@@ -522,9 +522,9 @@ namespace Hydras3LTPocket
 			if (sender == startCirculatorButton) onlineMgr.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = 1;
 			else onlineMgr.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] = 0;
 
-			bool flag = (onlineMgr.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] == 1);
-			startCirculatorButton.Enabled = !flag;
-			stopCirculatorButton.Enabled = flag;
+			bool circulatorRunning = (onlineMgr.sonde.SlaveVariables[index].CurrentValue.ByteArray[0] == 1);
+			startCirculatorButton.Enabled = !circulatorRunning;
+			stopCirculatorButton.Enabled = circulatorRunning;
 
 			// The value is changed locally first, then pushed to the sonde for this one slave
 			// variable only.
@@ -589,7 +589,7 @@ namespace Hydras3LTPocket
 			// back to this form.
 			onlineMgr.CaptureButton = captureButton;
 
-			((Control)onlineTableForm).Dispose();
+			onlineTableForm.Dispose();
 			onlineTableForm = null;
 		}
 
@@ -597,7 +597,7 @@ namespace Hydras3LTPocket
 		{
 			statisticsForm = new TBasicStatisticsForm(onlineMgr);
 			statisticsForm.ShowDialog();
-			((Control)statisticsForm).Dispose();
+			statisticsForm.Dispose();
 			statisticsForm = null;
 		}
 
