@@ -474,23 +474,23 @@ namespace Hydras3LTPocket
 		private void graphButton_Click(object sender, System.EventArgs e)
 		{
 			int width = 240;
-			int marginX = 5;
-			int height = 180;
-			int marginY = 10;
+			int topY = 5;
+			int bottomY = 180;
+			int leftX = 10;
 
-			// The bottom margin is derived from the width, not the height: 240 - 28 = 212.
-			int bottomMarginY = width - 28;
+			// The right edge is derived from the width: 240 - 28 = 212.
+			int rightX = width - 28;
 		
 
 			DateTime now = DateTime.Now;
 			// The graph opens on the last 300 seconds, from now minus 5 minutes up to now.
 			DateTime start = now.AddSeconds(-300d);
 
-			bool almostMonitoring = (onlineMgr.mode == 1);
+			bool depthProfile = (onlineMgr.mode == 1);
 			int DepthIndex = onlineMgr.GetIndexOfDepthParameter();
 
-			TGraph Graph = new TGraph(ref onlineMgr.memDB, onlineMgr.sonde, 1, 2, start, now, height, marginX, marginY, 
-									  bottomMarginY, almostMonitoring, DepthIndex);
+			TGraph Graph = new TGraph(ref onlineMgr.memDB, onlineMgr.sonde, 1, 2, start, now, bottomY, topY, leftX, 
+									  rightX, depthProfile, DepthIndex);
 			// The manager holds this graph only while the dialog is open, and it is cleared after
 			// the dialog closes.
 			onlineMgr.graph = Graph;
