@@ -50,17 +50,17 @@ namespace Hydras3LTPocket
                     PSO.Setup.FullName) + " [" + 
                     sonde.globalOptions.TranslateText(ToolClass.OEMToChar(PSO.Setup.Units)) + "]");
 
-                string isPercent;
+                string percentSign;
                 if (PSO.StabilityInPercent)
 				{
-					isPercent = "%";
+					percentSign = "%";
 				}
 				else
 				{
-					isPercent = "";
+					percentSign = "";
 				}
 				
-                item.SubItems.Add(PSO.StabilityDelta.ToString("0.####") + isPercent + " [" + PSO.StabilitySamples.ToString() + "]");
+                item.SubItems.Add(PSO.StabilityDelta.ToString("0.####") + percentSign + " [" + PSO.StabilitySamples.ToString() + "]");
                 // ImageIndex carries the parameter handle used to find the setup again.
                 item.ImageIndex = PSO.Setup.Handle;    // store the channel number here
 				item.Checked=PSO.StabilityCheck;
@@ -273,21 +273,21 @@ namespace Hydras3LTPocket
 			{
 				parameterLabel.Text = PSO.Setup.FullName + 
                     " [" + ToolClass.OEMToChar(PSO.Setup.Units) + "]";
-				string help=listView.Items[oldindex].SubItems[1].Text;
-				int isPercent=help.IndexOf("%");
-				percentCheckBox.Checked = (isPercent > -1);
-				if (isPercent > -1)
+				string rowText=listView.Items[oldindex].SubItems[1].Text;
+				int percentPos=rowText.IndexOf("%");
+				percentCheckBox.Checked = (percentPos > -1);
+				if (percentPos > -1)
 				{
-					help = help.Remove(isPercent, 1);
+					rowText = rowText.Remove(percentPos, 1);
 				}
 
-				int sdelta;
-				sdelta = help.IndexOf("[");
+				int bracketPos;
+				bracketPos = rowText.IndexOf("[");
 				// Skips the space before "[", so "5 [10]" gives delta "5" and samples 10.
-				deltaTextBox.Text = help.Substring(0, sdelta - 1);
-				help = help.Remove(0, sdelta + 1);
-				sdelta = help.IndexOf("]");
-				samplesUpDown.Value = int.Parse(help.Substring(0, sdelta));
+				deltaTextBox.Text = rowText.Substring(0, bracketPos - 1);
+				rowText = rowText.Remove(0, bracketPos + 1);
+				bracketPos = rowText.IndexOf("]");
+				samplesUpDown.Value = int.Parse(rowText.Substring(0, bracketPos));
 					
 			}
 		}
@@ -305,18 +305,18 @@ namespace Hydras3LTPocket
 			}
 
 
-			string isPercent;
+			string percentSign;
 			if (percentCheckBox.Checked)
 			{
-				isPercent = "%";
+				percentSign = "%";
 			}
 			else
 			{
-				isPercent = "";
+				percentSign = "";
 			}
 
 			// Only the row text changes here. Parameters are updated in SaveConfig.
-			listView.Items[index].SubItems[1].Text = deltaTextBox.Text + isPercent + " [" + samplesUpDown.Value.ToString() + "]";
+			listView.Items[index].SubItems[1].Text = deltaTextBox.Text + percentSign + " [" + samplesUpDown.Value.ToString() + "]";
 			config_saved = false;
 			return true;
 		}
@@ -335,7 +335,7 @@ namespace Hydras3LTPocket
 				SaveSettingsOfItem(oldindex);
 			}
 			TParameterSetup param=null;
-			string help;
+			string rowText;
 			int valuePos;
 
 			foreach (ListViewItem item in listView.Items)
@@ -343,21 +343,21 @@ namespace Hydras3LTPocket
 				param = sonde.GetParameterSetupByHandle((ushort) item.ImageIndex);
 				if (param != null)
 				{
-					help = item.SubItems[1].Text;
-					valuePos = help.IndexOf("%");
+					rowText = item.SubItems[1].Text;
+					valuePos = rowText.IndexOf("%");
                     param.StabilityInPercent = (valuePos > -1);
 					if (valuePos > -1)
 					{
-						help = help.Remove(valuePos, 1);
+						rowText = rowText.Remove(valuePos, 1);
 					}
 
-					valuePos = help.IndexOf("[");
+					valuePos = rowText.IndexOf("[");
                     // ConvertSeparator lets either decimal separator parse under the current
                     // culture.
-                    param.StabilityDelta = float.Parse(ToolClass.ConvertSeparator(help.Substring(0, valuePos - 1)));
-					help = help.Remove(0, valuePos + 1);
-					valuePos = help.IndexOf("]");
-                    param.StabilitySamples = int.Parse(help.Substring(0, valuePos));
+                    param.StabilityDelta = float.Parse(ToolClass.ConvertSeparator(rowText.Substring(0, valuePos - 1)));
+					rowText = rowText.Remove(0, valuePos + 1);
+					valuePos = rowText.IndexOf("]");
+                    param.StabilitySamples = int.Parse(rowText.Substring(0, valuePos));
                     // The row check box, not the editor, decides StabilityCheck.
                     param.StabilityCheck = item.Checked;
 				}
