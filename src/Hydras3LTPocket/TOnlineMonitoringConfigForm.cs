@@ -536,7 +536,7 @@ namespace Hydras3LTPocket
 
 		void WriteSettingsToFile()
 		{
-			int tmp;
+			int interval;
 			UInt16 depthHandle;
 			TStringList ini=new TStringList();
 
@@ -544,8 +544,8 @@ namespace Hydras3LTPocket
 
 			// Interval is stored as total seconds; the combo box index equals the value because
 			// the items run 00.. in order, e.g. 01:02:05 is stored as 3725.
-			tmp = this.intervalHourComboBox.SelectedIndex * 3600 + this.intervalMinuteComboBox.SelectedIndex * 60 + this.intervalSecondComboBox.SelectedIndex;
-			ini.SetValue("Interval",tmp.ToString());
+			interval = this.intervalHourComboBox.SelectedIndex * 3600 + this.intervalMinuteComboBox.SelectedIndex * 60 + this.intervalSecondComboBox.SelectedIndex;
+			ini.SetValue("Interval",interval.ToString());
 
 			// Only the first check box is saved; on reload both boxes are set from this one value.
 			ini.SetValue("UseStabilityCheck", this.stabilityCheckBox1.Checked.ToString());
