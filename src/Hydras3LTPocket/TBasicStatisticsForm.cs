@@ -68,12 +68,12 @@ namespace Hydras3LTPocket
 				ushort Handle = (ushort)LVI.ImageIndex;
 				TParameterSetup PSO = onlineMgr.sonde.GetParameterSetupByHandle(Handle);
 				string fmt = ToolClass.GetFormatString(PSO.Setup.DisplayMin);
-				int i = onlineMgr.memDB.GetIndexFromHandle(Handle);
-				onlineMgr.memDB.CalculateBasicStatistics(i);
-				LVI.SubItems[1].Text = onlineMgr.memDB.MeanValues[i].ToString(fmt);
-				LVI.SubItems[2].Text = onlineMgr.memDB.MinValues[i].ToString(fmt);
-				LVI.SubItems[3].Text = onlineMgr.memDB.MaxValues[i].ToString(fmt);
-				LVI.SubItems[4].Text = onlineMgr.memDB.StandardDeviation[i].ToString(fmt);
+				int column = onlineMgr.memDB.GetIndexFromHandle(Handle);
+				onlineMgr.memDB.CalculateBasicStatistics(column);
+				LVI.SubItems[1].Text = onlineMgr.memDB.MeanValues[column].ToString(fmt);
+				LVI.SubItems[2].Text = onlineMgr.memDB.MinValues[column].ToString(fmt);
+				LVI.SubItems[3].Text = onlineMgr.memDB.MaxValues[column].ToString(fmt);
+				LVI.SubItems[4].Text = onlineMgr.memDB.StandardDeviation[column].ToString(fmt);
 			}
 		}
 	}
