@@ -143,9 +143,9 @@ namespace Hydras3LTPocket
                 foreach (TParameterCalibrationValueRec vs in setup.CalibVals)
                 {
                     unitStr = ToolClass.OEMToChar(vs.Units);
-                    // The record keeps the created control in control1 so its value can be read
+                    // The record keeps the created control in InputControl so its value can be read
                     // back when saving.
-                    AddDynamicUIElement(vs.RangePrompt, vs.DataFormat, sonde.globalOptions.TranslateText(vs.FullName), sonde.globalOptions.TranslateText(unitStr), vs.CurrentValue, ref (vs.control1));
+                    AddDynamicUIElement(vs.RangePrompt, vs.DataFormat, sonde.globalOptions.TranslateText(vs.FullName), sonde.globalOptions.TranslateText(unitStr), vs.CurrentValue, ref (vs.InputControl));
                 }
             }
             else
@@ -154,7 +154,7 @@ namespace Hydras3LTPocket
                 foreach (TParameterVariableSetupRec vs in setup.Variables)
                 {
                     unitStr = ToolClass.OEMToChar(vs.Units);
-                    AddDynamicUIElement(vs.RangePrompt, vs.DataFormat, sonde.globalOptions.TranslateText(vs.FullName), sonde.globalOptions.TranslateText(unitStr), vs.CurrentValue, ref (vs.control1));
+                    AddDynamicUIElement(vs.RangePrompt, vs.DataFormat, sonde.globalOptions.TranslateText(vs.FullName), sonde.globalOptions.TranslateText(unitStr), vs.CurrentValue, ref (vs.InputControl));
                 }
            }
             
@@ -164,9 +164,9 @@ namespace Hydras3LTPocket
         /// Picks the control type from the prompt text. A one-line prompt with "(" and "1:" but
         /// without "OFF" becomes a combo box. A "U" format whose prompt has "(", "ON" and "OFF"
         /// becomes a check box. Any other "U" or "F" format becomes a text box. Other formats get
-        /// no control, and control1 is left as it was.
+        /// no control, and inputControl is left as it was.
         /// </summary>
-        private void AddDynamicUIElement(string Prompt, string DataFormat, string FullName, string Units, TSondeValue Value, ref System.Windows.Forms.Control control1)
+        private void AddDynamicUIElement(string Prompt, string DataFormat, string FullName, string Units, TSondeValue Value, ref System.Windows.Forms.Control inputControl)
         {
             System.Windows.Forms.Label label, promptLabel;
             System.Windows.Forms.Panel panel;
@@ -236,7 +236,7 @@ namespace Hydras3LTPocket
                 {
                     cmb.Items.Add(s);
                 }
-                control1 = cmb;
+                inputControl = cmb;
                 // The item whose number before the ':' equals the formatted value gets selected, so
                 // with a value of "2" the item "2:High" is picked. If nothing matches, nothing is
                 // selected.
@@ -263,7 +263,7 @@ namespace Hydras3LTPocket
                 }
                 checkBox.Text = Items.Strings(0).Substring(0, parenPos);
                 checkBox.Checked = (Value.AsShortUnsignedInt == 1);
-                control1 = checkBox;
+                inputControl = checkBox;
                 lastpos = lastpos + checkBox.Height + 2;
             }
             else if ((formatStr.IndexOf("U") >= 0) || (formatStr.IndexOf("F") >= 0))
@@ -289,7 +289,7 @@ namespace Hydras3LTPocket
                 txtbox.Text = Value.SondeValToStr(DataFormat);
                 this.lastpos = lastpos + panel.Height + 2;
                 txtbox.GotFocus += new System.EventHandler(this.TextBox_GotFocus);
-                control1 = txtbox;
+                inputControl = txtbox;
                 promptLabel = new System.Windows.Forms.Label();
                 promptLabel.Parent = panel;
                 promptLabel.Left = 4;
@@ -314,9 +314,9 @@ namespace Hydras3LTPocket
             System.Windows.Forms.CheckBox checkBox;
             TSondeValue tempValue = new TSondeValue();
             VS.CurrentValue.CopyTo(tempValue);
-            if( VS.control1 is System.Windows.Forms.TextBox )
+            if( VS.InputControl is System.Windows.Forms.TextBox )
             {
-                txtbox = VS.control1 as System.Windows.Forms.TextBox;
+                txtbox = VS.InputControl as System.Windows.Forms.TextBox;
                 try
                 {
                     tempValue.StrToSondeVal(txtbox.Text, VS.DataFormat);
@@ -329,9 +329,9 @@ namespace Hydras3LTPocket
                 }
                 return true;
             }
-            if (VS.control1 is System.Windows.Forms.ComboBox)
+            if (VS.InputControl is System.Windows.Forms.ComboBox)
             {
-                cmb = VS.control1 as System.Windows.Forms.ComboBox;
+                cmb = VS.InputControl as System.Windows.Forms.ComboBox;
                 // The item number before the ':' is stored; with nothing selected the record keeps
                 // its value.
                 if (cmb.SelectedIndex >= 0)
@@ -341,9 +341,9 @@ namespace Hydras3LTPocket
                 }
                 return true;
             }
-            if (VS.control1 is System.Windows.Forms.CheckBox)
+            if (VS.InputControl is System.Windows.Forms.CheckBox)
             {
-                checkBox = VS.control1 as System.Windows.Forms.CheckBox;
+                checkBox = VS.InputControl as System.Windows.Forms.CheckBox;
                 if (checkBox.Checked)
                 {
                     VS.CurrentValue.AsByte = 1;
@@ -373,7 +373,7 @@ namespace Hydras3LTPocket
                 if (!vs.StoreVariableSetup())
                 {
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
-                    if (vs.control1 != null) vs.control1.Focus();
+                    if (vs.InputControl != null) vs.InputControl.Focus();
                     // The IllegalValue warning appears only when the second exception byte is 3;
                     // other failures just return focus to the control.
                     if (sonde.ModBusKom.ExceptionCode[1] == 0x03) System.Windows.Forms.MessageBox.Show(sonde.globalOptions.GetResString("IllegalValue", "", ""), "Setup", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
@@ -422,14 +422,14 @@ namespace Hydras3LTPocket
             {
                 foreach (TParameterCalibrationValueRec vs in setup.CalibVals)
                 {
-                    vs.control1 = null;
+                    vs.InputControl = null;
                 }
             }
             else
             {
                 foreach (TParameterVariableSetupRec vs in setup.Variables)
                 {
-                    vs.control1 = null;
+                    vs.InputControl = null;
                 }
             }
             timer.Enabled = false;

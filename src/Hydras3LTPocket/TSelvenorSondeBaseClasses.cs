@@ -167,7 +167,7 @@ public class TParameterVariableSetupRec : TSetupRec
 
     // TO BE USED BY VIEWS
     public bool Changed;
-    public Control control1;
+    public Control InputControl;
     public object ParameterParent;  // NOTE: 'inherits' from TParameterSetup, but needs 
     // to be generic to allow TParameterCalibrationSetup to use it!
 
