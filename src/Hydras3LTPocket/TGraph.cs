@@ -1213,20 +1213,20 @@ namespace Hydras3LTPocket {
             switch (position) {
                 case 0: //Left                   
                     if (labelInside) {
-                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, d - (int)(f_height / 2), font, brush, r, 2);//2 is right aligned label
+                        q_inside = (int)DC_TextOut_Absolute(g, labelRight, d - f_height / 2, font, brush, r, 2);//2 is right aligned label
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
-                            abs_left - tick, d - (int)(f_height / 2), font, 
+                            abs_left - tick, d - f_height / 2, font, 
                             brush, r, 2);
                     }
                     break;
                 case 1: //Right
                     if (labelInside) {
                         q_inside = (int)DC_TextOut_Absolute(g, q, 
-                            d - (int)(f_height / 2), font, brush, r, 2);
+                            d - f_height / 2, font, brush, r, 2);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
-                            d - (int)(f_height / 2), font, brush, r, 2);
+                            d - f_height / 2, font, brush, r, 2);
                     }
                     break;
                 case 2: //Bottom
@@ -1286,20 +1286,20 @@ namespace Hydras3LTPocket {
                 case 0: //Left
                     if (labelInside) {
                         q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
-                            d - (int)(f_height / 2), font, brush, r, 3);
+                            d - f_height / 2, font, brush, r, 3);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
-                            abs_left - tick, d - (int)(f_height / 2), font, 
+                            abs_left - tick, d - f_height / 2, font, 
                             brush, r, 3);
                     }
                     break;
                 case 1: //Right
                     if (labelInside) {
                         q_inside = (int)DC_TextOut_Absolute(g, q, 
-                            d - (int)(f_height / 2), font, brush, r, 3);
+                            d - f_height / 2, font, brush, r, 3);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
-                            d - (int)(f_height / 2), font, brush, r, 3);
+                            d - f_height / 2, font, brush, r, 3);
                     }
                     break;
                 case 2: //Bottom
@@ -1391,22 +1391,22 @@ namespace Hydras3LTPocket {
                             case 0: //Left
                                 if (labelInside) {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
-                                        labelRight, d - (int)(f_height / 2), font, 
+                                        labelRight, d - f_height / 2, font, 
                                         brush, r, 2);
                                 } else {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
                                         abs_left - tick, d - 
-                                        (int)(f_height / 2), font, brush, r, 2);
+                                        f_height / 2, font, brush, r, 2);
                                 }
                                 break;
                             case 1: //Right
                                 if (labelInside) {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
-                                        q, d - (int)(f_height / 2), 
+                                        q, d - f_height / 2, 
                                         font, brush, r, 2);
                                 } else {
                                     q_inside = (int)DC_TextOut_Absolute(g, 
-                                        labelRight, d - (int)(f_height / 2), 
+                                        labelRight, d - f_height / 2, 
                                         font, brush, r, 2);
                                 }
                                 break;
@@ -1496,7 +1496,7 @@ namespace Hydras3LTPocket {
 
                     // In the swapped direction, labels within half a font height of either end are
                     // skipped to keep them off the bound labels.
-                    if (d < abs_zero + (int)(f_height / 2)) {
+                    if (d < abs_zero + f_height / 2) {
                         if (d > abs_top - f_height / 2) //Text would overlap at the edges
                         {
                             r = p.ToString(format_string);
@@ -1508,24 +1508,24 @@ namespace Hydras3LTPocket {
                                     case 0: //Left
                                         if (labelInside) {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
-                                                labelRight, d - (int)(f_height / 2), 
+                                                labelRight, d - f_height / 2, 
                                                 font, brush, r, 2);
                                         } else {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
                                                 abs_left - tick, d - 
-                                                (int)(f_height / 2), font, 
+                                                f_height / 2, font, 
                                                 brush, r, 2);
                                         }
                                         break;
                                     case 1: //Right
                                         if (labelInside) {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
-                                                q, d - (int)(f_height / 2), 
+                                                q, d - f_height / 2, 
                                                 font, brush, r, 2);
                                         } else {
                                             q_inside = (int)DC_TextOut_Absolute(g, 
                                                 labelRight, d - 
-                                                (int)(f_height / 2), font, 
+                                                f_height / 2, font, 
                                                 brush, r, 2);
                                         }
                                         break;
@@ -1569,20 +1569,20 @@ namespace Hydras3LTPocket {
                 case 0: //Left
                     if (labelInside) {
                         q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
-                            d - (int)(f_height / 2), font, brush, r, 2);
+                            d - f_height / 2, font, brush, r, 2);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, 
-                            abs_left - tick, d - (int)(f_height / 2), 
+                            abs_left - tick, d - f_height / 2, 
                             font, brush, r, 2);
                     }
                     break;
                 case 1: //Right
                     if (labelInside) {
                         q_inside = (int)DC_TextOut_Absolute(g, q, 
-                            d - (int)(f_height / 2), font, brush, r, 2);
+                            d - f_height / 2, font, brush, r, 2);
                     } else {
                         q_inside = (int)DC_TextOut_Absolute(g, labelRight, 
-                            d - (int)(f_height / 2), font, brush, r, 2);
+                            d - f_height / 2, font, brush, r, 2);
                     }
                     break;
                 case 2: //Bottom
